@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace PuzzleCore
+{
+	public class PlayFxWithColor : MonoBehaviour
+	{
+		public virtual void Play(EntityColor color)
+		{
+		}
+	}
+}

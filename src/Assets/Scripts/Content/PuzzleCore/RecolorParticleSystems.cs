@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace PuzzleCore
+{
+	public class RecolorParticleSystems : MonoBehaviour
+	{
+		public ParticleSystemRenderer[] renderers;
+
+		public string propertyName = "_ColorA";
+
+		public void Recolor(Color color)
+		{
+			ParticleSystemRenderer[] array = renderers;
+			foreach (ParticleSystemRenderer particleSystemRenderer in array)
+			{
+				for (int j = 0; j < particleSystemRenderer.materials.Length; j++)
+				{
+					particleSystemRenderer.materials[j].SetColor(propertyName, color);
+				}
+				particleSystemRenderer.trailMaterial.SetColor(propertyName, color);
+			}
+		}
+	}
+}

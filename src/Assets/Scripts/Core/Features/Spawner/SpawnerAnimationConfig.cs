@@ -1,0 +1,11 @@
+using System;
+
+namespace PuzzleCore
+{
+	[Serializable]
+	public class SpawnerAnimationConfig
+	{
+		public float delayBetweenSpawners;
+		public bool showEffectOnAllSpawnersOfSameDirection;
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace PuzzleCore
+{
+    public class SortingLayerAttribute : PropertyAttribute { }
+}

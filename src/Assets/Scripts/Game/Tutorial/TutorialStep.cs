@@ -1,0 +1,10 @@
+using System;
+
+namespace PuzzleCore
+{
+	[Serializable]
+	public class TutorialStep
+	{
+		public string text;
+	}
+}

@@ -1,0 +1,15 @@
+namespace PuzzleCore
+{
+  using PuzzleCore;
+  using System;
+  using Alsanor.Coroutines;
+  using Alsanor.Signals;
+  using Alsanor.Signals.Attributes;
+
+  [Serializable]
+  public class PreGameBoostersLevelConfiguration
+  {
+    public string[] invalidPositions = Array<string>.Empty;
+    public string[] disabled = Array<string>.Empty;
+  }
+}

@@ -1,0 +1,14 @@
+namespace PuzzleCore
+{
+  using PuzzleCore;
+  using System;
+  using System.Collections.Generic;
+  using Alsanor.Signals.Attributes;
+
+  [Serializable]
+  public class ReshuffleConfig
+  {
+    public List<EntityColor> noReshuffleForColors;
+    public bool includeViewInAnimation = true;
+  }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace PuzzleCore
+{
+	public class CreateEngine : MonoBehaviour
+	{
+		void Awake()
+		{
+			if(!FindObjectOfType<Engine>())
+			{
+				Instantiate(Resources.Load<GameObject>("Engine"));
+			}
+		}
+	}
+}

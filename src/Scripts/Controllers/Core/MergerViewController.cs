@@ -1,0 +1,15 @@
+namespace PuzzleCore
+{
+	using Alsanor.UnityFramework;
+    using UnityEngine;
+
+    public class MergerViewController : Controller
+	{
+		[Inject] private Configuration configuration;
+
+		private HitAnimationConfig hitAnimationConfig
+        {
+            get { return configuration.core.animations.hit; }
+        }
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace PuzzleCore
+{
+    public class CanvasView : View
+    {
+        [SerializeField]
+        public Canvas canvas;
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace PuzzleCore
+{
+    public class DebugOnAwake : MonoBehaviour
+    {
+        void Awake()
+        {
+            Debug.Log("Was loaded here!");
+        }
+    }
+}

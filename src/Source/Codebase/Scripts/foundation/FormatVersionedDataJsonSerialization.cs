@@ -1,0 +1,56 @@
+using Newtonsoft.Json;
+using System;
+using UnityEngine;
+
+namespace alsanor.spiritbubbles.foundation
+{
+    /// <summary>
+    /// Serializes IFormatVersionedData to/from a string 
+    /// </summary>
+    public static class FormatVersionedDataJsonSerialization
+    {
+        [Serializable]
+        private class JsonSerializedFormatVersionedDataInternal
+        {
+            public int formatVersion;
+            public string data;
+        }
+
+        public static string Serialize(IFormatVersionedData data)
+        {
+            var serializer = new JsonSerializedFormatVersionedDataInternal()
+            {
+                formatVersion = data.FormatVersion,
+                data = data.Data
+            };
+
+            var serialized = JsonConvert.SerializeObject(serializer);
+            return serialized;
+        }
+
+        public static IFormatVersionedData Deserialize(string serialized)
+        {
+            if (String.IsNullOrEmpty(serialized))
+            {
+                return null;
+            }
+
+            JsonSerializedFormatVersionedDataInternal deserializer = null;
+            try
+            {
+                deserializer = JsonConvert.DeserializeObject<JsonSerializedFormatVersionedDataInternal>(serialized);
+            }
+            catch (Exception e)
+            {
+                SBDebug.LogError(e, "Error in FormatVersionedDataJsonSerialization Deserialize");
+            }
+
+            if (deserializer != null)
+            {
+                return new FormatVersionedData(deserializer.data, deserializer.formatVersion);
+            }
+
+            return null;
+        }
+    }
+}

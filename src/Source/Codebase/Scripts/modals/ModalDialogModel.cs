@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using alsanor.spiritbubbles.foundation;
+
+namespace alsanor.spiritbubbles.application
+{
+    public class ModalDialogModel : IInjectable
+    {
+        public ModalDialogBackgroundRoot backgroundRoot;
+
+        public List<ModalDialogItem> dialogStack = new List<ModalDialogItem>();
+
+        public ModalDialogItem TopDialog
+        {
+            get { return dialogStack.Count > 0 ? dialogStack[dialogStack.Count - 1] : null; }
+        }
+    }
+
+    public class ModalDialogItem
+    {
+        public int zIndex;
+        public IModalSceneRoot root;
+        public String name;
+    }
+}

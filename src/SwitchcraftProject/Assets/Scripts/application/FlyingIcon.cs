@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace alsanor.switchcraft.application
+{
+    public class FlyingIcon : MonoBehaviour
+    {
+        public SpriteRenderer spriteRenderer;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using alsanor.spiritbubbles;
+using alsanor.spiritbubbles.foundation;
+
+namespace alsanor.switchcraft.application
+{
+    public class ApplicationRoot : SceneRoot
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace alsanor.switchcraft.application
+{
+    public class GameplayStartParameters
+    {
+        public int level;
+    }
+}

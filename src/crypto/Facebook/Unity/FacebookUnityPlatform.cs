@@ -1,0 +1,11 @@
+namespace Facebook.Unity
+{
+    public enum FacebookUnityPlatform
+    {
+        Unknown,
+        Android,
+        IOS,
+        WebGL,
+        WebPlayer
+    }
+}

@@ -1,0 +1,7 @@
+namespace Facebook.Unity
+{
+    public interface IAccessTokenRefreshResult : IResult
+    {
+        AccessToken AccessToken { get; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Facebook.Unity
+{
+    using System.Collections.Generic;
+
+    public interface IAppLinkResult : IResult
+    {
+        string Url { get; }
+
+        string TargetUrl { get; }
+
+        string Ref { get; }
+
+        IDictionary<string, object> Extras { get; }
+    }
+}

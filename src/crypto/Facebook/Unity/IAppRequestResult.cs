@@ -1,0 +1,11 @@
+namespace Facebook.Unity
+{
+    using System.Collections.Generic;
+
+    public interface IAppRequestResult : IResult
+    {
+        string RequestID { get; }
+
+        IEnumerable<string> To { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Facebook.Unity
+{
+    public interface ILoginResult : IResult
+    {
+        AccessToken AccessToken { get; }
+    }
+}

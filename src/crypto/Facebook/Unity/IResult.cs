@@ -1,0 +1,15 @@
+namespace Facebook.Unity
+{
+    using System.Collections.Generic;
+
+    public interface IResult
+    {
+        string Error { get; }
+
+        IDictionary<string, object> ResultDictionary { get;  }
+
+        string RawResult { get; }
+
+        bool Cancelled { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace PuzzleCore {
+    public static class RainbowExtensions {
+        public static bool IsRainbowGem(this Entity e) {
+            return e != null && e.type == "Rainbow";
+        }
+    }
+
+    public class RainbowConfig {
+        public bool hitable;
+    }
+}

@@ -1,0 +1,41 @@
+using TMPro;
+using UnityEngine;
+
+namespace alsanor.switchcraft.hub
+{
+    public class JournalQuestPartsProgressPanel : MonoBehaviour
+    {
+        public TextMeshProUGUI partsAmountLabel;
+        public RectTransform questPartsCheckmarksContainer;
+        public JournalQuestPartsCheckmark questPartsCheckmarkPrefab;
+
+        public JournalQuestPartsProgressPanel()
+        {
+            
+        }
+        
+        public void Configure(int completed, int total)
+        {
+            if (total <= 1)
+            {
+                gameObject.SetActive(false);
+                return;
+            }
+            
+            questPartsCheckmarkPrefab.gameObject.SetActive(true);
+
+            for (int i = 0; i < total; i++)
+            {
+                var questPartsCheckmarks = Instantiate(questPartsCheckmarkPrefab);
+                questPartsCheckmarks.transform.SetParent(questPartsCheckmarksContainer, false);
+
+                bool isPartCompleted = i < completed;
+                questPartsCheckmarks.Configure(isPartCompleted);
+            }
+            
+            questPartsCheckmarkPrefab.gameObject.SetActive(false);
+
+            partsAmountLabel.text = $"{completed}/{total}";
+        }
+    }
+}
