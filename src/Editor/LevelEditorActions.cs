@@ -4,8 +4,6 @@ using Newtonsoft.Json;
 using System;
 using UnityEngine.EventSystems;
 using TMPro;
-using LeftRight;
-using JMF;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -10,7 +10,6 @@ using alsanor.switchcraft;
 using alsanor.switchcraft.application;
 using alsanor.switchcraft.application.Command;
 using alsanor.switchcraft.hub;
-using alsanor.switchcraft.settings;
 using Random = UnityEngine.Random;
 
 

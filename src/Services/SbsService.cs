@@ -1,7 +1,6 @@
 using System;
 
 using Alsanor.Coroutines;
-using Alsanor.Services.Authentication;
 using Alsanor.Services.SBS;
 using Alsanor.Services.Tracking;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.foundation;
 
-using Alsanor.Services.Tracking;
 using Alsanor.Services.Tracking.Parameters;
 using Alsanor.Services.Tracking.RoundTracker;
 

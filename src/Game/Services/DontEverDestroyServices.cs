@@ -1,6 +1,5 @@
 using alsanor.switchcraft.application;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace alsanor.switchcraft {
 	public class DontEverDestroyServices : MonoBehaviour {

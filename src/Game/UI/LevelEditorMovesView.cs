@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using JMF;
 using UnityEngine.UI;
 
 namespace PuzzleCore

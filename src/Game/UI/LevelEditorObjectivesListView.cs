@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using JMF;
 using TMPro;
 using UnityEngine;
 using Object = UnityEngine.Object;

@@ -6,7 +6,6 @@ using alsanor.spiritbubbles.foundation;
 using TMPro;
 using alsanor.switchcraft.application;
 using System;
-using Alsanor.Lambda;
 
 namespace alsanor.switchcraft.hub
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using PuzzleCore.BoardActions;
 using SFB;
 using Alsanor.Coroutines;
 using Alsanor.NativeShare;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Alsanor.Coroutines;
-using Alsanor.Animations;
 using UnityEngine;
 using PuzzleCore;
 

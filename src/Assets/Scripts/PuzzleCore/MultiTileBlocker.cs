@@ -1,6 +1,5 @@
 using System;
 using PuzzleCore;
-using Alsanor.Animations;
 using UnityEngine;
 using Alsanor.Coroutines;
 using Flow = Alsanor.Coroutines.Flow;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PuzzleCore;
-using UnityEngine.Assertions;
 using Alsanor.Coroutines;
-using Alsanor.Animations;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

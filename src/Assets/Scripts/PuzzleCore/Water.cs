@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alsanor.Coroutines;
-using Alsanor.Animations;
 using UnityEngine;
 using PuzzleCore;
 

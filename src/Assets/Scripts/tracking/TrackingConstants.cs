@@ -1,6 +1,4 @@
 using alsanor.switchcraft.application;
-using Alsanor.Services.Tracking.Parameters;
-using Parameter = Alsanor.Services.Tracking.Parameters.Parameter;
 
 namespace alsanor.switchcraft
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Analytics;
 using DG.Tweening;
 using DG.Tweening.Core;
 using PuzzleCore;

@@ -1,4 +1,3 @@
-using Alsanor.UnityFramework;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -2,8 +2,6 @@ namespace PuzzleCore
 {
 	using System;
 	using UnityEngine;
-	using Alsanor.UnityFramework;
-	using PuzzleCore.Features.Climbing;
 
 	public class HitEntity : Controller
 	{

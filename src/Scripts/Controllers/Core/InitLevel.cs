@@ -3,8 +3,6 @@ using UnityEngine;
 
 namespace PuzzleCore
 {
-	using Alsanor.UnityFramework;
-	using Alsanor.Threading;
 	using System.Linq;
 
 	public class InitLevel : Controller

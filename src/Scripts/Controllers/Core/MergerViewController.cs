@@ -1,6 +1,5 @@
 namespace PuzzleCore
 {
-	using Alsanor.UnityFramework;
     using UnityEngine;
 
     public class MergerViewController : Controller

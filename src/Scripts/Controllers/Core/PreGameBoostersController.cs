@@ -1,5 +1,3 @@
-using Alsanor.UnityFramework;
-using Alsanor.Threading;
 using System.Collections;
 using System.Linq;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FluentMgr;
 using UnityEngine;
 
 namespace PuzzleCore

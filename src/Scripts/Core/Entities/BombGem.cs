@@ -1,4 +1,3 @@
-using FluentMgr;
 using UnityEngine;
 
 namespace PuzzleCore

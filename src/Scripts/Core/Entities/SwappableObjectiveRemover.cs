@@ -1,8 +1,6 @@
-using FluentMgr;
 using UnityEngine;
 using JetBrains.Annotations;
 using System.Collections.Generic;
-using Lambda;
 
 namespace PuzzleCore
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Globalization;
 using UnityEngine;
-using Alsanor.Core;
 using Alsanor.Coroutines;
-using Alsanor.Foundation.Json;
 using Alsanor.Services.ConfigServiceV2;
 using alsanor.spiritbubbles;
 

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine.Scripting;
 using EventType = PuzzleCore.EventType;
 
 namespace PuzzleCore

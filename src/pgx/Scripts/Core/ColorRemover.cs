@@ -2,7 +2,6 @@ using DG.Tweening;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Alsanor.Utils;
 
 namespace PuzzleCore
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Alsanor.Coroutines;
-using Alsanor.Utils;
 
 namespace PuzzleCore
 {

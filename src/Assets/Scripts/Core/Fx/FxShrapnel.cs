@@ -1,4 +1,3 @@
-using single_k;
 using System.Collections;
 using UnityEngine;
 

@@ -3,12 +3,9 @@ namespace PuzzleCore
   using PuzzleCore;
   using System;
   using System.Collections.Generic;
-  using UI;
   using UnityEngine;
   using UnityEngine.UI;
-  using Alsanor.ModelBackup;
   using Alsanor.Signals;
-  using Alsanor.Signals.Attributes;
 
   public class Sounds : Model
   {

@@ -2,7 +2,6 @@ namespace PuzzleCore
 {
   using PuzzleCore;
   using Alsanor.Signals;
-  using Alsanor.Signals.Attributes;
 
   public class EntityType
   {

@@ -3,7 +3,6 @@ namespace PuzzleCore
   using PuzzleCore;
   using System;
   using System.Collections.Generic;
-  using Alsanor.Signals.Attributes;
 
   [Serializable]
   public class ReshuffleConfig

@@ -10,7 +10,6 @@ using alsanor.spiritbubbles.application;
 using alsanor.spiritbubbles.city;
 using alsanor.spiritbubbles.foundation;
 using alsanor.switchcraft.application;
-using alsanor.switchcraft.hub.ActivityHoster;
 using alsanor.switchcraft.hub.Command;
 
 namespace alsanor.switchcraft.hub

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Alsanor.Services.ConfigServiceV2;
 using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.foundation;
 

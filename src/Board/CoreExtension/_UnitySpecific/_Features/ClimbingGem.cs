@@ -3,9 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using Alsanor.Foundation.Json;
 using TMPro;
-using Alsanor.Lambda;
 
 namespace PuzzleCore
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.application;
-using alsanor.spiritbubbles.signals;
 using alsanor.switchcraft.application;
 
 namespace alsanor.switchcraft.hub {

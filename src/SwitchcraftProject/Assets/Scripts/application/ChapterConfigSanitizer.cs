@@ -1,7 +1,6 @@
 using alsanor.spiritbubbles;
 using alsanor.switchcraft.gameplay;
 using alsanor.switchcraft.hub;
-using alsanor.switchcraft.view;
 
 namespace alsanor.switchcraft.application
 {

@@ -1,5 +1,4 @@
 using System.Linq;
-using PuzzleCore.Entities.Spawning;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using PuzzleBase.Model;
-using PuzzleBase.View;
 using UnityEngine;
 
 namespace PuzzleCore

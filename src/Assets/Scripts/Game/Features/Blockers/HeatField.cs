@@ -1,7 +1,6 @@
 using PuzzleCore.UnityEngineExtensions;
 using System.Collections.Generic;
 using UnityEngine;
-using Alsanor.Lambda;
 
 namespace PuzzleCore
 {

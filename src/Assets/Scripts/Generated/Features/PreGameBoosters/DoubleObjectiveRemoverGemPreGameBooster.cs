@@ -5,7 +5,6 @@ namespace PuzzleCore
   using System.Collections.Generic;
   using UnityEngine;
   using Alsanor.Signals;
-  using Alsanor.Signals.Attributes;
 
   public class DoubleObjectiveRemoverGemPreGameBooster : Feature
   {

@@ -7,7 +7,6 @@ namespace PuzzleCore
   using System.Linq;
   using UnityEngine;
   using Alsanor.Signals;
-  using Alsanor.Signals.Attributes;
 
   public class LineAndBombPreGameBooster : Feature
   {

@@ -4,7 +4,6 @@ namespace PuzzleCore
   using System;
   using Alsanor.Coroutines;
   using Alsanor.Signals;
-  using Alsanor.Signals.Attributes;
 
   [Serializable]
   public class PreGameBoostersLevelConfiguration

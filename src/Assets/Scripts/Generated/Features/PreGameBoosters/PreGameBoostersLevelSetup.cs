@@ -6,7 +6,6 @@ namespace PuzzleCore
   using System.Linq;
   using UnityEngine;
   using Alsanor.Signals;
-  using Alsanor.Signals.Attributes;
 
   public class PreGameBoostersLevelSetup : Feature
   {

@@ -6,7 +6,6 @@ namespace PuzzleCore
   using System.Collections.Generic;
   using UnityEngine;
   using Alsanor.Signals;
-  using Alsanor.Signals.Attributes;
 
   public class RainbowPreGameBooster : Feature
   {

@@ -4,7 +4,6 @@ namespace PuzzleCore
   using System.Collections.Generic;
   using UnityEngine;
   using Alsanor.Signals;
-  using Alsanor.Signals.Attributes;
 
   public class ReshuffleByReassigning : Feature
   {

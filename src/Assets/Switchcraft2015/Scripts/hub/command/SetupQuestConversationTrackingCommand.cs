@@ -2,7 +2,6 @@ using System;
 using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.foundation;
 using alsanor.switchcraft.application;
-using UnityEngine.Assertions;
 
 namespace alsanor.switchcraft.hub {
     public class SetupQuestConversationTrackingCommand : BaseCommand {

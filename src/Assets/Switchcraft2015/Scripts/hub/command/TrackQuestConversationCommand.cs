@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.foundation;
 using alsanor.switchcraft.application;
-using UnityEngine.Assertions;
 
 namespace alsanor.switchcraft.hub {
     public class TrackQuestConversationCommand : BaseCommand {

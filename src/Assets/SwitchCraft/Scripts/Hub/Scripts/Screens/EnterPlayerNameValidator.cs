@@ -1,5 +1,4 @@
 using System;
-using alsanor.assertion;
 
 namespace alsanor.switchcraft.hub
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.application;
 using alsanor.spiritbubbles.foundation;
-using alsanor.spiritbubbles.ui;
 using alsanor.switchcraft.application;
 
 

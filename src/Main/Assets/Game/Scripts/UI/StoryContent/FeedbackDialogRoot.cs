@@ -1,6 +1,4 @@
 using Alsanor.Services.SBS;
-using Alsanor.UnZip;
-using Alsanor.Utils;
 using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.application;
 using alsanor.spiritbubbles.foundation;

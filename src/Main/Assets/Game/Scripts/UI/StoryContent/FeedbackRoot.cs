@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.Services.SBS;
-using Alsanor.UnZip;
-using Alsanor.Utils;
 using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.application;
 using alsanor.spiritbubbles.foundation;

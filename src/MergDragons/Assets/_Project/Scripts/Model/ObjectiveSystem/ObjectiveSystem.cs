@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using PuzzleCore.ViewCore;
 
 namespace PuzzleCore
 {
