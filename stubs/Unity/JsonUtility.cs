@@ -1,0 +1,101 @@
+// Stand-in for UnityEngine.JsonUtility and ISerializationCallbackReceiver, handed on to Newtonsoft.Json with
+// Unity's rules: the fields Unity serializes (public or [SerializeField], of serializable types; no properties,
+// no dictionaries), enums as numbers, missing keys leave a field as it was, and the serialization callbacks.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public interface ISerializationCallbackReceiver
+    {
+        void OnBeforeSerialize();
+        void OnAfterDeserialize();
+    }
+
+    public static class JsonUtility
+    {
+        sealed class UnityContractResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType) =>
+                new List<MemberInfo>(Serialization.SerializedFields(objectType));
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var p = base.CreateProperty(member, memberSerialization);
+                p.Readable = p.Writable = true;
+                if (typeof(Object).IsAssignableFrom(p.PropertyType)) p.Ignored = true;
+                if (p.PropertyType == typeof(string)) p.ValueProvider = new NullAsEmpty(p.ValueProvider);
+                return p;
+            }
+
+            /// <summary>Unity writes a null string as "".</summary>
+            sealed class NullAsEmpty : IValueProvider
+            {
+                readonly IValueProvider inner;
+                public NullAsEmpty(IValueProvider inner) { this.inner = inner; }
+                public object GetValue(object target) => inner.GetValue(target) ?? "";
+                public void SetValue(object target, object value) => inner.SetValue(target, value);
+            }
+
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var c = base.CreateObjectContract(objectType);
+                if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+                {
+                    c.OnSerializingCallbacks.Add((o, _) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
+                    c.OnDeserializedCallbacks.Add((o, _) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
+                }
+                return c;
+            }
+        }
+
+        static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+        {
+            ContractResolver = new UnityContractResolver(),
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
+            NullValueHandling = NullValueHandling.Include,
+            MissingMemberHandling = MissingMemberHandling.Ignore,
+        };
+
+        public static string ToJson(object obj) => ToJson(obj, false);
+
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            if (obj == null) return "";
+            var s = JsonSerializer.Create(settings);
+            var writer = new System.IO.StringWriter();
+            using (var json = new JsonTextWriter(writer) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, Indentation = 4 })
+                s.Serialize(json, obj);
+            return writer.ToString();
+        }
+
+        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
+
+        public static object FromJson(string json, Type type)
+        {
+            if (string.IsNullOrEmpty(json)) return null;
+            if (typeof(Object).IsAssignableFrom(type))
+                throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
+            var target = Activator.CreateInstance(type, true);
+            FromJsonOverwrite(json, target);
+            return target;
+        }
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            if (string.IsNullOrEmpty(json)) return;
+            try
+            {
+                JsonConvert.PopulateObject(json, objectToOverwrite, settings);
+            }
+            catch (JsonException e)
+            {
+                throw new ArgumentException("JSON parse error: " + e.Message, e);
+            }
+        }
+    }
+}

@@ -1,0 +1,74 @@
+// Stand-in for UnityEngine.Mathf and UnityEngine.Random (seedable, with Unity's ranges: the int Range leaves out
+// its maximum, the float Range includes it).
+using System;
+
+namespace UnityEngine
+{
+    public static class Mathf
+    {
+        public const float PI = (float)Math.PI;
+        public const float Deg2Rad = PI / 180f;
+        public const float Rad2Deg = 180f / PI;
+        public const float Epsilon = float.Epsilon;
+
+        public static float Abs(float f) => Math.Abs(f);
+        public static int Abs(int i) => Math.Abs(i);
+        public static float Sin(float f) => (float)Math.Sin(f);
+        public static float Cos(float f) => (float)Math.Cos(f);
+        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+        public static float Sqrt(float f) => (float)Math.Sqrt(f);
+        public static float Sign(float f) => f >= 0 ? 1f : -1f;
+        public static float Min(float a, float b) => a < b ? a : b;
+        public static int Min(int a, int b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
+        public static float Max(params float[] values) => values.Length == 0 ? 0 : System.Linq.Enumerable.Max(values);
+        public static int Max(params int[] values) => values.Length == 0 ? 0 : System.Linq.Enumerable.Max(values);
+        public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
+        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+        public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
+        public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
+
+        public static float SmoothStep(float from, float to, float t)
+        {
+            t = Clamp01(t);
+            t = -2f * t * t * t + 3f * t * t;
+            return to * t + from * (1f - t);
+        }
+
+        public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
+
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            return delta > 180f ? delta - 360f : delta;
+        }
+    }
+
+    public static class Random
+    {
+        static System.Random random = new System.Random();
+
+        public static void InitState(int seed) => random = new System.Random(seed);
+
+        public static float value => (float)random.NextDouble();
+
+        public static int Range(int min, int max) => min >= max ? min : random.Next(min, max);
+
+        public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                double angle = random.NextDouble() * 2 * Math.PI, r = Math.Sqrt(random.NextDouble());
+                return new Vector2((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)));
+            }
+        }
+    }
+}
