@@ -82,7 +82,11 @@ namespace UnityEngine
     {
         readonly System.Collections.Generic.Dictionary<string, object> properties = new System.Collections.Generic.Dictionary<string, object>();
 
-        internal Material() { shader = new Shader(); }
+        internal Material()
+        {
+            shader = new Shader();
+            mainTexture = new Texture2D(1, 1);
+        }
 
         public Material(Shader shader) { this.shader = shader; }
 
