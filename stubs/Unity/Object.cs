@@ -150,7 +150,7 @@ namespace UnityEngine
             using (GameObject.Constructing())
             {
                 clone = CloneHierarchy(source, map);
-                foreach (var pair in map)
+                foreach (var pair in map.ToList())
                     if (pair.Key is Component c && !(c is Transform))
                         CopySerializedFields(c, pair.Value, map);
                 clone.name = source.name + "(Clone)";
