@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.MonoBehaviour: the script base class. The player loop (UnityEngine.StandIn.PlayerLoop)
 // calls its messages (Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy,
-// OnApplicationPause) by name, as Unity does, and runs its coroutines and Invoke calls.
+// OnApplicationPause, OnPostRender) by name, as Unity does, and runs its coroutines and Invoke calls.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -13,7 +13,7 @@ namespace UnityEngine
     internal enum LifecycleMethod
     {
         Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy,
-        OnApplicationPause, Count
+        OnApplicationPause, OnPostRender, Count
     }
 
     public class MonoBehaviour : Behaviour

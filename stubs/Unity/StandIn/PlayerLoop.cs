@@ -1,6 +1,7 @@
 // Part of the Unity stand-in, in a namespace of its own: the player loop that Unity runs and that here a host or
-// a test advances frame by frame. One frame: time, pending scene loads, Start, FixedUpdate, Update, Invoke calls
-// and coroutines, LateUpdate, tweens, end-of-frame coroutines, then the objects destroyed during the frame.
+// a test advances frame by frame. One frame: time, input, pending scene loads, Start, FixedUpdate, Update, Invoke
+// calls and coroutines, LateUpdate, tweens, cameras' OnPostRender, end-of-frame coroutines, then the objects
+// destroyed during the frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,6 +30,7 @@ namespace UnityEngine.StandIn
             invokes.Clear();
             operations.Clear();
             Time.Reset();
+            Input.Reset();
             PlayerPrefs.Reload();
         }
 
@@ -36,6 +38,7 @@ namespace UnityEngine.StandIn
         public static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
+            Input.NextFrame();
 
             while (operations.Count > 0)
             {
@@ -76,6 +79,9 @@ namespace UnityEngine.StandIn
 
             Send(running, LifecycleMethod.LateUpdate);
             lateTick?.Invoke();
+            foreach (var b in running)
+                if (b.isActiveAndEnabled && b.Has(LifecycleMethod.OnPostRender) && b.GetComponent<Camera>() is Camera c && c.isActiveAndEnabled)
+                    b.Call(LifecycleMethod.OnPostRender);
 
             foreach (var co in coroutines.ToList())
                 if (co.Ready(true)) co.Resume();
