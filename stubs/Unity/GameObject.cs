@@ -125,6 +125,12 @@ namespace UnityEngine
 
         public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
 
+        public void GetComponentsInChildren<T>(List<T> results)
+        {
+            results.Clear();
+            results.AddRange(GetComponentsInChildren<T>(false));
+        }
+
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             var found = new List<Component>();
