@@ -28,6 +28,7 @@ namespace UnityEngine.StandIn
             destroys.Clear();
             invokes.Clear();
             operations.Clear();
+            DG.Tweening.Core.TweenManager.Reset();
             Time.Reset();
             PlayerPrefs.Reload();
         }
