@@ -29,6 +29,7 @@ namespace UnityEngine.StandIn
             destroys.Clear();
             invokes.Clear();
             operations.Clear();
+            DG.Tweening.Core.TweenManager.Reset();
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Reload();
