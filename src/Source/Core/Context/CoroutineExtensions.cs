@@ -1,0 +1,10 @@
+using System.Collections;
+using Alsanor.Coroutines;
+
+namespace PuzzleCore
+{
+    public static class CoroutineExtensions
+    {
+        public static IPromise RunCoroutine(this IEnumerator routine) => routine.Start();
+    }
+}
