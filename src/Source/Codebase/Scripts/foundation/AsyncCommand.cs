@@ -1,0 +1,12 @@
+using System.Collections;
+using UnityEngine;
+
+namespace alsanor.spiritbubbles.foundation
+{
+    public abstract class AsyncCommand : BaseAsyncCommand
+    {
+        public Coroutine ExecuteAsync() => StartCoroutine(Run());
+
+        protected abstract IEnumerator Run();
+    }
+}

@@ -1,0 +1,8 @@
+namespace alsanor.spiritbubbles.foundation
+{
+    public abstract class BaseCommandController : BaseController
+    {
+        [Inject]
+        protected CommandFactory _commandFactory;
+    }
+}
