@@ -1,0 +1,7 @@
+namespace alsanor.spiritbubbles.foundation
+{
+    public interface IBackButtonHandler
+    {
+        void OnBackButton();
+    }
+}
