@@ -1,0 +1,10 @@
+using System.Collections;
+using UnityEngine;
+
+namespace alsanor.spiritbubbles
+{
+    public interface ICoroutineRunner
+    {
+        Coroutine StartRoutine(IEnumerator routine);
+    }
+}
