@@ -1,0 +1,22 @@
+namespace alsanor.spiritbubbles.foundation
+{
+    public class FormatVersionedData : IFormatVersionedData
+    {
+        public FormatVersionedData(string data, int formatVersion)
+        {
+            Data = data;
+            FormatVersion = formatVersion;
+        }
+
+        public FormatVersionedData(IFormatVersionedData other) : this(other.Data, other.FormatVersion)
+        {
+        }
+
+        public string Data { get; }
+        public int FormatVersion { get; }
+
+        public static string Serialize(IFormatVersionedData data) => FormatVersionedDataJsonSerialization.Serialize(data);
+
+        public static IFormatVersionedData Deserialize(string serialized) => FormatVersionedDataJsonSerialization.Deserialize(serialized);
+    }
+}

@@ -1,0 +1,7 @@
+namespace alsanor.spiritbubbles.foundation
+{
+    public interface IConvertibleToFormatVersionedData
+    {
+        IFormatVersionedData ToFormatVersionedData();
+    }
+}
