@@ -6,7 +6,7 @@ namespace alsanor.switchcraft
 {
     public static class DeepCopy
     {
-        public static T WithJson<T>(T original) where T : class
+        public static T WithJson<T>(this T original) where T : class
         {
             T result = null;
             try
