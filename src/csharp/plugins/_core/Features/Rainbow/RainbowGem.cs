@@ -1,5 +1,5 @@
 namespace PuzzleCore {
-    public static class RainbowExtensions {
+    public static partial class RainbowExtensions {
         public static bool IsRainbowGem(this Entity e) {
             return e != null && e.type == "Rainbow";
         }

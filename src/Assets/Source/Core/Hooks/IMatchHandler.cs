@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IMatchHandler
+    {
+        void HandleMatch(Entity entityToReplace, Match match);
+    }
+}

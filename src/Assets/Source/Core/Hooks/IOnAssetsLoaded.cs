@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnAssetsLoaded
+    {
+        void OnAssetsLoaded();
+    }
+}

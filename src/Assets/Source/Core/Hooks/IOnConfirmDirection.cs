@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnConfirmDirection
+    {
+        void OnConfirmDirection(IntVector2 pos, Direction dir);
+    }
+}

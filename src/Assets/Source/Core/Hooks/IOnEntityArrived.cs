@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnEntityArrived
+    {
+        void OnEntityArrived(Entity e);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnEntityDestroyed
+    {
+        void OnEntityDestroyed(Entity destroyed);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnFillTargetsForSpecialObjective
+    {
+        bool OnFillTargetsForSpecialObjective(SwappableObjectiveRemover.Targets targets, Entity org, Objective objective);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnHit
+    {
+        void OnHit(Entity subject, Match match);
+    }
+}

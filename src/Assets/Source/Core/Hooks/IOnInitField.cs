@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnInitField
+    {
+        void OnInitField(Entity e);
+    }
+}

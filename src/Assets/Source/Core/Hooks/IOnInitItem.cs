@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnInitItem
+    {
+        void OnInitItem(Entity e);
+    }
+}

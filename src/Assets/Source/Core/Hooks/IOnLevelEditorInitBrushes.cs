@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace PuzzleCore
+{
+    public interface IOnLevelEditorInitBrushes
+    {
+        void OnLevelEditorInitBrushes(List<BrushGroup> brushGroups);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnLevelEditorInitField
+    {
+        void OnLevelEditorInitField(Entity e);
+    }
+}

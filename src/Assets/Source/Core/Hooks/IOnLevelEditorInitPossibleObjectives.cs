@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace PuzzleCore
+{
+    public interface IOnLevelEditorInitPossibleObjectives
+    {
+        void OnLevelEditorInitPossibleObjectives(List<Objective> possibleObjectives);
+    }
+}

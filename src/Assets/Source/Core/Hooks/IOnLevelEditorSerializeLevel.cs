@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnLevelEditorSerializeLevel
+    {
+        void OnLevelEditorSerializeLevel(Level level);
+    }
+}

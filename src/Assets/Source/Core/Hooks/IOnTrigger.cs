@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IOnTrigger
+    {
+        bool OnTrigger(Entity triggered, TriggerType trigger);
+    }
+}

@@ -1,0 +1,8 @@
+namespace PuzzleCore
+{
+    public struct BombGemTrackingData
+    {
+        public int created;
+        public int triggered;
+    }
+}

@@ -1,0 +1,8 @@
+namespace PuzzleCore
+{
+    public struct FpsTrackingData
+    {
+        public int min;
+        public int avg;
+    }
+}

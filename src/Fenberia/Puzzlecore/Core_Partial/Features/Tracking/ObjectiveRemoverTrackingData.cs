@@ -1,0 +1,8 @@
+namespace PuzzleCore
+{
+    public struct ObjectiveRemoverTrackingData
+    {
+        public int created;
+        public int triggered;
+    }
+}

@@ -1,0 +1,8 @@
+namespace PuzzleCore
+{
+    public struct XBombGemTrackingData
+    {
+        public int created;
+        public int triggered;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine.EventSystems;
+
+namespace PuzzleCore
+{
+    public interface IPinchHandler : IEventSystemHandler
+    {
+        void OnPinch(PinchEventData eventData);
+    }
+}

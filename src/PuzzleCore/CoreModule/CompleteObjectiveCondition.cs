@@ -1,0 +1,9 @@
+namespace PuzzleCore
+{
+    public enum CompleteObjectiveCondition
+    {
+        Destroy,
+        DontDestroy,
+        Manual
+    }
+}

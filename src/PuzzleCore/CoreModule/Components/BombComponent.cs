@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public struct BombComponent
+    {
+        public int radius;
+    }
+}

@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public struct BombGemComponent
+    {
+        public int radius;
+    }
+}

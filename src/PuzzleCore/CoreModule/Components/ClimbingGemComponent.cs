@@ -1,0 +1,9 @@
+namespace PuzzleCore
+{
+    public struct ClimbingGemComponent
+    {
+        public int configIndex;
+        public int lastMovedTurn;
+        public int moves;
+    }
+}

@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public struct ColorRemoverComponent
+    {
+        public bool targetable;
+    }
+}

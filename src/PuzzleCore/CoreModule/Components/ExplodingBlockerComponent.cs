@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public struct ExplodingBlockerComponent
+    {
+        public float lastHitTime;
+    }
+}

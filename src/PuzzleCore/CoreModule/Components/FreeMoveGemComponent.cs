@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public struct FreeMoveGemComponent
+    {
+        public int amount;
+    }
+}

@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public struct FrozenTargeterComponent
+    {
+        public float timeOfLastMovment;
+    }
+}

@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public struct GemGrowerComponent
+    {
+        public bool preserveCountWhenReshuffling;
+    }
+}

@@ -1,0 +1,8 @@
+namespace PuzzleCore
+{
+    public struct HiddenShapeComponent
+    {
+        public int id;
+        public bool randomPosition;
+    }
+}

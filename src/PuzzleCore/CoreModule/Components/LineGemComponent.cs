@@ -1,0 +1,9 @@
+namespace PuzzleCore
+{
+    public struct LineGemComponent
+    {
+        public bool horizontal;
+        public bool vertical;
+        public int additionalLinesToEachSide;
+    }
+}

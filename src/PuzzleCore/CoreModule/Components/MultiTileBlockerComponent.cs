@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public struct MultiTileBlockerComponent
+    {
+        public MultiTileBlocker.Group group;
+    }
+}

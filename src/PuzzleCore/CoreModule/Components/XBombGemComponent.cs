@@ -1,0 +1,9 @@
+namespace PuzzleCore
+{
+    public struct XBombGemComponent
+    {
+        public bool addHorizontal;
+        public bool addVertical;
+        public bool addLinesToEachSide;
+    }
+}

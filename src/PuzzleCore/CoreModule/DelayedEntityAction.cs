@@ -1,0 +1,10 @@
+using System;
+
+namespace PuzzleCore
+{
+    public struct DelayedEntityAction
+    {
+        public float time;
+        public Action<Entity> action;
+    }
+}

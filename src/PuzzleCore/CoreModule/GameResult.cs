@@ -1,0 +1,9 @@
+namespace PuzzleCore
+{
+    public enum GameResult
+    {
+        None,
+        Won,
+        OutOfMoves
+    }
+}

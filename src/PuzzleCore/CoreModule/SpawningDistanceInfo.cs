@@ -1,0 +1,9 @@
+namespace PuzzleCore
+{
+    public struct SpawningDistanceInfo
+    {
+        public Entity spawner;
+        public int crudeDistance;
+        public int turns;
+    }
+}

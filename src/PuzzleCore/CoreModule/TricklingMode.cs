@@ -1,0 +1,9 @@
+namespace PuzzleCore
+{
+    public enum TricklingMode
+    {
+        resolveSpawner,
+        swipeDirection,
+        Directional
+    }
+}

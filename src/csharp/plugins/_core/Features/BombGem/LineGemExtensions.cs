@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public static class LineGemExtensions
+    {
+        public const string OBJECTIVE_TYPE = "LineGem";
+    }
+}
