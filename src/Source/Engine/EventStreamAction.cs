@@ -1,0 +1,8 @@
+namespace PuzzleCore
+{
+    public enum EventStreamAction
+    {
+        Record,
+        Playback
+    }
+}

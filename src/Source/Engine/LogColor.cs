@@ -1,0 +1,6 @@
+namespace PuzzleCore
+{
+    public enum LogColor
+    {
+    }
+}
