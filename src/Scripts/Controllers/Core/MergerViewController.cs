@@ -2,7 +2,7 @@ namespace PuzzleCore
 {
     using UnityEngine;
 
-    public class MergerViewController : Controller
+    public partial class MergerViewController : Controller
 	{
 		[Inject] private Configuration configuration;
 

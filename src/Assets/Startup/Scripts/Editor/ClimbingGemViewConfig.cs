@@ -1,0 +1,11 @@
+using System;
+
+namespace PuzzleCore
+{
+    [Serializable]
+    public class ClimbingGemViewConfig
+    {
+        public EntityView spawnerPrefab;
+        public SpriteView spriteView;
+    }
+}

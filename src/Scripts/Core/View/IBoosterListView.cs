@@ -1,0 +1,8 @@
+namespace PuzzleCore
+{
+    public interface IBoosterListView
+    {
+        void Init();
+        void Refresh();
+    }
+}

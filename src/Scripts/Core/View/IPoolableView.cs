@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace PuzzleCore
+{
+    public interface IPoolableView
+    {
+        GameObject GameObject { get; }
+        void Clear();
+    }
+}

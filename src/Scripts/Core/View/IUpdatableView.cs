@@ -1,0 +1,7 @@
+namespace PuzzleCore
+{
+    public interface IUpdatableView
+    {
+        void OnUpdate();
+    }
+}
