@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using PuzzleCore;
 
 public class BoosterLockedView : BoosterView
 {

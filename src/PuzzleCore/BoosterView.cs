@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using PuzzleCore;
 using UnityEngine.UI;
 
 public class BoosterView : View

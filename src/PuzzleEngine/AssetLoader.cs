@@ -314,7 +314,7 @@ namespace PuzzleCore
 			return Load(proxy, assertLoaded);
 		}
 
-	    public static T Load<T>(AssetProxy<T> proxy, bool assertLoaded) where T : UnityEngine.Object
+	    public static T Load<T>(AssetProxy<T> proxy, bool assertLoaded = true) where T : UnityEngine.Object
 	    {
 			if (!proxy.finishedLoading)
 			{

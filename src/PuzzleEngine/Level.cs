@@ -140,7 +140,7 @@ namespace PuzzleCore
 			{
 				for (int j = 0; j < grid.items.GetLength(1); j++)
 				{
-					Item item = grid.items[i, j];
+					var item = grid.items[i, j];
 					if (item != null)
 					{
 						EntityColor color = item.color;

@@ -20,7 +20,7 @@ namespace PuzzleCore {
 
         public bool OnProcessMatch(Match match) {
             if (match.blockCount > 0 && match.totalLineLength < 5) {
-                fragments.Set(item => item.type == "ColorRemoverFragment", resetCreationIndex: true);
+                fragments.Set(item => item.type == "ColorRemoverFragment", useDefaultFilter: true);
 
                 Entity currentFragment = CreateFragment(match.activeEntity.gridPosition, fragments.Count);
 
@@ -64,7 +64,7 @@ namespace PuzzleCore {
         }
 
         public Entity CreateFragment(IntVector2 pos, int index) {
-            Entity entity = pool.CreateEntity(isDynamic: true);
+            Entity entity = pool.CreateEntity(addToEntityList: true);
 
             entity.type = "ColorRemoverFragment";
             entity.prefab = "ColorRemoverFragment" + index;

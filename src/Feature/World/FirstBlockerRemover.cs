@@ -43,7 +43,7 @@ namespace PuzzleCore {
         }
 
         public Entity Create(IntVector2 pos) {
-            Entity entity = pool.CreateEntity(isDynamic: true);
+            Entity entity = pool.CreateEntity(addToEntityList: true);
 
             entity.type = "FirstBlockerRemover";
             entity.move.target = pos;
@@ -88,7 +88,7 @@ namespace PuzzleCore {
         }
 
         Entity FindTarget(Vector2 position, SwapComponent swap) {
-            IntVector2 pos = position;
+            IntVector2 pos = (IntVector2)position;
 
             targets.Set(e => !e.targeted && e.canBeHit && e.gridPosition != pos && (e.blocking || round.objectiveProgress.Any(a => a.type == (e.objectiveType ?? e.type) && a.currentAmount < a.targetAmount)));
             

@@ -35,7 +35,7 @@ namespace PuzzleCore {
         }
 
         public Entity Create(IntVector2 pos) {
-            Entity entity = pool.CreateEntity(isDynamic: true);
+            Entity entity = pool.CreateEntity(addToEntityList: true);
 
             entity.type = "ObjectiveRemover";
             entity.move.target = pos;

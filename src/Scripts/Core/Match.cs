@@ -86,7 +86,8 @@ namespace PuzzleCore {
             TriggerBySwap,
             TriggerByTap,
             ChainReaction,
-            ColorRemoval
+            ColorRemoval,
+            SpecialItem
         }
 
 

@@ -247,10 +247,10 @@ namespace PuzzleCore
         private FlyToTarget FindTarget(FlyTo prevFlyTo, EntityColor notOfColor)
         {
             tempTargets.Clear();
-            tempTargets.Set(e => CanBeTargeted(e, notOfColor), forceAddRandom: true);
+            tempTargets.Set(e => CanBeTargeted(e, notOfColor), useDefaultFilter: true);
             Entity target = (prevFlyTo.target != null
                 ? tempTargets.OrderBy(t => t.gridPosition.CrudeDistance(prevFlyTo.target.entity.gridPosition)).FirstOrDefault()
-                : tempTargets.Random(e => CanBeTargeted(e, notOfColor), forceAddRandom: true));
+                : tempTargets.Random(e => CanBeTargeted(e, notOfColor), true));
 
             return target != null ? new FlyToTarget(target) : null;
         }

@@ -30,11 +30,11 @@ namespace PuzzleCore
                 var sprite = LevelEditorSprites[i];
                 var brush = new SimpleBrush(
                                 Layer.Item,
-                                type: "StaticBlocker",
+                                name: "StaticBlocker",
                                 definition: "s",
                                 configuration: i.ToString(),
                                 sprite: sprite,
-                                filterRules: new[] {
+                                filters: new[] {
                                 FilterRule.Create(Layer.Field, null, FilterRule.Type.Allowed, new string [] {"BackgroundField", "HeatField"}),
                                 FilterRule.Create(Layer.Cover, null, FilterRule.Type.Allowed, new string[] {"Ice"})});
 

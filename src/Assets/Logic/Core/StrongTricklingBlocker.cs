@@ -32,11 +32,11 @@ namespace PuzzleCore
 
             var brush = new SimpleBrush(
                             Layer.Item,
-                            type: "StrongTricklingBlocker",
+                            name: "StrongTricklingBlocker",
                             definition: "ß",
                             configuration: string.Empty,
                             sprite: levelEditorViewConfig.strongTricklingBlockerSprite,
-                            filterRules: filterRule);
+                            filters: filterRule);
             subBrushes.Add(brush);
 
             var brushGroup = new BrushGroup("StrongTricklingBlocker BrushGroup", levelEditorViewConfig.strongTricklingBlockerSprite, subBrushes);

@@ -84,7 +84,7 @@ namespace PuzzleCore
                 giver.transform.DOLocalMove(Vector3.zero, 0.3f);
             }
 
-            target.After(0.3f, e => explosions.Explode(e, false, 1, radial:0.4f));
+            target.After(0.3f, e => explosions.Explode(e, false, 1, 0.4f));
 
             if (giver != null)
             {

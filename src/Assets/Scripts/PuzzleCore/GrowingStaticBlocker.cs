@@ -89,7 +89,7 @@ namespace PuzzleCore
                 e => e.type == "Gem" &&
                      e.canInteract &&
                      HasGrowingBlockerNeighbour(e),
-                true);
+                -1, true);
 
             if (targets.Count == 0)
             {

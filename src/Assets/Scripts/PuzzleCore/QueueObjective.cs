@@ -284,8 +284,8 @@ namespace PuzzleCore
             {
                 targets.isOrdered = true;
 
-                targets.AddRange(pool.entities.Random(e => e.color == next.Value.entity.color && hitEntity.CanHitReach(e)));
-                targets.AddRange(pool.entities.Random(e => e.color == next.Value.entity.color && !hitEntity.CanHitReach(e)));
+                targets.AddRange(pool.entities.Random(e => e.color == next.Value.entity.color && hitEntity.CanHitReach(e), -1));
+                targets.AddRange(pool.entities.Random(e => e.color == next.Value.entity.color && !hitEntity.CanHitReach(e), -1));
 
                 if(targets.Count > 0) targets.validate = IsFulfillingQueue;
 

@@ -39,7 +39,7 @@ namespace PuzzleCore
 			{
 				if(!levelEditor.inEditMode)
 				{
-					smartAssignment.Assign(grid.items, copyOriginalItems: true, useNearbyTarget: false);
+					smartAssignment.Assign(grid.items, true, false);
 				}
 
 				yield return events.LoadAssets();

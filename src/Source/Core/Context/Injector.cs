@@ -1,4 +1,6 @@
 using System.Reflection;
+using System.Collections;
+using Alsanor.Coroutines;
 using UnityEngine;
 using System.Collections.Generic;
 using System;

@@ -41,12 +41,12 @@ namespace PuzzleCore
 
         #region Feature
 
-        public override void OnRegisterAssetProxiesToPreload()
+        public void OnRegisterAssetProxiesToPreload()
         {
             AssetLoader.RegisterEntityViewAssetProxy("Rainbow");
         }
 
-        public override void OnInitItem(Entity e)
+        public void OnInitItem(Entity e)
         {
             if (e.definition == RainbowExtensions.DEFINITION)
             {

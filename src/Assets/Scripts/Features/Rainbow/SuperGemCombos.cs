@@ -159,8 +159,8 @@ namespace PuzzleCore
         private void HandleSwappableObjectiveRemoverCombo(Entity triggered, Entity swapped, HitContext context)
         {
             triggered.triggered = swapped.triggered = true;
-            hitEntity.HitPosition(triggered, context);
-            hitEntity.HitPosition(swapped, context);
+            hitEntity.HitPosition(triggered, context: context);
+            hitEntity.HitPosition(swapped, context: context);
 
             var extraOrganeCount = events.GetExtraSwappableObjectiveRemoversToSpawn(true);
 
@@ -211,7 +211,7 @@ namespace PuzzleCore
                     lineGemFeature.Execute(org, context);
                 }, false);
 
-            var extraOrganeCount = events.GetExtraSwappableObjectiveRemoversToSpawn();
+            var extraOrganeCount = events.GetExtraSwappableObjectiveRemoversToSpawn(false);
 
             for (int i = 0; i < extraOrganeCount; ++i)
             {
@@ -235,7 +235,7 @@ namespace PuzzleCore
                     bombGemFeature.Execute(org, context);
                 }, false);
 
-            var extraOrganeCount = events.GetExtraSwappableObjectiveRemoversToSpawn();
+            var extraOrganeCount = events.GetExtraSwappableObjectiveRemoversToSpawn(false);
 
             for (int i = 0; i < extraOrganeCount; ++i)
             {
@@ -249,13 +249,13 @@ namespace PuzzleCore
         {
             if (configuration.core.org.comboHitsNeighbours)
             {
-                hitEntity.HitPositionAndNeighbors(sor, context);
-                hitEntity.HitPositionAndNeighbors(other, context);
+                hitEntity.HitPositionAndNeighbors(sor, context: context);
+                hitEntity.HitPositionAndNeighbors(other, context: context);
             }
             else
             {
-                hitEntity.HitPosition(sor, context);
-                hitEntity.HitPosition(other, context);
+                hitEntity.HitPosition(sor, context: context);
+                hitEntity.HitPosition(other, context: context);
             }
         }
 

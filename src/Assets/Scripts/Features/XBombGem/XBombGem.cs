@@ -89,7 +89,7 @@ namespace PuzzleCore
             }
         }
 
-        public override void OnRegisterAssetProxiesToPreload()
+        public void OnRegisterAssetProxiesToPreload()
         {
             AssetLoader.RegisterEntityViewAssetProxy(XBombGemExtensions.TYPE);
         }

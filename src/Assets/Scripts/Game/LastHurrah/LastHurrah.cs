@@ -111,7 +111,7 @@ namespace PuzzleCore
 					}
 					else
 					{
-						DestroyItemAndCreateSupergem(item);
+						yield return DestroyItemAndCreateSupergem(item);
 					}
 					yield return new WaitForSeconds(config.waitBetweenSupergemSpawns / spawningSpeedFactor);
 				}

@@ -129,7 +129,7 @@ namespace PuzzleCore
         {
             if (e.definition == "&" || e.definition == "£")
             {
-                int.TryParse(e.configuration, out e.climbingGem.configIndex);
+                e.climbingGem.configIndex = e.ParseConfigIndexFromSplitConfig(e.SplitConfiguration());
 
                 if (e.definition == "&")
                 {

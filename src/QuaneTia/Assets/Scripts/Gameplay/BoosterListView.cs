@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
+using System.Linq;
+using PuzzleCore;
 
 [RegisterAs(typeof(IBoosterListView))]
 public class BoosterListView : MonoBehaviour, IBoosterListView

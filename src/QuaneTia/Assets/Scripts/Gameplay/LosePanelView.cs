@@ -1,4 +1,5 @@
 using UnityEngine;
+using PuzzleCore;
 
 public class LosePanelView : View
 {

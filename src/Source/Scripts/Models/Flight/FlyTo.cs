@@ -95,7 +95,7 @@ namespace PuzzleCore
             }
             else
             {
-                return 1.0f;
+                return t;
             }
         }
 

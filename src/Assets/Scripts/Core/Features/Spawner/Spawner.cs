@@ -65,7 +65,7 @@ namespace PuzzleCore
 
 			e.spriteIndex = 0;
 
-			var spawnerVisual = round.currentLevel.spawnerVisuals.First(v => v.spawningId == e.spawning.id);
+			var spawnerVisual = round.currentLevel.spawnerVisuals.FirstOrDefault(v => v.spawningId == e.spawning.id);
 
 			if (spawnerVisual != null)
 			{
@@ -205,12 +205,12 @@ namespace PuzzleCore
 			{
 				if (e.view)
                 {
-                    Destroy(e.view);
+                    Obj.Destroy(e.view);
                 }
 
 				e.spriteIndex = e.spawning.id;
 
-				e.view = Create<EntityView>(levelEditorViewConfig.spawnerPrefab, boardView, e.position);
+				e.view = Obj.Create<EntityView>(levelEditorViewConfig.spawnerPrefab, boardView, e.position);
 				TMPro.TextMeshPro textMesh = e.view.GetComponentInChildren<TMPro.TextMeshPro>();
 				if (textMesh)
 				{

@@ -1,4 +1,3 @@
-using PuzzleCore.UnityEngineExtensions;
 using System.Collections.Generic;
 using UnityEngine;
 

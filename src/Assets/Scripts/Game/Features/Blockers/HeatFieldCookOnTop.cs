@@ -1,5 +1,4 @@
 using System.Linq;
-using PuzzleCore.UnityEngineExtensions;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PuzzleCore.UnityEngineExtensions;
 using UnityEngine;
 
 namespace PuzzleCore

@@ -69,7 +69,7 @@ namespace PuzzleCore
 
       Entity entity = preserved [index];
       for (int j = 0; j < entitiesThatNeedViews.Count; j++) {
-        int indexVictim = Random.Range (0, entitiesThatNeedViews.Count - j);
+        int indexVictim = LogicRandom.Range (0, entitiesThatNeedViews.Count - j);
         Entity victim = entitiesThatNeedViews [indexVictim];
         IntVector2 source = entity.move.target;
         IntVector2 destination = victim.move.target;

@@ -77,7 +77,7 @@ namespace PuzzleCore {
             for (int i = 0; i < match.patterns.Count; i++) {
                 pattern = match.patterns[i];
                 if (pattern.type == Match.Pattern.Type.Line && pattern.count >= 5) {
-                    if (pattern.lineDirection == Match.Pattern.LineDirection.Right) {
+                    if (pattern.lineDirection != Match.Pattern.LineDirection.Right) {
                         leftOtherEntityPos.y = rightOtherEntityPos.y = pattern.pos.y + pattern.count / 2;
                         
                         leftOtherEntityPos.x = pattern.pos.x - 1;

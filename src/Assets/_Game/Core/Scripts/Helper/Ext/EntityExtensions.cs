@@ -52,7 +52,7 @@ namespace PuzzleCore{
             return FormatColorHpConfiguration(e.definition, color, hitPoints);
         }
 
-        public static string FormatColorHpConfiguration(string definition, int color, int hitPoints){
+        public static string FormatColorHpConfiguration(this string definition, int color, int hitPoints){
             return definition + "_" + color + ":" + hitPoints;
         }
 

@@ -28,7 +28,7 @@ namespace PuzzleCore
 
 		// Alternate constructor... more clear because you can tell what the method does.
 		public static
-		FilterRule Create(Layer layer, string replaceWith, Type filterType = Type.Allowed, params string[] entityTypes)
+		FilterRule Create(Layer layer, string replaceWith = null, Type filterType = Type.Allowed, params string[] entityTypes)
 		{
 			return new FilterRule(layer, replaceWith, filterType, entityTypes);
 		}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 namespace PuzzleCore {
 	public class SimpleBrush : ABrush {

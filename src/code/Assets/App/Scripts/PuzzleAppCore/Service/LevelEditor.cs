@@ -127,7 +127,7 @@ namespace PuzzleCore {
 
 		public void Init() {
 			AssetLoader.logWarningWhenLoadingSync = false;
-			events.PreloadAssetBundles().ContinueWith(() => {
+			events.PreloadAssetBundles(null).ContinueWith(() => {
 				GameObject.Instantiate<Engine>(Resources.Load<Engine>("Engine"));
 				LoadEditorConfig();
 				levels.LoadLevels();
@@ -408,7 +408,7 @@ namespace PuzzleCore {
 		public void InitAdditionalConfigViews() {
 			additionalConfigView.Clear();
 			foreach (var feature in events.features.dynamicFeatures) {
-				var group = additionalConfigView.CreateVerticalGroup(name : feature.name);
+				var group = additionalConfigView.CreateVerticalGroup(label : feature.name);
 				var dropdown = additionalConfigView.CreateDropdown(group.gameObject, feature.options);
 				dropdown.value = feature.getValue();
 				dropdown.onValueChanged.AddListener (feature.setValue);
