@@ -23,15 +23,16 @@ namespace PuzzleCore
         static bool streamDisabledForLoading;
         static double startEpochTime;
 
-        public EnginePrefs enginePrefs;
-        public EventStreamAction eventStreamAction;
-        public TimelineInstance timeline = new TimelineInstance();
-        public BinaryWriter writer;
-        public BinaryReader reader;
-        public int playbackFormatVersion = FormatVersion;
-        public bool saveStream;
-        public EventStreamInputModule inputModule;
-        public int logicSeed;
+        // The state of the running stream, none of it set on the prefab.
+        [NonSerialized] public EnginePrefs enginePrefs;
+        [NonSerialized] public EventStreamAction eventStreamAction;
+        [NonSerialized] public TimelineInstance timeline = new TimelineInstance();
+        [NonSerialized] public BinaryWriter writer;
+        [NonSerialized] public BinaryReader reader;
+        [NonSerialized] public int playbackFormatVersion = FormatVersion;
+        [NonSerialized] public bool saveStream;
+        [NonSerialized] public EventStreamInputModule inputModule;
+        [NonSerialized] public int logicSeed;
 
         MemoryStream recording;
 

@@ -145,10 +145,5 @@ namespace PuzzleCore
             animationComponent.Sample();
             currentAnimation = null;
         }
-
-        public void PlayCreationEffectIfPossible()
-        {
-            PlayAnimation(CreationAnimation, true);
-        }
     }
 }

@@ -16,6 +16,15 @@ namespace PuzzleCore
             e.view = null;
         }
 
+        /// <summary>Plays the view's creation clip; a missing view (headless) plays nothing.</summary>
+        public static void PlayCreationEffectIfPossible(this EntityView view)
+        {
+            if (view != null)
+            {
+                view.PlayAnimation(EntityView.CreationAnimation, true);
+            }
+        }
+
         public static void PlayAnimationIfPossible(this Entity e, string name)
         {
             if (e.HasView())
