@@ -7,12 +7,31 @@ namespace PuzzleCore
         [Inject] private Grid grid;
         [Inject] private Pool pool;
         [Inject] private Events events;
+        [Inject] private Round round;
 
         public bool awaitingConfirmation { get; private set; }
 
+        /// <summary>Swaps the move's entities; a move without a target is a super gem triggered by a double tap.</summary>
         public void Execute(PossibleMove move)
         {
-            ExecuteSwap(move.origin, move.target, move.origin.gridPosition, move.target.gridPosition);
+            if (move.target != null)
+            {
+                ExecuteSwap(move.origin, move.target, move.origin.gridPosition, move.target.gridPosition);
+            }
+            else if (move.origin.triggerByDoubleTapping && !move.origin.triggered)
+            {
+                Tap(move.origin);
+            }
+        }
+
+        void Tap(Entity e)
+        {
+            round.movesMade++;
+            round.turn++;
+            events.MoveMade();
+            e.triggered = true;
+            var context = new HitContext { match = new Match { type = Match.Type.TriggerByTap, activeEntity = e } };
+            events.Trigger(e, TriggerType.Tap, ref context);
         }
 
         public void ExecuteSwap(Entity a, Entity b, IntVector2 from, IntVector2 to)
