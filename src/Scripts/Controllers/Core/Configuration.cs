@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 
 namespace PuzzleCore
@@ -16,6 +17,24 @@ namespace PuzzleCore
             if (json != null && !string.IsNullOrEmpty(json.text))
             {
                 JsonUtility.FromJsonOverwrite(json.text, core);
+            }
+            FillSerializableFields(core, 0);
+        }
+
+        /// <summary>As Unity's serializer does, gives every field of a serializable class a value.</summary>
+        static void FillSerializableFields(object target, int depth)
+        {
+            foreach (var field in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                var type = field.FieldType;
+                if (depth > 5 || !type.IsClass || type.IsAbstract || type.IsArray || type.IsGenericType || type == typeof(string)
+                    || field.IsNotSerialized || !type.IsDefined(typeof(SerializableAttribute), false))
+                {
+                    continue;
+                }
+                var value = field.GetValue(target) ?? Activator.CreateInstance(type);
+                field.SetValue(target, value);
+                FillSerializableFields(value, depth + 1);
             }
         }
 
