@@ -73,13 +73,13 @@ namespace PuzzleCore
 
         static public bool Exists(string path)
         {
-            if (Engine.instance?.writer != null)
+            if (Engine.instance.writer != null)
             {
                 var isExist = System.IO.File.Exists(path);
                 Engine.instance.writer.Write(isExist);
                 return isExist;
             }
-            else if (Engine.instance?.reader != null)
+            else if (Engine.instance.reader != null)
             {
                 // for backward compatibility with recordings that did not store the result
                 if (Engine.instance.playbackFormatVersion < 5) {

@@ -205,7 +205,7 @@ namespace PuzzleCore {
 
         private void CreateView(HiddenShapeModel model) {
             model.view = Obj.CreateGameObject(hiddenShapeView, boardView, (Vector3)model.BottomLeft);
-            if (model.view == null) return;
+
             SpriteView[] spriteViews = model.view.GetComponentsInChildren<SpriteView>();
             foreach (SpriteView spriteView in spriteViews) {
                 spriteView.SetSprite(FindShapeIndex(model));

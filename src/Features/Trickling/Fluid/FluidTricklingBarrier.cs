@@ -13,7 +13,7 @@ namespace PuzzleCore{
 
 
         public bool DidReached(FluidPath path, IntVector2 pos) {
-            return !waitingIds.Contains(path.id) && (waitX && pos.x == x || waitY && pos.y == y);
+            return !waitingIds.Contains(path.id) && waitX && pos.x == x || waitY && pos.y == y;
         }
 
         public void SetBarrierPosition(IntVector2 pos)

@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Collections;
-using Alsanor.Coroutines;
 using UnityEngine;
 using System.Collections.Generic;
 using System;

@@ -95,7 +95,7 @@ namespace PuzzleCore
             }
             else
             {
-                return t;
+                return 1.0f;
             }
         }
 
