@@ -8,6 +8,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
     public sealed class AnimationClip : Object
     {
         public float length { get; internal set; }
@@ -19,6 +21,7 @@ namespace UnityEngine
         [SerializeField] string m_Name;
         [SerializeField] AnimationClip m_Clip;
         [SerializeField] float m_Speed = 1f;
+        [SerializeField] WrapMode m_WrapMode;
         [NonSerialized] bool playing;
         [NonSerialized] float timeAtStart, startedAt;
 
@@ -45,9 +48,11 @@ namespace UnityEngine
             }
         }
 
+        public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
+
         float time => playing ? timeAtStart + (Time.time - startedAt) * m_Speed : timeAtStart;
 
-        internal bool isPlaying => playing && (m_Speed >= 0 ? time < length : time > 0);
+        internal bool isPlaying => playing && (m_WrapMode == WrapMode.Loop || m_WrapMode == WrapMode.PingPong || (m_Speed >= 0 ? time < length : time > 0));
 
         /// <summary>Plays from the start, or on from where it is if it is playing already, as Unity does.</summary>
         internal void Play()
@@ -104,6 +109,8 @@ namespace UnityEngine
         {
             foreach (var s in m_States) s.Stop();
         }
+
+        public void Sample() { }
 
         public AnimationClip GetClip(string name) => this[name]?.clip;
 

@@ -39,6 +39,9 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+        public static Vector2 mouseScrollDelta => Vector2.zero;
 
         public static Vector3 mousePosition { get; internal set; }
 

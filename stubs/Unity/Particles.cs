@@ -6,11 +6,15 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         [SerializeField] bool m_EmissionEnabled = true;
+        [SerializeField] Color m_StartColor = Color.white;
 
         public bool isPlaying { get; private set; }
 
         /// <summary>A view of the system's emission settings: writing to it changes the system.</summary>
         public EmissionModule emission => new EmissionModule(this);
+
+        /// <summary>A view of the system's main settings: writing to it changes the system.</summary>
+        public MainModule main => new MainModule(this);
 
         public void Play(bool withChildren = true)
         {
@@ -18,6 +22,19 @@ namespace UnityEngine
         }
 
         ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+
+        public struct MainModule
+        {
+            readonly ParticleSystem system;
+
+            internal MainModule(ParticleSystem system) { this.system = system; }
+
+            public Color startColor
+            {
+                get { return system.m_StartColor; }
+                set { system.m_StartColor = value; }
+            }
+        }
 
         public struct EmissionModule
         {
