@@ -17,7 +17,7 @@ namespace SFB
 
 		static StandaloneFileBrowser()
 		{
-
+			_platformWrapper = new StandaloneFileBrowserHeadless();
 		}
 
 		public static string[] OpenFilePanel(string title, string directory, string extension, bool multiselect)

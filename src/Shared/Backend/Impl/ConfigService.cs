@@ -46,7 +46,7 @@ namespace alsanor.switchcraft.application
 
             string appVersion = Versioning.Version.LoadConfigVersion().ToString();
             _sbsConfigService = new SbsConfigService<SBSConfigsHolder>(
-                Alsanor.Services.SBS.Networking,
+                Alsanor.Services.SBS.SBS.Networking,
                 SbsEnvironment.CurrentId,
                 Alsanor.Services.Tracking.Tracking.Id,
                 appVersion,

@@ -80,7 +80,7 @@ namespace alsanor.spiritbubbles.foundation
         {
             if (!_isSetup)
             {
-                _remoteStore = SBS.KeyValueStore;
+                _remoteStore = Alsanor.Services.SBS.SBS.KeyValueStore;
                 _isSetup = true;
             }
         }
