@@ -16,5 +16,7 @@ namespace alsanor.switchcraft.application
         /// If the user enables this setting, we do not aim to have a high frame rate.
         /// </summary>
         void SetBatteryFriendlyMode(bool isInBatteryFriendlyMode);
+
+        void StartPerformanceDetection(float measurementDuration);
     }
 }

@@ -1,0 +1,7 @@
+namespace alsanor.switchcraft.application {
+	public enum InitializationState {
+		NotInitialized,
+		Initializing,
+		Initialized
+	}
+}

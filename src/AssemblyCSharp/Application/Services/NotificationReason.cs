@@ -1,0 +1,5 @@
+namespace alsanor.switchcraft.application {
+	public enum NotificationReason {
+		LivesRefilled
+	}
+}

@@ -1,0 +1,17 @@
+namespace alsanor.switchcraft
+{
+	public enum DialogueStepType
+	{
+		Speech,
+		Choice,
+		DiscussAllGate,
+		ShowItem,
+		UnlockDecoration,
+		FindObject,
+		SelectAvatar,
+		SavePlayerName,
+		Consequence,
+		DrawSymbol,
+		Audio
+	}
+}

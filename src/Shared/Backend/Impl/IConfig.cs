@@ -1,0 +1,6 @@
+namespace alsanor.switchcraft.application
+{
+    public interface IConfig
+    {
+    }
+}
