@@ -15,6 +15,7 @@ namespace alsanor.switchcraft
             {
                 if (Time.realtimeSinceStartup < nextClickTime) return;
                 nextClickTime = Time.realtimeSinceStartup + cooldown;
+                AudioService.PlayButtonSound(button.gameObject);
                 action();
             });
         }
