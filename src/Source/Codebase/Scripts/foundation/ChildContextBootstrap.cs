@@ -1,3 +1,5 @@
+using alsanor.switchcraft.application;
+
 namespace alsanor.spiritbubbles.foundation
 {
     /// <summary>The view of a context that a main scene starts under the application context, and releases when
@@ -7,5 +9,7 @@ namespace alsanor.spiritbubbles.foundation
         public abstract void BootstrapContext(Context parent);
 
         public abstract void ReleaseContext();
+
+        public void RegisterContext(ApplicationContext app, string name) => app.RegisterSceneContext(name, this);
     }
 }

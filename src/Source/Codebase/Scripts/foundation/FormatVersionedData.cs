@@ -1,6 +1,6 @@
 namespace alsanor.spiritbubbles.foundation
 {
-    public class FormatVersionedData : IFormatVersionedData
+    public class FormatVersionedData : IFormatVersionedData, Alsanor.Core.Data.ISbsData
     {
         public FormatVersionedData(string data, int formatVersion)
         {
@@ -9,6 +9,10 @@ namespace alsanor.spiritbubbles.foundation
         }
 
         public FormatVersionedData(IFormatVersionedData other) : this(other.Data, other.FormatVersion)
+        {
+        }
+
+        public FormatVersionedData(Alsanor.Core.Data.ISbsData other) : this(other.Data, other.FormatVersion)
         {
         }
 

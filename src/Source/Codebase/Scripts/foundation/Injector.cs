@@ -25,6 +25,8 @@ namespace alsanor
             Bind(this);
         }
 
+        public static T Get<T>() => global::PuzzleCore.Injector.Get<T>();
+
         public void Bind<T>(T instance) => Bind(typeof(T), instance);
 
         internal void Bind(Type type, object instance) => _bindings[type] = instance;
