@@ -22,7 +22,7 @@ namespace alsanor.switchcraft.application
             if (version.IsLowerThan(forceUpdateVersion))
             {
                 SBDebug.AddBreadcrumb("Force Update");
-                if (SbsEnvironment.CurrentEnvironment != SbsEnvironmentType.Development)
+                if (SbsEnvironment.CurrentEnvironment != SbsEnvironment.Environment.CI)
                 {
                     SceneManager.LoadScene("ForceUpdate", LoadSceneMode.Additive);
                     while (true)

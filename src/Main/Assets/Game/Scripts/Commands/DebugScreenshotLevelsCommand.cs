@@ -9,6 +9,7 @@ using UnityEngine.SceneManagement;
 
 using PuzzleCore;
 using System.IO;
+using File = System.IO.File;
 
 namespace alsanor.switchcraft.application
 {

@@ -25,7 +25,7 @@ namespace alsanor.switchcraft.application
 		{
 			base.OnPostConstruct();
 
-			coinsPanel.Configure(_userDataModel.progress, useCoinImageOnly: true);
+			coinsPanel.Configure(_userDataModel.progress, true);
 
 			closeButton.AddClickListener(Dismiss);
 

@@ -65,7 +65,7 @@ namespace alsanor.switchcraft.application
             _commandFactory.Get<InitLevelModelCommand>().Execute();
             _commandFactory.Get<TrackFunnelCommand>().Execute(FunnelStep.loading_100);
             _commandFactory.Get<InitVideoAdsCommand>().Execute();
-            yield return _commandFactory.Get<LoadHubCommand>().ExecuteAsync(reloadConfig: true);
+            yield return _commandFactory.Get<LoadHubCommand>().ExecuteAsync(true);
         }
 
         private void HandleContextFinishedLoading(string contextName)
@@ -78,7 +78,7 @@ namespace alsanor.switchcraft.application
             if (_contextModel.IsCurrentContextValid())
             {
                 _contextModel.InvalidateCurrentContext();
-                _commandFactory.Get<LoadHubCommand>().ExecuteAsync(reloadConfig: false);
+                _commandFactory.Get<LoadHubCommand>().ExecuteAsync(false);
             }
             else
             {
