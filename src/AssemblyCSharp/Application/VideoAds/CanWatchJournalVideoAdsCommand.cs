@@ -8,6 +8,7 @@ namespace alsanor.switchcraft.application {
 		[Inject] protected IVideoAdsService _videoAdsService;
 
 		public bool Execute() {
+			_commandFactory.Get<CheckForDailyVideoAdCapsResetCommand>().Execute();
 			var videoAdConfig = _configService.GetConfig<VideoAdsConfig>().journal;
 
 			var currentCappedLevel = _commandFactory.Get<GetCurrentLevelCappedCommand>().Execute();

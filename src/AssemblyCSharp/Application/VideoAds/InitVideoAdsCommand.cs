@@ -10,6 +10,7 @@ namespace alsanor.switchcraft.application {
 		public void Execute() {
 			List<string> deviceBlacklist = _configService.GetConfig<VideoAdsConfig>().deviceBlacklist;
 			_videoAdsService.Init(deviceBlacklist);
+			_commandFactory.Get<RefreshVideoAdsCommand>().Execute();
 		}
 	}
 }

@@ -88,8 +88,8 @@ namespace alsanor.switchcraft
                     new Rect(
                         _uvMin.x * renderTexture.width,
                         _uvMin.y * renderTexture.height,
-                        _uvMax.x * renderTexture.width,
-                        _uvMax.y * renderTexture.height),
+                        x,
+                        y),
                     0, 0);
                 frame.Apply();
                 RenderTexture.active = null;

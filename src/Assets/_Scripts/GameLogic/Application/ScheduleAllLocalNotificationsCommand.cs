@@ -265,7 +265,7 @@ namespace alsanor.switchcraft.application
 			{
 				eveningTimeInTheFuture = eveningTimeInTheFuture.AddHours(randomHour - hour);
 			}
-			else if (hour > endHour)
+			else if (hour >= endHour)
 			{
 				eveningTimeInTheFuture = eveningTimeInTheFuture.AddHours(randomHour - hour);
 			}

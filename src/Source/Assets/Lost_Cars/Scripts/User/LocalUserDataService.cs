@@ -94,6 +94,7 @@ namespace alsanor.spiritbubbles.application
 
 		public void CI_Reset()
 		{
+			CI_ResetInternal();
 		}
 
 		[System.Diagnostics.Conditional("CI")]

@@ -130,6 +130,7 @@ namespace alsanor.switchcraft.application
 				_settings.NotifyUserOnReward(false);
 				_settings.NotifyUserOnCompletion(false);
 				_isInit = true;
+				StartCoroutine(WarmUpMediation(WARM_UP_MEDIATORS_TIME_SECONDS));
 			} else {
 				SBDebug.LogError("VIDEO ADS : INITIALISATION FAILED");
 			}
@@ -302,7 +303,7 @@ namespace alsanor.switchcraft.application
 			_fyberNativeExceptionCounter++;
 			_fyberNativeExceptionsMessages += string.Format("{0} ", message);
 			if (_fyberNativeExceptionCounter > FYBER_NATIVE_EXCEPTION_AMOUNT_FLUSH) {
-				string logMessage = string.Format("VIDEO ADS : {0} NATIVE EXCEPTIONS OCCURED", _fyberNativeExceptionCounter, _fyberNativeExceptionsMessages);
+				string logMessage = string.Format("VIDEO ADS : {0} NATIVE EXCEPTIONS OCCURED {1}", _fyberNativeExceptionCounter, _fyberNativeExceptionsMessages);
 				SBDebug.LogWarning(logMessage);
 				_fyberNativeExceptionsMessages = string.Empty;
 				_fyberNativeExceptionCounter = 0;
