@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Application, RuntimePlatform, Screen, ScreenOrientation, SleepTimeout and SystemInfo:
-// the player's platform, folders, frame rate and device, as the host sets them; OpenURL is recorded, not opened.
+// the player's platform, folders, frame rate and device, as the host sets them; OpenURL and Quit are recorded, not done.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,6 +31,11 @@ namespace UnityEngine
         public static readonly List<string> openedUrls = new List<string>();
 
         public static void OpenURL(string url) => openedUrls.Add(url);
+
+        /// <summary>Set when the game asks to quit; the host ends its loop.</summary>
+        public static bool quitRequested { get; set; }
+
+        public static void Quit() => quitRequested = true;
 
         internal static void Report(string condition, string stackTrace, LogType type) =>
             logMessageReceived?.Invoke(condition, stackTrace, type);

@@ -103,7 +103,8 @@ namespace UnityEngine.StandIn
 
         /// <summary>Fills the serialized fields of a component created by a scene or prefab, as the editor would
         /// have wired them: a component of a game type that the scene holds, else a new child object; a new child
-        /// for a GameObject; a new instance for a ScriptableObject; a blank placeholder for art; empty collections.</summary>
+        /// for a GameObject; a new instance for a ScriptableObject (configured as a component is); a blank placeholder
+        /// for art; empty collections.</summary>
         static void Fill(object target, List<GameObject> roots, int depth)
         {
             var owner = (target as Component)?.gameObject;
@@ -155,7 +156,13 @@ namespace UnityEngine.StandIn
                 foreach (var added in child.components.ToList()) Fill(added, roots, depth + 1);
                 return c;
             }
-            if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
+            if (typeof(ScriptableObject).IsAssignableFrom(t))
+            {
+                if (t.IsAbstract) return null;
+                var so = ScriptableObject.CreateInstance(t);
+                Configure(so);
+                return so;
+            }
             return t.IsAbstract ? null : (Object)Activator.CreateInstance(t, true);
         }
 
