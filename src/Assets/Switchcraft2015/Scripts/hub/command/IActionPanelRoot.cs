@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace alsanor.switchcraft.hub.Command
+{
+    public interface IActionPanelRoot
+    {
+        MonoBehaviour ActionPanel { get; }
+    }
+}

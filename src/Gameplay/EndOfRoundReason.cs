@@ -1,0 +1,9 @@
+namespace alsanor.switchcraft.gameplay
+{
+    public enum EndOfRoundReason
+    {
+        Won,
+        Lost,
+        Cancelled
+    }
+}
