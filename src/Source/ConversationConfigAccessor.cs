@@ -3,7 +3,6 @@ using PuzzleCore;
 using UnityEngine;
 using alsanor.spiritbubbles;
 using alsanor.switchcraft.application;
-using StoryConstants = alsanor.switchcraft.application.StoryConstants;
 
 namespace alsanor.switchcraft.hub {
     public class ConversationConfigAccessor {

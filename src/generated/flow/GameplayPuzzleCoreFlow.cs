@@ -19,7 +19,7 @@ namespace alsanor.switchcraft.gameplay
         protected PuzzleCore.User user;
 
         [PuzzleCore.Inject]
-        protected PuzzleCore.LevelLabelView levelLabelView;
+        protected LevelLabelView levelLabelView;
 
         [PuzzleCore.Inject]
         protected PuzzleCore.Core core;

@@ -11,7 +11,7 @@ namespace alsanor.switchcraft.gameplay
         private SwitchCraftLastHurrahView switchCraftLastHurrahView;
 
         [Inject]
-        private PuzzleCore.ObjectiveListView objectiveListView;
+        private ObjectiveListView objectiveListView;
 
         [Inject]
         private alsanor.switchcraft.application.CoinsPanel coinsPanel;

@@ -208,7 +208,7 @@ namespace alsanor.switchcraft.hub
             yield return showVideo.ExecuteAsync("journal", _configService.GetConfig<VideoAdsConfig>().journal.rewardAmount);
             _blockInputEngine.UnlockInput(blockInputToken);
             
-            if (showVideo.Result == ShowVideoAdCommand.ShowVideoAdResult.Finished)
+            if (showVideo.Result == ShowVideoAdCommand.ShowResult.End)
             {
                 Dismiss(new Result()
                 {

@@ -1,3 +1,4 @@
+using PuzzleCore;
 using TMPro;
 using UnityEngine;
 

@@ -63,7 +63,7 @@ namespace alsanor.switchcraft.gameplay
                 var confirmationDialog = _commandFactory.Get<ShowModalDialogCommand<GameplayGiveUpDialogRoot, GameplayGiveUpDialogRoot.Result>>();
                 yield return confirmationDialog.ExecuteAsync();
 
-                if (confirmationDialog.UserAction == GameplayGiveUpDialogRoot.Result.GiveUp)
+                if (confirmationDialog.UserAction == GameplayGiveUpDialogRoot.Result.Yes)
                 {
                     _gameplaySignals.giveUp.Dispatch();
                 }

@@ -125,6 +125,7 @@ namespace alsanor.switchcraft.gameplay
 
             if (hasContinue)
             {
+                continueButton.onClick.RemoveAllListeners();
                 continueButton.AddClickListener(() =>
                 {
                     if(FunnelConstants.LEVEL_TAP_TUTORIAL.ContainsKey(_roundModel.level))

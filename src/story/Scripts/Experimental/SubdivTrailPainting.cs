@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using PuzzleCore;
@@ -105,7 +106,7 @@ namespace alsanor.switchcraft.experimental
                 }
                 else
                 {
-                    position = _positions.Last();
+                    position = _positions.LastOrDefault();
                 }
                 lineRenderer.SetPosition(index, position);
             }

@@ -120,7 +120,7 @@ namespace alsanor.switchcraft.hub
 			{
 				ShowCurrentDialogueStep();
 			}
-			else if (SbsEnvironment.CurrentEnvironment == SbsEnvironment.Tester &&
+			else if (SbsEnvironment.CurrentEnvironment == SbsEnvironment.Environment.CI &&
 				     !DebugOptions.Instance.isPresentationMode)
 			{
 				StartCoroutine(DoYouWantToRestartRoutine());
@@ -145,8 +145,9 @@ namespace alsanor.switchcraft.hub
 				root.Configure("Quest over.\nRestart and keep testing?", "No", "Yes");
 				return null;
 			});
-			if (showAreYouSure.UserAction == AreYouSureDialogRoot.UserAction.Yes)
+			if (showAreYouSure.UserAction == AreYouSureDialogRoot.Result.Yes)
 			{
+				StartConversation(_conversationWorkingCopy);
 				yield break;
 			}
 

@@ -84,7 +84,7 @@ namespace alsanor.switchcraft.hub {
                 return null;
             });
 
-            if (showAreYouSure.UserAction == AreYouSureDialogRoot.Result.YesAction) {
+            if (showAreYouSure.UserAction == AreYouSureDialogRoot.Result.Yes) {
                 Dismiss(new Result());
             }
         }

@@ -39,6 +39,7 @@ namespace alsanor.switchcraft.hub {
         protected override void ConfigureInternal(DialogueStepConfig step) {
             CreateDropDown(soundDropdown, StoryConstants.sounds, (keyIndex) => { step.audio.soundReference = keyIndex > 0 ? StoryConstants.sounds[keyIndex] : null; } );
             CreateDropDown(musicDropdown, StoryConstants.musics, (keyIndex) => { step.audio.musicReference = keyIndex > 0 ? StoryConstants.musics[keyIndex] : null; } );
+            delayInputField.text = step.audio.delay.ToString();
         }
 
         private void CreateDropDown(TMP_Dropdown dropDown, List<string> audioReferences, UnityEngine.Events.UnityAction<int> saveAction) {

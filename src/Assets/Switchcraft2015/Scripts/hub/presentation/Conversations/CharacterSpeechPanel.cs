@@ -46,7 +46,7 @@ namespace alsanor.switchcraft.hub {
 
 
         public void Configure(string speaker, string playerName, bool isThought, TailPosition tailPosition, string text,
-                              List<DialogueOption> options, List<int> triedOptionIndices) {
+                              List<DialogueOption> options = null, List<int> triedOptionIndices = null) {
             float revealTime = .3f;
             if (text.Length < 15) {
                 revealTime /= 2f;

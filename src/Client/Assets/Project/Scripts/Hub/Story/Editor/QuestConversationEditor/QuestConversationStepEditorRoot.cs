@@ -103,7 +103,7 @@ namespace alsanor.switchcraft.hub
 				return null;
 			});
 
-			if (showAreYouSure.UserAction == AreYouSureDialogRoot.UserAction.CONFIRM)
+			if (showAreYouSure.UserAction == AreYouSureDialogRoot.Result.Yes)
 			{
 				Dismiss(new Result());
 			}
