@@ -50,7 +50,15 @@ namespace UnityEngine
 
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 
-        float time => playing ? timeAtStart + (Time.time - startedAt) * m_Speed : timeAtStart;
+        public float time
+        {
+            get { return playing ? timeAtStart + (Time.time - startedAt) * m_Speed : timeAtStart; }
+            set
+            {
+                timeAtStart = value;
+                startedAt = Time.time;
+            }
+        }
 
         internal bool isPlaying => playing && (m_WrapMode == WrapMode.Loop || m_WrapMode == WrapMode.PingPong || (m_Speed >= 0 ? time < length : time > 0));
 
@@ -109,6 +117,8 @@ namespace UnityEngine
         {
             foreach (var s in m_States) s.Stop();
         }
+
+        public void Stop(string name) => this[name]?.Stop();
 
         public void Sample() { }
 

@@ -42,10 +42,12 @@ namespace UnityEngine
             return placeholder;
         }
 
-        public static ResourceRequest LoadAsync<T>(string assetPath) where T : Object
+        public static ResourceRequest LoadAsync<T>(string assetPath) where T : Object => LoadAsync(assetPath, typeof(T));
+
+        public static ResourceRequest LoadAsync(string assetPath, Type type)
         {
             var request = new ResourceRequest();
-            StandIn.PlayerLoop.Enqueue(request, () => request.asset = Load<T>(assetPath));
+            StandIn.PlayerLoop.Enqueue(request, () => request.asset = Load(assetPath, type));
             return request;
         }
 
