@@ -37,8 +37,15 @@ namespace UnityEngine
 
         public static void Quit() => quitRequested = true;
 
-        internal static void Report(string condition, string stackTrace, LogType type) =>
-            logMessageReceived?.Invoke(condition, stackTrace, type);
+        /// <summary>Hands a log message to the listeners; one that throws does not stop the player, as in Unity.</summary>
+        internal static void Report(string condition, string stackTrace, LogType type)
+        {
+            foreach (LogCallback listener in logMessageReceived?.GetInvocationList() ?? new Delegate[0])
+            {
+                try { listener(condition, stackTrace, type); }
+                catch (Exception e) { Debug.logWriter?.WriteLine("Exception in a log listener: " + e); }
+            }
+        }
     }
 
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }

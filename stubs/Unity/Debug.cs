@@ -34,6 +34,7 @@ namespace UnityEngine
         {
             string text = message?.ToString() ?? "Null";
             logWriter?.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            if (type == LogType.Exception) logWriter?.WriteLine(stackTrace);
             Application.Report(text, stackTrace ?? "", type);
         }
     }

@@ -166,10 +166,12 @@ namespace UnityEngine.StandIn
             return t.IsAbstract ? null : (Object)Activator.CreateInstance(t, true);
         }
 
+        /// <summary>A new child object; for a field named as a prefab ("...Prefab"), an object in no scene, as a
+        /// prefab asset is, which the script instantiates.</summary>
         static GameObject Child(GameObject owner, string name)
         {
             var go = new GameObject(name, (SceneManagement.SceneManager.SceneData)null);
-            go.transform.SetParentSilently(owner.transform);
+            if (!name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase)) go.transform.SetParentSilently(owner.transform);
             return go;
         }
     }

@@ -1,0 +1,141 @@
+// The start of Switchcraft outside Unity: this program plays Unity's part and no more. It fills the scene table
+// (SceneTable.cs), loads the launcher scene (or the scene given with --scene), runs the player loop, and is the
+// touchscreen: it reads typed commands from standard input, turns them into the input the game reads, and
+// prints what a screen would show. The game's log goes to standard error.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using alsanor.spiritbubbles;
+using PuzzleCore;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace Switchcraft.Host
+{
+    public static class Program
+    {
+        const float FrameLength = 1f / 30f;
+        const float SettleSeconds = 0.5f;
+
+        const string Help = @"commands:
+  click <object name>      tap a button (or anything that takes a tap) by its object's name
+  swap <x1> <y1> <x2> <y2> drag a gem from one board cell to its neighbour (x from the left, y from the bottom)
+  type <text>              type into the focused text field;  submit  presses enter
+  wait <seconds>           let the game run
+  pause / resume           the app goes to the background and comes back
+  show                     what the screen shows
+  quit";
+
+        public static int Main(string[] args)
+        {
+            string scene = SceneTable.Launcher;
+            for (int i = 0; i < args.Length - 1; i++)
+                if (args[i] == "--scene") scene = args[i + 1];
+
+            Application.platform = RuntimePlatform.Android;
+            Application.persistentDataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Switchcraft");
+            SceneTable.Fill();
+            PlayerLoop.Reset();
+            SceneManager.LoadScene(scene);
+            Run(5f);
+            Console.WriteLine(Show());
+
+            string line;
+            while ((line = Console.ReadLine()) != null && !Application.quitRequested)
+            {
+                var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0) continue;
+                var rest = line.Trim().Substring(words[0].Length).Trim();
+                switch (words[0])
+                {
+                    case "click": Console.WriteLine(Click(rest)); Run(SettleSeconds); break;
+                    case "swap" when words.Length == 5: Console.WriteLine(Swap(words.Skip(1).Select(int.Parse).ToArray())); Run(SettleSeconds); break;
+                    case "type": TextEntry.Type(rest); Run(SettleSeconds); break;
+                    case "submit": TextEntry.Submit(); Run(SettleSeconds); break;
+                    case "wait": Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
+                    case "pause": PlayerLoop.Pause(true); break;
+                    case "resume": PlayerLoop.Pause(false); Run(SettleSeconds); break;
+                    case "show": Console.WriteLine(Show()); break;
+                    case "quit": return 0;
+                    default: Console.WriteLine(Help); break;
+                }
+            }
+            return 0;
+        }
+
+        static void Run(float seconds) => PlayerLoop.Run(seconds, FrameLength);
+
+        /// <summary>A tap on the named object: pointer down, up and click, sent as Unity's event system sends them
+        /// to the object under the finger. Nothing reaches the game while it blocks input.</summary>
+        static string Click(string name)
+        {
+            var target = ActiveObjects().Where(g => Path(g) == name || Path(g).EndsWith("/" + name) || g.name == name)
+                .OrderByDescending(g => ExecuteEvents.GetEventHandler<IPointerClickHandler>(g) != null).FirstOrDefault();
+            if (target == null) return "nothing named '" + name + "' is on the screen";
+            if (BlockInputEngine.IsAnyBlockInputEngineLocked()) return "input is blocked";
+            var pointer = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerClickHandler);
+            return "";
+        }
+
+        /// <summary>A finger drags from one board cell to another, as the board's camera sees them.</summary>
+        static string Swap(int[] cells)
+        {
+            var board = UnityEngine.Object.FindObjectOfType<BoardView>();
+            if (board == null) return "no board on the screen";
+            Vector2 Screen(int x, int y) => board.boardCamera.WorldToScreenPoint(board.transform.TransformPoint(new Vector3(x, y)));
+            Inputs.MoveMouse(Screen(cells[0], cells[1]));
+            Inputs.PressMouse();
+            Run(FrameLength);
+            Inputs.MoveMouse(Screen(cells[2], cells[3]));
+            Run(FrameLength);
+            Inputs.ReleaseMouse();
+            return "";
+        }
+
+        static System.Collections.Generic.IEnumerable<GameObject> ActiveObjects() =>
+            UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject);
+
+        /// <summary>An object's name with its parent's, which tells apart the many objects named "button".</summary>
+        static string Path(GameObject go) => go.transform.parent == null ? go.name : go.transform.parent.name + "/" + go.name;
+
+        /// <summary>The screen as text: the buttons that can be tapped and the texts shown, scene by scene, then the
+        /// board as rows of cell codes with the moves left and the objectives.</summary>
+        static string Show()
+        {
+            var screen = new StringBuilder();
+            foreach (var go in ActiveObjects())
+            {
+                var text = go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text;
+                if (!string.IsNullOrWhiteSpace(text)) screen.AppendLine("  " + Path(go) + ": " + text.Replace("\n", " / "));
+                var control = go.GetComponent<Selectable>();
+                if (control != null && control.IsInteractable()) screen.AppendLine("  [" + Path(go) + "]");
+            }
+            if (PuzzleCore.Injector.Has<Round>() && PuzzleCore.Injector.Has<PuzzleCore.Grid>())
+            {
+                var round = PuzzleCore.Injector.Get<Round>();
+                var items = PuzzleCore.Injector.Get<PuzzleCore.Grid>().items;
+                screen.AppendLine("  board, moves left " + round.movesLeft + ":");
+                for (int y = items.GetLength(1) - 1; y >= 0; y--)
+                {
+                    screen.Append("  " + y.ToString().PadLeft(2) + " |");
+                    for (int x = 0; x < items.GetLength(0); x++)
+                    {
+                        var e = items[x, y];
+                        screen.Append((e == null ? "." : e.definition + ((int)e.color > 0 ? ((int)e.color).ToString() : "")).PadLeft(4));
+                    }
+                    screen.AppendLine();
+                }
+                foreach (var o in round.objectiveProgress) screen.AppendLine("  objective " + o.type + " " + o.color + ": " + o.currentAmount + "/" + o.targetAmount);
+            }
+            return screen.ToString();
+        }
+    }
+}
