@@ -37,12 +37,8 @@ namespace Switchcraft.Host
             for (int i = 0; i < args.Length - 1; i++)
                 if (args[i] == "--scene") scene = args[i + 1];
 
-            Application.platform = RuntimePlatform.Android;
             Application.persistentDataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Switchcraft");
-            SceneTable.Fill();
-            PlayerLoop.Reset();
-            SceneManager.LoadScene(scene);
-            Run(5f);
+            Start(scene);
             Console.WriteLine(Show());
 
             string line;
@@ -68,11 +64,22 @@ namespace Switchcraft.Host
             return 0;
         }
 
-        static void Run(float seconds) => PlayerLoop.Run(seconds, FrameLength);
+        /// <summary>The player starts: an Android device, the scene table filled, the given scene loaded and a few
+        /// seconds run so that the start settles.</summary>
+        public static void Start(string scene)
+        {
+            Application.platform = RuntimePlatform.Android;
+            SceneTable.Fill();
+            PlayerLoop.Reset();
+            SceneManager.LoadScene(scene);
+            Run(5f);
+        }
+
+        public static void Run(float seconds) => PlayerLoop.Run(seconds, FrameLength);
 
         /// <summary>A tap on the named object: pointer down, up and click, sent as Unity's event system sends them
         /// to the object under the finger. Nothing reaches the game while it blocks input.</summary>
-        static string Click(string name)
+        public static string Click(string name)
         {
             var target = ActiveObjects().Where(g => Path(g) == name || Path(g).EndsWith("/" + name) || g.name == name)
                 .OrderByDescending(g => ExecuteEvents.GetEventHandler<IPointerClickHandler>(g) != null).FirstOrDefault();
@@ -86,7 +93,7 @@ namespace Switchcraft.Host
         }
 
         /// <summary>A finger drags from one board cell to another, as the board's camera sees them.</summary>
-        static string Swap(int[] cells)
+        public static string Swap(params int[] cells)
         {
             var board = UnityEngine.Object.FindObjectOfType<BoardView>();
             if (board == null) return "no board on the screen";
@@ -108,7 +115,7 @@ namespace Switchcraft.Host
 
         /// <summary>The screen as text: the buttons that can be tapped and the texts shown, scene by scene, then the
         /// board as rows of cell codes with the moves left and the objectives.</summary>
-        static string Show()
+        public static string Show()
         {
             var screen = new StringBuilder();
             foreach (var go in ActiveObjects())

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -20,7 +21,7 @@ namespace Switchcraft.Tests
         {
             Application.persistentDataPath = saveFolder;
             Debug.logWriter = null;
-            PlayerLoop.Reset();
+            Restart();
             Application.logMessageReceived += OnLog;
         }
 
@@ -29,8 +30,18 @@ namespace Switchcraft.Tests
         /// <summary>Runs frames of 1/60 s for the given game time.</summary>
         protected static void Run(float seconds) => PlayerLoop.Run(seconds);
 
-        /// <summary>The program stops and starts again: objects and memory are gone, the save folder stays.</summary>
-        protected static void Restart() => PlayerLoop.Reset();
+        /// <summary>The program stops and starts again: objects and memory are gone (the engine, the puzzle core's and
+        /// the scene roots' registries, the singletons its classes make on first use), the save folder stays.</summary>
+        protected static void Restart()
+        {
+            PlayerLoop.Reset();
+            PuzzleCore.Context.ClearAll();
+            alsanor.spiritbubbles.foundation.SceneRoot.ClearRegistry();
+            foreach (var type in typeof(PuzzleCore.Engine).Assembly.GetTypes())
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                    if (field.Name.TrimStart('_').Equals("instance", StringComparison.OrdinalIgnoreCase) && !field.IsInitOnly && !field.IsLiteral)
+                        field.SetValue(null, null);
+        }
 
         public void Dispose()
         {
