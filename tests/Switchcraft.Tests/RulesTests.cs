@@ -65,5 +65,29 @@ namespace Switchcraft.Tests
                 for (int y = 0; y < 4; y++)
                     Assert.Null(findMatches.FindMatchAtPosition(new IntVector2(x, y), grid.items));
         }
+
+        [Fact]
+        public void IceHoldsItsGemUntilAMatchBreaksItAndCountsTowardTheIceObjective()
+        {
+            var level = Design(5, 1, "o2|o3|o4|o5", "o3|o4|o5|o2", "o1|o1|o2|o1", "o4|o5|o3|o4");
+            level.covers = new[] { "", "", "", "i1|  |  |  ", "" };
+            level.objectives[0].type = "Ice";
+            level.objectives[0].color = EntityColor.None;
+            Start(level);
+            var frozen = grid.GetItem(0, 1);
+
+            Swap(0, 1, 0, 2);
+            Settle();
+            Assert.Same(frozen, grid.GetItem(0, 1));
+            Assert.Equal(5, round.movesLeft);
+
+            Swap(2, 1, 3, 1);
+            Settle();
+            Run(1f);
+
+            Assert.Null(grid.GetCover(0, 1));
+            Assert.Equal(1, objective.currentAmount);
+            Assert.Equal(GameResult.Won, Injector.Get<User>().state.gameResult);
+        }
     }
 }
