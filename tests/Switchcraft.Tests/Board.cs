@@ -34,8 +34,8 @@ namespace Switchcraft.Tests
         protected static Level LoadLevel(string id) =>
             JsonUtility.FromJson<Level>(Resources.Load<TextAsset>("Levels/levels/" + id).text);
 
-        /// <summary>The first shipped level with other gems (rows of cell codes, top row first, under a row of
-        /// spawners), moves and a target of red gems.</summary>
+        /// <summary>The first shipped level with its board replaced by the given rows of cell codes (top row first,
+        /// under a row of spawners), its moves and its target of red gems.</summary>
         protected static Level Design(int moves, int redGems, params string[] rows)
         {
             var level = LoadLevel("level1");
