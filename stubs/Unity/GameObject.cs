@@ -73,6 +73,15 @@ namespace UnityEngine
 
         internal void SetActiveSilently(bool value) => _activeSelf = value;
 
+        /// <summary>Active in the hierarchy, or for a prefab asset (in no scene) active up to its root.</summary>
+        bool ActiveUpTo(GameObject top)
+        {
+            if (top.transform.root.gameObject.sceneData != null) return activeInHierarchy;
+            for (var g = this; g != null; g = g._transform.parent?.gameObject)
+                if (!g._activeSelf || g.destroyed) return false;
+            return true;
+        }
+
         // ---- components ----
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -135,7 +144,7 @@ namespace UnityEngine
         {
             var found = new List<Component>();
             foreach (var go in SelfAndDescendants())
-                if (includeInactive || go.activeInHierarchy)
+                if (includeInactive || go.ActiveUpTo(this))
                     found.AddRange(go.components.Where(c => !c.destroyed && type.IsInstanceOfType(c)));
             return found.ToArray();
         }

@@ -26,7 +26,14 @@ namespace UnityEngine
             {
                 var p = base.CreateProperty(member, memberSerialization);
                 p.Readable = p.Writable = true;
-                if (typeof(Object).IsAssignableFrom(p.PropertyType)) p.Ignored = true;
+                var element = p.PropertyType.IsArray ? p.PropertyType.GetElementType() : p.PropertyType;
+                if (typeof(Component).IsAssignableFrom(element) || element == typeof(GameObject))
+                {
+                    if (element == p.PropertyType) p.Converter = new PrefabReference();
+                    else p.ItemConverter = new PrefabReference();
+                    p.ShouldSerialize = _ => false;
+                }
+                else if (typeof(Object).IsAssignableFrom(p.PropertyType)) p.Ignored = true;
                 if (p.PropertyType == typeof(string)) p.ValueProvider = new NullAsEmpty(p.ValueProvider);
                 return p;
             }
@@ -38,6 +45,25 @@ namespace UnityEngine
                 public NullAsEmpty(IValueProvider inner) { this.inner = inner; }
                 public object GetValue(object target) => inner.GetValue(target) ?? "";
                 public void SetValue(object target, object value) => inner.SetValue(target, value);
+            }
+
+            /// <summary>A prefab named by its path in the host's prefab table; anything else leaves the field as it was.</summary>
+            sealed class PrefabReference : JsonConverter
+            {
+                public override bool CanConvert(Type objectType) => true;
+                public override bool CanWrite => false;
+                public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
+
+                public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+                {
+                    if (reader.TokenType != JsonToken.String)
+                    {
+                        reader.Skip();
+                        return existingValue;
+                    }
+                    var prefab = StandIn.Prefabs.Load((string)reader.Value);
+                    return objectType == typeof(GameObject) ? prefab : prefab?.GetComponent(objectType);
+                }
             }
 
             protected override JsonObjectContract CreateObjectContract(Type objectType)

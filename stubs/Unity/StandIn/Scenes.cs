@@ -12,13 +12,62 @@ namespace UnityEngine.StandIn
     /// <summary>What a scene or prefab holds: its root objects, each with its script types and an optional tag.</summary>
     public sealed class SceneSpec
     {
-        internal readonly List<(Type[] types, string tag)> roots = new List<(Type[], string)>();
+        internal sealed class Entry
+        {
+            internal Type[] types;
+            internal string tag;
+            internal int parent = -1;
+            internal bool active = true;
+            internal readonly List<(string button, string method)> calls = new List<(string, string)>();
+        }
+
+        internal readonly List<Entry> roots = new List<Entry>();
+        internal readonly Dictionary<string, Type[]> held = new Dictionary<string, Type[]>();
+        internal readonly HashSet<string> hidden = new HashSet<string>();
+        internal readonly Dictionary<string, string> nested = new Dictionary<string, string>();
 
         public SceneSpec Root(Type type, string tag = null) => Root(tag, type);
 
         public SceneSpec Root(string tag, params Type[] types)
         {
-            roots.Add((types, tag));
+            roots.Add(new Entry { types = types, tag = tag });
+            return this;
+        }
+
+        /// <summary>An object holding the script under the last root, active or not as the scene was saved.</summary>
+        public SceneSpec Child(Type type, bool active = true)
+        {
+            roots.Add(new Entry { types = new[] { type }, parent = roots.FindLastIndex(e => e.parent < 0), active = active });
+            return this;
+        }
+
+        /// <summary>A button under the last object whose click calls its script's public method (a listener the
+        /// scene file holds).</summary>
+        public SceneSpec Calls(string button, string method)
+        {
+            roots[roots.Count - 1].calls.Add((button, method));
+            return this;
+        }
+
+        /// <summary>The object wired for fields of this name (a template the scripts clone) holds one child for each
+        /// of these scripts, as the scene built it.</summary>
+        public SceneSpec Holds(string field, params Type[] childTypes)
+        {
+            held[field] = childTypes;
+            return this;
+        }
+
+        /// <summary>The object wired for fields of this name sits in a panel of the given name under its owner.</summary>
+        public SceneSpec Nested(string field, string panel)
+        {
+            nested[field] = panel;
+            return this;
+        }
+
+        /// <summary>The objects wired for fields of these names (templates) were saved inactive.</summary>
+        public SceneSpec Hidden(params string[] fields)
+        {
+            hidden.UnionWith(fields);
             return this;
         }
     }
@@ -49,7 +98,8 @@ namespace UnityEngine.StandIn
         static readonly Dictionary<string, SceneSpec> prefabs = new Dictionary<string, SceneSpec>();
         static readonly Dictionary<string, GameObject> built = new Dictionary<string, GameObject>();
 
-        /// <summary>Declares a prefab that Resources.Load finds under the given path.</summary>
+        /// <summary>Declares a prefab that Resources.Load finds under the given path; its scripts take their values
+        /// from the JSON file at that path in Resources, if there is one.</summary>
         public static SceneSpec Register(string path) => prefabs[path] = new SceneSpec();
 
         /// <summary>The prefab's template: an object in no scene, which Instantiate clones.</summary>
@@ -59,6 +109,9 @@ namespace UnityEngine.StandIn
             if (!prefabs.TryGetValue(path, out var spec)) return null;
             go = Wiring.Build(spec, null).Single();
             go.name = Path.GetFileName(path);
+            var json = Resources.ReadText(path);
+            if (json != null)
+                foreach (var c in go.components.Where(c => Wiring.IsGameType(c.GetType()))) JsonUtility.FromJsonOverwrite(json, c);
             return built[path] = go;
         }
 
@@ -74,24 +127,39 @@ namespace UnityEngine.StandIn
                 .Where(a => a != typeof(Object).Assembly && !a.IsDynamic && !a.GetName().Name.StartsWith("System") && !a.GetName().Name.StartsWith("Microsoft"))
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } });
 
-        static bool IsGameType(Type t) => t.Assembly != typeof(Object).Assembly;
+        internal static bool IsGameType(Type t) => t.Assembly != typeof(Object).Assembly;
+
+        static SceneSpec building;
 
         internal static List<GameObject> Build(SceneSpec spec, SceneManagement.SceneManager.SceneData scene)
         {
-            var roots = new List<GameObject>();
+            var all = new List<GameObject>();
+            var outer = building;
+            building = spec;
             using (GameObject.Constructing())
             {
-                foreach (var (types, tag) in spec.roots)
+                foreach (var e in spec.roots)
                 {
-                    var go = new GameObject(types[0].Name, scene);
-                    if (tag != null) go.tag = tag;
-                    foreach (var t in types) Configure(go.AddComponentSilently(t));
-                    roots.Add(go);
+                    var go = new GameObject(e.types[0].Name, e.parent < 0 ? scene : null);
+                    if (e.parent >= 0) go.transform.SetParentSilently(all[e.parent].transform);
+                    go.SetActiveSilently(e.active);
+                    if (e.tag != null) go.tag = e.tag;
+                    foreach (var t in e.types) Configure(go.AddComponentSilently(t));
+                    foreach (var (button, method) in e.calls)
+                    {
+                        var script = go.components[1];
+                        var b = (UI.Button)new GameObject(button, (SceneManagement.SceneManager.SceneData)null).AddComponentSilently(typeof(UI.Button));
+                        b.transform.SetParentSilently(go.transform);
+                        b.onClick.AddListener(() => script.GetType().GetMethod(method).Invoke(script, null));
+                    }
+                    all.Add(go);
                 }
-                foreach (var go in roots)
+                var roots = all.Where((go, i) => spec.roots[i].parent < 0).ToList();
+                foreach (var go in all)
                     foreach (var c in go.components.ToList()) Fill(c, roots, 0);
+                building = outer;
+                return roots;
             }
-            return roots;
         }
 
         /// <summary>Values a job needs from a config the editor would have set: Resources/&lt;type name&gt;.json.</summary>
@@ -102,7 +170,8 @@ namespace UnityEngine.StandIn
         }
 
         /// <summary>Fills the serialized fields of a component created by a scene or prefab, as the editor would
-        /// have wired them: a component of a game type that the scene holds, else a new child object; a new child
+        /// have wired them: a component of a game type that the scene holds, else a new child object (a mesh filter
+        /// with its mesh renderer, a dropdown with its caption label); a new child
         /// for a GameObject; a new instance for a ScriptableObject (configured as a component is); a blank placeholder
         /// for art; empty collections.</summary>
         static void Fill(object target, List<GameObject> roots, int depth)
@@ -152,6 +221,20 @@ namespace UnityEngine.StandIn
                 var child = Child(owner, fieldName);
                 var c = child.AddComponentSilently(t);
                 if (typeof(Transform).IsAssignableFrom(t)) return c;
+                if (t == typeof(MeshFilter)) child.AddComponentSilently(typeof(MeshRenderer));
+                if (c is TMPro.TMP_Dropdown dropdown)
+                {
+                    var label = new GameObject("Label", (SceneManagement.SceneManager.SceneData)null);
+                    label.transform.SetParentSilently(child.transform);
+                    dropdown.captionText = (TMPro.TMP_Text)label.AddComponentSilently(typeof(TMPro.TextMeshProUGUI));
+                }
+                if (building != null && building.held.TryGetValue(fieldName, out var heldTypes))
+                    foreach (var ht in heldTypes)
+                    {
+                        var held = new GameObject(ht.Name, (SceneManagement.SceneManager.SceneData)null);
+                        held.transform.SetParentSilently(child.transform);
+                        held.AddComponentSilently(ht);
+                    }
                 Configure(c);
                 foreach (var added in child.components.ToList()) Fill(added, roots, depth + 1);
                 return c;
@@ -171,7 +254,10 @@ namespace UnityEngine.StandIn
         static GameObject Child(GameObject owner, string name)
         {
             var go = new GameObject(name, (SceneManagement.SceneManager.SceneData)null);
+            if (building != null && building.nested.TryGetValue(name, out var panel))
+                owner = owner.transform.Find(panel)?.gameObject ?? Child(owner, panel);
             if (!name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase)) go.transform.SetParentSilently(owner.transform);
+            if (building != null && building.hidden.Contains(name)) go.SetActiveSilently(false);
             return go;
         }
     }
