@@ -43,6 +43,12 @@ namespace PuzzleCore
 
         void Awake()
         {
+            if (instance != null && instance != this)
+            {
+                enabled = false;
+                Destroy(gameObject);
+                return;
+            }
             instance = this;
             DontDestroyOnLoad(gameObject);
             var prefs = PlayerPrefs.GetString(EnginePrefs.EnginePrefsKey);

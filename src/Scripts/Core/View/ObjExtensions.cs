@@ -31,13 +31,13 @@ namespace PuzzleCore
             Obj.Destroy(obj);
         }
 
-        public static void DestroyChildren(this Transform transform, bool immediately)
+        /// <summary>Destroys the children; with <paramref name="activeOnly"/> it spares the inactive ones (templates).</summary>
+        public static void DestroyChildren(this Transform transform, bool activeOnly)
         {
             for (var i = transform.childCount - 1; i >= 0; i--)
             {
                 var child = transform.GetChild(i).gameObject;
-                if (immediately) Object.DestroyImmediate(child);
-                else Obj.Destroy(child);
+                if (!activeOnly || child.activeSelf) Obj.Destroy(child);
             }
         }
     }
