@@ -10,6 +10,7 @@ using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.application;
 using PuzzleCore;
 using PuzzleCore.switchcraft;
+using UnityEngine;
 using UnityEngine.StandIn;
 
 namespace Switchcraft.Host
@@ -38,9 +39,48 @@ namespace Switchcraft.Host
             Scenes.Register("ForceUpdate").Root(typeof(ForceUpdateRoot));
             Scenes.Register("ErrorOverlay").Root(typeof(ErrorOverlay));
             Scenes.Register("Empty");
-            Scenes.Register("LevelEditor").Root(typeof(LevelEditorContext), Injectable);
+            Scenes.Register("LevelEditor")
+                .Root(typeof(CreateEngine))
+                .Root(typeof(LevelEditorContext), Injectable)
+                .Root(typeof(LevelEditorViewConfig), Injectable)
+                .Root(Injectable, typeof(LevelEditorActions), typeof(Canvas))
+                .Root(typeof(Brushes), Injectable)
+                .Root(typeof(BrushGroupPanel), Injectable)
+                .Root(typeof(LevelEditorObjectivesListView), Injectable)
+                .Root(typeof(LevelEditorAdditionalConfigView), Injectable)
+                .Root(typeof(SpawningSetsEditorView), Injectable)
+                .Root(typeof(LevelEditorBoardView), Injectable)
+                .Root(typeof(CanvasView), Injectable)
+                .Child(typeof(AlertView), active: false).Calls("okButton", nameof(AlertView.Hide))
+                .Root(typeof(LevelEditorMovesView), Injectable)
+                .Root(typeof(LevelEditorBoosterListView), Injectable)
+                .Holds("ToggleButton", typeof(UnityEngine.UI.Text))
+                .Holds("verticalGroupWithLabelAndButtonTemplate", typeof(TMPro.TextMeshProUGUI), typeof(UnityEngine.UI.Button))
+                .Holds("buttonTemplate", typeof(TMPro.TextMeshProUGUI))
+                .Holds("toggleTemplate", typeof(TMPro.TextMeshProUGUI))
+                .Holds("deleteLvlButton", typeof(UnityEngine.UI.Image))
+                .Nested("commentTooltipLabel", "tooltip")
+                .Hidden("commentEditView", "tooltip", "template", "ToggleButton", "verticalGroupTemplate", "verticalGroupWithLabelAndButtonTemplate", "horizontalLayoutGroup",
+                    "dropdownTemplate", "dropdownWithImageTemplate", "inputFieldTemplate", "buttonTemplate", "toggleTemplate", "labelTemplate",
+                    "imageTemplate");
             Scenes.Register("DrawSymbolTestScene").Root(typeof(alsanor.switchcraft.experimental.DrawSymbolTestScene));
             Prefabs.Register("Engine").Root(typeof(Engine));
+            // Entity views the puzzle core loads by path, and the prefabs the level editor's view config points to.
+            foreach (var path in new[] { "Entities/Gem", "Entities/LineGemH", "Entities/LineGemV", "Entities/XBombGem", "Entities/HiddenShape",
+                "Entities/ColorReplacer", "LevelEditor/ReshuffleControl", "LevelEditor/ColorBox", "LevelEditor/DropItem",
+                "LevelEditor/FreeMoveGem", "LevelEditor/SpawnerVisual" })
+                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteView), typeof(SpriteRenderer));
+            foreach (var path in new[] { "Entities/GemGrowerGem1", "Entities/GemGrowerGem2", "Entities/GemGrowerGem3", "Entities/GemGrowerGem4",
+                "Entities/GemGrowerGem5", "Entities/GemGrowerGem6", "LevelEditor/BackgroundField", "LevelEditor/Dirt", "LevelEditor/StaticBlocker", "LevelEditor/StrongStaticBlocker" })
+                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(HitpointsView), typeof(SpriteRenderer));
+            Prefabs.Register("LevelEditor/BoosterSelected").Root(typeof(BoosterView));
+            Prefabs.Register("LevelEditor/BoosterUnselected").Root(typeof(BoosterView));
+            foreach (var path in new[] { "Entities/SpreadingField", "Entities/BombGem", "Entities/SwappableObjectiveRemover", "Entities/Gold",
+                "Entities/Box", "Entities/GoldBox", "Entities/TransparentBox", "Entities/Granite", "Entities/Dirt", "Entities/Chain",
+                "Entities/DirtWithItem", "Entities/SwappableTricklingBlocker", "Entities/MultiTileBlocker", "Entities/DropItemRadiusTarget",
+                "Entities/DropItemRadiusMovingTarget",
+                "LevelEditor/Spawner", "LevelEditor/FluidSpawnerReceiver", "LevelEditor/EmptyField" })
+                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteRenderer));
         }
     }
 }
