@@ -57,10 +57,11 @@ namespace Switchcraft.Host
                     case "pause": PlayerLoop.Pause(true); break;
                     case "resume": PlayerLoop.Pause(false); Run(SettleSeconds); break;
                     case "show": Console.WriteLine(Show()); break;
-                    case "quit": return 0;
+                    case "quit": PlayerPrefs.Save(); return 0;
                     default: Console.WriteLine(Help); break;
                 }
             }
+            PlayerPrefs.Save();
             return 0;
         }
 
@@ -77,8 +78,8 @@ namespace Switchcraft.Host
 
         public static void Run(float seconds) => PlayerLoop.Run(seconds, FrameLength);
 
-        /// <summary>A tap on the named object: pointer down, up and click, sent as Unity's event system sends them
-        /// to the object under the finger. Nothing reaches the game while it blocks input.</summary>
+        /// <summary>A tap on the named object: pointer enter, down, up, click and exit, sent as Unity's touch input
+        /// sends them to the object under the finger. Nothing reaches the game while it blocks input.</summary>
         public static string Click(string name)
         {
             var target = ActiveObjects().Where(g => Path(g) == name || Path(g).EndsWith("/" + name) || g.name == name)
@@ -86,9 +87,11 @@ namespace Switchcraft.Host
             if (target == null) return "nothing named '" + name + "' is on the screen";
             if (BlockInputEngine.IsAnyBlockInputEngineLocked()) return "input is blocked";
             var pointer = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerEnterHandler);
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerClickHandler);
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerExitHandler);
             return "";
         }
 

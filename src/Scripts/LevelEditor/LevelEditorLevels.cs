@@ -352,7 +352,7 @@ namespace PuzzleCore {
                 levelId.json = UnityEngine.JsonUtility.ToJson (levelId.level, true);
                 File.WriteAllText (GetLevelPath (levelId.newId ?? levelId.id), levelId.json);
                 levelId.level.dirty = false;
-                if (levelId.newId != null && File.Exists (GetLevelPath (levelId.id))) {
+                if (levelId.newId != null && levelId.newId != levelId.id) {
                     var oldFile = GetLevelPath (levelId.id);
                     File.Delete (oldFile);
                     File.Delete (oldFile + ".meta");

@@ -54,6 +54,7 @@ namespace PuzzleCore
             var prefs = PlayerPrefs.GetString(EnginePrefs.EnginePrefsKey);
             enginePrefs = string.IsNullOrEmpty(prefs) ? new EnginePrefs() : JsonUtility.FromJson<EnginePrefs>(prefs);
             eventStreamAction = enginePrefs.recordMode ? EventStreamAction.Record : EventStreamAction.Playback;
+            if (enginePrefs.recordMode) writer = new BinaryWriter(recording = new MemoryStream());
             if (GetComponent<EventSystem>() == null) gameObject.AddComponent<EventSystem>();
             inputModule = GetComponent<EventStreamInputModule>() ?? gameObject.AddComponent<EventStreamInputModule>();
             startEpochTime = epochTime = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;

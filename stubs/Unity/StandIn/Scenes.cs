@@ -57,7 +57,8 @@ namespace UnityEngine.StandIn
             return this;
         }
 
-        /// <summary>The object wired for fields of this name sits in a panel of the given name under its owner.</summary>
+        /// <summary>The object wired for fields of this name sits in a panel of the given name under its owner (in the
+        /// scene, whatever its name).</summary>
         public SceneSpec Nested(string field, string panel)
         {
             nested[field] = panel;
@@ -254,9 +255,10 @@ namespace UnityEngine.StandIn
         static GameObject Child(GameObject owner, string name)
         {
             var go = new GameObject(name, (SceneManagement.SceneManager.SceneData)null);
-            if (building != null && building.nested.TryGetValue(name, out var panel))
-                owner = owner.transform.Find(panel)?.gameObject ?? Child(owner, panel);
-            if (!name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase)) go.transform.SetParentSilently(owner.transform);
+            string panel = null;
+            var inPanel = building != null && building.nested.TryGetValue(name, out panel);
+            if (inPanel) owner = owner.transform.Find(panel)?.gameObject ?? Child(owner, panel);
+            if (inPanel || !name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase)) go.transform.SetParentSilently(owner.transform);
             if (building != null && building.hidden.Contains(name)) go.SetActiveSilently(false);
             return go;
         }
