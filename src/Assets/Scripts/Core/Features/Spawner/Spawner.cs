@@ -65,7 +65,7 @@ namespace PuzzleCore
 
 			e.spriteIndex = 0;
 
-			var spawnerVisual = round.currentLevel.spawnerVisuals.FirstOrDefault(v => v.spawningId == e.spawning.id);
+			var spawnerVisual = round.currentLevel.spawnerVisuals?.FirstOrDefault(v => v.spawningId == e.spawning.id);
 
 			if (spawnerVisual != null)
 			{
