@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using File = System.IO.File;
 using PuzzleCore;
 using Switchcraft.Host;
@@ -15,11 +16,12 @@ namespace Switchcraft.Tests
     {
         string folder => Path.Combine(Application.persistentDataPath, "levels");
 
-        void OpenEditor(string level)
+        void OpenEditor(string level, System.Action arrange = null)
         {
             Directory.CreateDirectory(folder);
             foreach (var file in Directory.GetFiles(Path.Combine(Resources.path, "Levels", "levels")))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            arrange?.Invoke();
             PlayerPrefs.SetString(LevelEditorLevels.LAST_EDITED_LEVEL, Path.Combine(folder, level + ".json"));
             PlayerPrefs.Save();
             Program.Start("LevelEditor");
@@ -32,6 +34,18 @@ namespace Switchcraft.Tests
             Assert.Equal("", Program.Click(name));
             Run(0.1f);
         }
+
+        static void Key(KeyCode key, bool shift = false)
+        {
+            if (shift) Inputs.PressKey(KeyCode.LeftShift);
+            Inputs.PressKey(key);
+            Run(0.05f);
+            Inputs.ReleaseKey(key);
+            Run(0.05f);
+            Inputs.ReleaseKey(KeyCode.LeftShift);
+        }
+
+        Levels List() => JsonUtility.FromJson<Levels>(File.ReadAllText(Path.Combine(folder, "_levellist.json")));
 
         [Fact]
         public void OpensTheLastEditedLevelAndKeepsTheFolderList()
@@ -56,7 +70,7 @@ namespace Switchcraft.Tests
             Click("deleteLvlButton");
 
             Assert.False(File.Exists(Path.Combine(folder, "level3.json")));
-            var list = JsonUtility.FromJson<Levels>(File.ReadAllText(Path.Combine(folder, "_levellist.json")));
+            var list = List();
             Assert.Equal(new[] { "level1", "level2", "level4" }, list.list.ConvertAll(l => l.id));
             Assert.True(list.list[2].active);
             Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
@@ -138,6 +152,126 @@ namespace Switchcraft.Tests
 
             Assert.StartsWith("\t\t\tLevel level = new Level", GUIUtility.systemCopyBuffer);
             Assert.Contains("\" o1 | o1 | o2 | o1 |  o |  o |  o \"", GUIUtility.systemCopyBuffer);
+        }
+
+        [Fact]
+        public void LoadingListsTheFolderLevelsTheListLacksAndDropsTheOnesWithoutAFile()
+        {
+            OpenEditor("level1", () =>
+            {
+                File.Delete(Path.Combine(folder, "level2.json"));
+                File.WriteAllText(Path.Combine(folder, "bonus.json"), Saved("level1").Replace("\"level1\"", "\"bonus\""));
+            });
+
+            Assert.Contains("AlertView/label: Added Levels to List: / bonus", Program.Show());
+            Click("AlertView/okButton");
+            Assert.DoesNotContain("AlertView/label", Program.Show());
+            Click("levelDropdown");
+            var screen = Program.Show();
+            Assert.Contains("Item 1:  2. level3", screen);
+            Assert.Contains("Item 2:  3. bonus", screen);
+            Assert.DoesNotContain("level2", screen);
+        }
+
+        [Fact]
+        public void SavingKeepsAnUnchangedIdsFileAndRefusesAnInvalidLevel()
+        {
+            OpenEditor("level1");
+
+            Click("editLevelIdButton");
+            TextEntry.Submit();
+            Click("saveButton");
+            Assert.True(File.Exists(Path.Combine(folder, "level1.json")));
+            Assert.Contains("level1", List().list.ConvertAll(l => l.id));
+            var saved = Saved("level1");
+            for (int i = 0; i < 6; i++) Click("entryViewTemplate/removeButton");
+            Click("saveButton");
+
+            Assert.Contains("SpawningSet 0 has no entries.", Program.Show());
+            Assert.Equal(saved, Saved("level1"));
+        }
+
+        [Fact]
+        public void BrushesClearTheBoardAndAddRowsAndColumns()
+        {
+            OpenEditor("level3");
+
+            Click("Clear BrushGroup Button/button");
+            Click("BrushGroupPanel/clearBoard");
+            Assert.DoesNotContain(" o ", Program.Show());
+            Click("undoButton");
+            Click("Add Row/Column BrushGroup Button/button");
+            Program.Swap(0, 0, 0, 0);
+            Run(0.1f);
+            Assert.Contains("   0 |   .   .   .   .   .   ." + System.Environment.NewLine, Program.Show());
+            Assert.Contains("   1 |   o   o   o   o   o   o", Program.Show());
+            Click("BrushGroupPanel/next");
+            Program.Swap(0, 2, 0, 2);
+            Run(0.1f);
+
+            Assert.Contains("   2 |   .   o   o   o   o   o   o", Program.Show());
+        }
+
+        [Fact]
+        public void KeysPickBrushesAndUndoOrRedoStrokes()
+        {
+            OpenEditor("level1");
+
+            Key(KeyCode.G);
+            Key(KeyCode.Alpha3);
+            Assert.Contains("BrushGroupPanel/brushName: Gem 3", Program.Show());
+            Key(KeyCode.Alpha0);
+            Assert.Contains("BrushGroupPanel/brushName: Gem ", Program.Show());
+            Assert.DoesNotContain("Gem 3", Program.Show());
+            Key(KeyCode.Alpha2);
+            Program.Swap(0, 0, 0, 0);
+            Run(0.1f);
+            Assert.Contains("   0 |  o2   o", Program.Show());
+            Key(KeyCode.Z);
+            Assert.Contains("   0 |   o   o", Program.Show());
+            Key(KeyCode.Z, shift: true);
+
+            Assert.Contains("   0 |  o2   o", Program.Show());
+        }
+
+        [Fact]
+        public void AutoAmountsCountThePaintedBoardAndASpawningSetInUseStays()
+        {
+            OpenEditor("level1");
+
+            Click("possibleObjectivesDropdown");
+            Click("Item 40: SpreadingField");
+            Click("LevelEditorObjectivesListView/addButton");
+            Assert.Contains("objective SpreadingField None: 0/0", Program.Show());
+            Click("BackgroundField BrushGroup Button/button");
+            Program.Swap(0, 0, 1, 0);
+            Run(0.1f);
+            Assert.Contains("objective SpreadingField None: 0/2", Program.Show());
+            Click("SpawningSetsEditorView/removeButton");
+
+            Assert.Contains("Grid contains spawner that use this spawning set.", Program.Show());
+            Assert.Contains("dropdown/Label: SpawningSet 0", Program.Show());
+        }
+
+        [Fact]
+        public void CommentsAreKeptPerLevelBesideTheLevels()
+        {
+            OpenEditor("level2");
+
+            Click("commentLevelPanel");
+            Click("commentInput");
+            TextEntry.Type("Too hard");
+            Click("commentEditView/saveButton");
+            Click("nextLevelButton");
+            Click("commentLevelPanel");
+            Assert.Equal("", Object.FindObjectOfType<CommentLevelEditView>().commentInput.text);
+            Click("commentEditView/closeButton");
+            Click("previousLevelButton");
+            Click("commentLevelPanel");
+
+            Assert.Equal("Too hard", Object.FindObjectOfType<CommentLevelEditView>().commentInput.text);
+            var comments = JsonUtility.FromJson<LevelCommentList>(File.ReadAllText(Path.Combine(folder, "levelcomments.json")));
+            Assert.Equal("level2", comments.levels.Single().id);
         }
     }
 }

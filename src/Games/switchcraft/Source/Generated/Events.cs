@@ -717,6 +717,7 @@ namespace PuzzleCore
 		{
 			hiddenShape.OnLevelEditorPaintEnded ();
 			undoRedoBrushes.OnLevelEditorPaintEnded ();
+			levelEditor.OnLevelEditorPaintedEnded ();
 		}
 
 		public virtual void AppendBoardPadding (RectOffset rectOffset)

@@ -222,6 +222,7 @@ namespace PuzzleCore
             }
 
             brushGroup.index = currentIndex;
+            FinishPainting();
         }
 
         void HandleFadeOtherSortingLayers(bool value)
@@ -352,7 +353,7 @@ namespace PuzzleCore
 
             var selectedIndex = TryGetSelectedIndex();
 
-            if (selectedIndex > 0 && selectedIndex < brushGroup.brushes.Count)
+            if (selectedIndex >= 0 && selectedIndex < brushGroup.brushes.Count)
             {
                 brushGroup.index = selectedIndex;
                 UpdateBrush();
