@@ -25,6 +25,7 @@ namespace Switchcraft.Host
         const string Help = @"commands:
   click <object name>      tap a button (or anything that takes a tap) by its object's name
   swap <x1> <y1> <x2> <y2> drag a gem from one board cell to its neighbour (x from the left, y from the bottom)
+  drag <object> <x> <y> <x> <y>...  drag a finger over an object through screen points
   type <text>              type into the focused text field;  submit  presses enter
   wait <seconds>           let the game run
   pause / resume           the app goes to the background and comes back
@@ -50,6 +51,10 @@ namespace Switchcraft.Host
                 switch (words[0])
                 {
                     case "click": Console.WriteLine(Click(rest)); Run(SettleSeconds); break;
+                    case "drag" when words.Length >= 6 && words.Length % 2 == 0:
+                        Console.WriteLine(Drag(words[1], Enumerable.Range(0, words.Length / 2 - 1).Select(i => new Vector2(float.Parse(words[2 + 2 * i]), float.Parse(words[3 + 2 * i]))).ToArray()));
+                        Run(SettleSeconds);
+                        break;
                     case "swap" when words.Length == 5: Console.WriteLine(Swap(words.Skip(1).Select(int.Parse).ToArray())); Run(SettleSeconds); break;
                     case "type": TextEntry.Type(rest); Run(SettleSeconds); break;
                     case "submit": TextEntry.Submit(); Run(SettleSeconds); break;
@@ -82,8 +87,7 @@ namespace Switchcraft.Host
         /// sends them to the object under the finger. Nothing reaches the game while it blocks input.</summary>
         public static string Click(string name)
         {
-            var target = ActiveObjects().Where(g => Path(g) == name || Path(g).EndsWith("/" + name) || g.name == name)
-                .OrderByDescending(g => ExecuteEvents.GetEventHandler<IPointerClickHandler>(g) != null).FirstOrDefault();
+            var target = Find<IPointerClickHandler>(name);
             if (target == null) return "nothing named '" + name + "' is on the screen";
             if (BlockInputEngine.IsAnyBlockInputEngineLocked()) return "input is blocked";
             var pointer = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
@@ -94,6 +98,30 @@ namespace Switchcraft.Host
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerExitHandler);
             return "";
         }
+
+        /// <summary>A finger drags over the named object through the given screen points: down, begin drag, a drag
+        /// at each further point (one frame each), end drag and up, as Unity's touch input sends them.</summary>
+        public static string Drag(string name, params Vector2[] points)
+        {
+            var target = Find<IDragHandler>(name);
+            if (target == null) return "nothing named '" + name + "' is on the screen";
+            var pointer = new PointerEventData(EventSystem.current) { position = points[0] };
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.beginDragHandler);
+            foreach (var point in points.Skip(1))
+            {
+                pointer.position = point;
+                ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.dragHandler);
+                Run(FrameLength);
+            }
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.endDragHandler);
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerUpHandler);
+            return "";
+        }
+
+        static GameObject Find<THandler>(string name) where THandler : IEventSystemHandler =>
+            ActiveObjects().Where(g => Path(g) == name || Path(g).EndsWith("/" + name) || g.name == name)
+                .OrderByDescending(g => ExecuteEvents.GetEventHandler<THandler>(g) != null).FirstOrDefault();
 
         /// <summary>A finger drags from one board cell to another, as the board's camera sees them.</summary>
         public static string Swap(params int[] cells)

@@ -4,6 +4,7 @@
 using alsanor.switchcraft;
 using alsanor.switchcraft.application;
 using alsanor.switchcraft.applicationlauncher;
+using alsanor.switchcraft.experimental;
 using alsanor.switchcraft.gameplay;
 using alsanor.switchcraft.hub;
 using alsanor.spiritbubbles;
@@ -12,6 +13,7 @@ using PuzzleCore;
 using PuzzleCore.switchcraft;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace Switchcraft.Host
 {
@@ -64,7 +66,8 @@ namespace Switchcraft.Host
                 .Hidden("commentEditView", "tooltip", "template", "ToggleButton", "verticalGroupTemplate", "verticalGroupWithLabelAndButtonTemplate", "horizontalLayoutGroup",
                     "dropdownTemplate", "dropdownWithImageTemplate", "inputFieldTemplate", "buttonTemplate", "toggleTemplate", "labelTemplate",
                     "imageTemplate");
-            Scenes.Register("DrawSymbolTestScene").Root(typeof(alsanor.switchcraft.experimental.DrawSymbolTestScene));
+            Scenes.Register("DrawSymbolTestScene").Root(null, typeof(DrawSymbolTestScene), typeof(Canvas)).Adds("targetPanel", typeof(Image));
+            foreach (var color in new[] { "White", "Red", "Blue" }) Prefabs.Register("DrawSymbolTestScene/" + color).Root(typeof(PaintColor));
             Prefabs.Register("Engine").Root(typeof(Engine));
             // Entity views the puzzle core loads by path, and the prefabs the level editor's view config points to.
             foreach (var path in new[] { "Entities/Gem", "Entities/LineGemH", "Entities/LineGemV", "Entities/XBombGem", "Entities/HiddenShape",

@@ -22,7 +22,7 @@ namespace UnityEngine.StandIn
         }
 
         internal readonly List<Entry> roots = new List<Entry>();
-        internal readonly Dictionary<string, Type[]> held = new Dictionary<string, Type[]>();
+        internal readonly Dictionary<string, Type[]> held = new Dictionary<string, Type[]>(), added = new Dictionary<string, Type[]>();
         internal readonly HashSet<string> hidden = new HashSet<string>();
         internal readonly Dictionary<string, string> nested = new Dictionary<string, string>();
 
@@ -54,6 +54,13 @@ namespace UnityEngine.StandIn
         public SceneSpec Holds(string field, params Type[] childTypes)
         {
             held[field] = childTypes;
+            return this;
+        }
+
+        /// <summary>The object wired for fields of this name also holds these scripts.</summary>
+        public SceneSpec Adds(string field, params Type[] types)
+        {
+            added[field] = types;
             return this;
         }
 
@@ -221,6 +228,8 @@ namespace UnityEngine.StandIn
                 if (t.IsAbstract) return null;
                 var child = Child(owner, fieldName);
                 var c = child.AddComponentSilently(t);
+                if (building != null && building.added.TryGetValue(fieldName, out var addedTypes))
+                    foreach (var at in addedTypes) child.AddComponentSilently(at);
                 if (typeof(Transform).IsAssignableFrom(t)) return c;
                 if (t == typeof(MeshFilter)) child.AddComponentSilently(typeof(MeshRenderer));
                 if (c is TMPro.TMP_Dropdown dropdown)
