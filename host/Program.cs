@@ -38,7 +38,7 @@ namespace Switchcraft.Host
             for (int i = 0; i < args.Length - 1; i++)
                 if (args[i] == "--scene") scene = args[i + 1];
 
-            Application.persistentDataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Switchcraft");
+            Application.persistentDataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Switchcraft");
             Start(scene);
             Console.WriteLine(Show());
 

@@ -11,6 +11,7 @@ using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.application;
 using PuzzleCore;
 using PuzzleCore.switchcraft;
+using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -56,11 +57,11 @@ namespace Switchcraft.Host
                 .Child(typeof(LevelEditorBoosterListView))
                 .Child(typeof(AlertView), active: false).Calls("okButton", nameof(AlertView.Hide))
                 .Root(typeof(LevelEditorBoardView), Injectable)
-                .Holds("ToggleButton", typeof(UnityEngine.UI.Text))
-                .Holds("verticalGroupWithLabelAndButtonTemplate", typeof(TMPro.TextMeshProUGUI), typeof(UnityEngine.UI.Button))
-                .Holds("buttonTemplate", typeof(TMPro.TextMeshProUGUI))
-                .Holds("toggleTemplate", typeof(TMPro.TextMeshProUGUI))
-                .Holds("deleteLvlButton", typeof(UnityEngine.UI.Image))
+                .Holds("ToggleButton", typeof(Text))
+                .Holds("verticalGroupWithLabelAndButtonTemplate", typeof(TextMeshProUGUI), typeof(Button))
+                .Holds("buttonTemplate", typeof(TextMeshProUGUI))
+                .Holds("toggleTemplate", typeof(TextMeshProUGUI))
+                .Holds("deleteLvlButton", typeof(Image))
                 .Nested("commentTooltipLabel", "tooltip")
                 .Nested("prefab", "objectiveTemplates")
                 .Hidden("commentEditView", "tooltip", "template", "ToggleButton", "verticalGroupTemplate", "verticalGroupWithLabelAndButtonTemplate", "horizontalLayoutGroup",
@@ -82,8 +83,7 @@ namespace Switchcraft.Host
             foreach (var path in new[] { "Entities/SpreadingField", "Entities/BombGem", "Entities/SwappableObjectiveRemover", "Entities/Gold",
                 "Entities/Box", "Entities/GoldBox", "Entities/TransparentBox", "Entities/Granite", "Entities/Dirt", "Entities/Chain",
                 "Entities/DirtWithItem", "Entities/SwappableTricklingBlocker", "Entities/MultiTileBlocker", "Entities/DropItemRadiusTarget",
-                "Entities/DropItemRadiusMovingTarget",
-                "LevelEditor/Spawner", "LevelEditor/FluidSpawnerReceiver", "LevelEditor/EmptyField" })
+                "Entities/DropItemRadiusMovingTarget", "LevelEditor/Spawner", "LevelEditor/FluidSpawnerReceiver", "LevelEditor/EmptyField" })
                 Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteRenderer));
         }
     }

@@ -4,7 +4,6 @@ using File = System.IO.File;
 using PuzzleCore;
 using Switchcraft.Host;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -125,10 +124,9 @@ namespace Switchcraft.Tests
             Assert.StartsWith("  X |  X |    |", level.preGameBoosters.invalidPositions[level.height - 1]);
         }
 
-        [Fact]
-        public void PlayTestsTheLevelInPlaceAndExportsItsUnitTest()
+        /// <summary>Paints red, red, yellow, red on the bottom row: swapping its last two cells makes a match.</summary>
+        void PaintAMatchInOneSwap()
         {
-            OpenEditor("level1");
             Click("Gem BrushGroup Button/button");
             Click("BrushGroupPanel/next");
             Program.Swap(0, 0, 1, 0);
@@ -136,6 +134,13 @@ namespace Switchcraft.Tests
             Click("BrushGroupPanel/next");
             Program.Swap(2, 0, 2, 0);
             Run(0.1f);
+        }
+
+        [Fact]
+        public void PlayTestsTheLevelInPlaceAndExportsItsUnitTest()
+        {
+            OpenEditor("level1");
+            PaintAMatchInOneSwap();
 
             Click("playButton");
             Run(1f);
@@ -272,6 +277,43 @@ namespace Switchcraft.Tests
             Assert.Equal("Too hard", Object.FindObjectOfType<CommentLevelEditView>().commentInput.text);
             var comments = JsonUtility.FromJson<LevelCommentList>(File.ReadAllText(Path.Combine(folder, "levelcomments.json")));
             Assert.Equal("level2", comments.levels.Single().id);
+        }
+
+        [Fact]
+        public void AWonPlayTestShowsTheMovesLeftAndReturnsToEditing()
+        {
+            OpenEditor("level1");
+            PaintAMatchInOneSwap();
+            Click("prefab/inputField");
+            TextEntry.Type("3");
+            TextEntry.Submit();
+
+            Click("playButton");
+            Run(1f);
+            Program.Swap(2, 0, 3, 0);
+            Run(5f);
+
+            var screen = Program.Show();
+            Assert.Contains("AlertView/label: Level won! / Moves Left: 19", screen);
+            Assert.Contains("[LevelEditorActions/playButton]", screen);
+            Assert.Contains("   0 |  o1  o1  o2  o1   o", screen);
+        }
+
+        [Fact]
+        public void WithoutAFolderTheEditorSavesIntoTheConfigLevelsFolderOnceItExists()
+        {
+            Program.Start("LevelEditor");
+            var levels = Path.Combine(Application.persistentDataPath, "Config", "levels");
+
+            Assert.Contains("levelDropdown/Label:  1. _1", Program.Show());
+            Click("saveButton");
+            Assert.False(Directory.Exists(levels));
+            Assert.False(File.Exists(LevelEditorLevels.LEVEL_LIST_NAME));
+            Directory.CreateDirectory(levels);
+            Click("saveButton");
+
+            Assert.True(File.Exists(Path.Combine(levels, "_1.json")));
+            Assert.Equal(Path.Combine(levels, "_1.json"), PlayerPrefs.GetString(LevelEditorLevels.LAST_EDITED_LEVEL));
         }
     }
 }

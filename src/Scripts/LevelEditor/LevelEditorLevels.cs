@@ -299,7 +299,7 @@ namespace PuzzleCore {
                 return;
             }
             Coroutines.Start (Save (currentLevelId)
-                .ContinueWith (() => SaveLevelsList (levels, ListLocation))
+                .ContinueWith (saved => { if (saved) SaveLevelsList (levels, ListLocation); })
                 .ContinueWith (() => LastEditedLevel = GetLevelPath (CurrentLevel.id))
                 .ContinueWith (() => UpdateLevelDropdown ()));
         }
