@@ -4,13 +4,17 @@
 using alsanor.switchcraft;
 using alsanor.switchcraft.application;
 using alsanor.switchcraft.applicationlauncher;
+using alsanor.switchcraft.experimental;
 using alsanor.switchcraft.gameplay;
 using alsanor.switchcraft.hub;
 using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.application;
 using PuzzleCore;
 using PuzzleCore.switchcraft;
+using TMPro;
+using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace Switchcraft.Host
 {
@@ -38,9 +42,49 @@ namespace Switchcraft.Host
             Scenes.Register("ForceUpdate").Root(typeof(ForceUpdateRoot));
             Scenes.Register("ErrorOverlay").Root(typeof(ErrorOverlay));
             Scenes.Register("Empty");
-            Scenes.Register("LevelEditor").Root(typeof(LevelEditorContext), Injectable);
-            Scenes.Register("DrawSymbolTestScene").Root(typeof(alsanor.switchcraft.experimental.DrawSymbolTestScene));
+            Scenes.Register("LevelEditor")
+                .Root(typeof(CreateEngine))
+                .Root(typeof(LevelEditorContext), Injectable)
+                .Root(typeof(LevelEditorViewConfig), Injectable)
+                .Root(Injectable, typeof(CanvasView), typeof(Canvas))
+                .Child(typeof(LevelEditorActions))
+                .Child(typeof(Brushes))
+                .Child(typeof(BrushGroupPanel))
+                .Child(typeof(LevelEditorObjectivesListView))
+                .Child(typeof(LevelEditorAdditionalConfigView))
+                .Child(typeof(SpawningSetsEditorView))
+                .Child(typeof(LevelEditorMovesView))
+                .Child(typeof(LevelEditorBoosterListView))
+                .Child(typeof(AlertView), active: false).Calls("okButton", nameof(AlertView.Hide))
+                .Root(typeof(LevelEditorBoardView), Injectable)
+                .Holds("ToggleButton", typeof(Text))
+                .Holds("verticalGroupWithLabelAndButtonTemplate", typeof(TextMeshProUGUI), typeof(Button))
+                .Holds("buttonTemplate", typeof(TextMeshProUGUI))
+                .Holds("toggleTemplate", typeof(TextMeshProUGUI))
+                .Holds("deleteLvlButton", typeof(Image))
+                .Nested("commentTooltipLabel", "tooltip")
+                .Nested("prefab", "objectiveTemplates")
+                .Hidden("commentEditView", "tooltip", "template", "ToggleButton", "verticalGroupTemplate", "verticalGroupWithLabelAndButtonTemplate", "horizontalLayoutGroup",
+                    "dropdownTemplate", "dropdownWithImageTemplate", "inputFieldTemplate", "buttonTemplate", "toggleTemplate", "labelTemplate",
+                    "imageTemplate");
+            Scenes.Register("DrawSymbolTestScene").Root(null, typeof(DrawSymbolTestScene), typeof(Canvas)).Adds("targetPanel", typeof(Image));
+            foreach (var color in new[] { "White", "Red", "Blue" }) Prefabs.Register("DrawSymbolTestScene/" + color).Root(typeof(PaintColor));
             Prefabs.Register("Engine").Root(typeof(Engine));
+            // Entity views the puzzle core loads by path, and the prefabs the level editor's view config points to.
+            foreach (var path in new[] { "Entities/Gem", "Entities/LineGemH", "Entities/LineGemV", "Entities/XBombGem", "Entities/HiddenShape",
+                "Entities/ColorReplacer", "LevelEditor/ReshuffleControl", "LevelEditor/ColorBox", "LevelEditor/DropItem",
+                "LevelEditor/FreeMoveGem", "LevelEditor/SpawnerVisual" })
+                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteView), typeof(SpriteRenderer));
+            foreach (var path in new[] { "Entities/GemGrowerGem1", "Entities/GemGrowerGem2", "Entities/GemGrowerGem3", "Entities/GemGrowerGem4",
+                "Entities/GemGrowerGem5", "Entities/GemGrowerGem6", "LevelEditor/BackgroundField", "LevelEditor/Dirt", "LevelEditor/StaticBlocker", "LevelEditor/StrongStaticBlocker" })
+                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(HitpointsView), typeof(SpriteRenderer));
+            Prefabs.Register("LevelEditor/BoosterSelected").Root(typeof(BoosterView));
+            Prefabs.Register("LevelEditor/BoosterUnselected").Root(typeof(BoosterView));
+            foreach (var path in new[] { "Entities/SpreadingField", "Entities/BombGem", "Entities/SwappableObjectiveRemover", "Entities/Gold",
+                "Entities/Box", "Entities/GoldBox", "Entities/TransparentBox", "Entities/Granite", "Entities/Dirt", "Entities/Chain",
+                "Entities/DirtWithItem", "Entities/SwappableTricklingBlocker", "Entities/MultiTileBlocker", "Entities/DropItemRadiusTarget",
+                "Entities/DropItemRadiusMovingTarget", "LevelEditor/Spawner", "LevelEditor/FluidSpawnerReceiver", "LevelEditor/EmptyField" })
+                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteRenderer));
         }
     }
 }

@@ -299,7 +299,7 @@ namespace PuzzleCore {
                 return;
             }
             Coroutines.Start (Save (currentLevelId)
-                .ContinueWith (() => SaveLevelsList (levels, ListLocation))
+                .ContinueWith (saved => { if (saved) SaveLevelsList (levels, ListLocation); })
                 .ContinueWith (() => LastEditedLevel = GetLevelPath (CurrentLevel.id))
                 .ContinueWith (() => UpdateLevelDropdown ()));
         }
@@ -352,7 +352,7 @@ namespace PuzzleCore {
                 levelId.json = UnityEngine.JsonUtility.ToJson (levelId.level, true);
                 File.WriteAllText (GetLevelPath (levelId.newId ?? levelId.id), levelId.json);
                 levelId.level.dirty = false;
-                if (levelId.newId != null && File.Exists (GetLevelPath (levelId.id))) {
+                if (levelId.newId != null && levelId.newId != levelId.id) {
                     var oldFile = GetLevelPath (levelId.id);
                     File.Delete (oldFile);
                     File.Delete (oldFile + ".meta");

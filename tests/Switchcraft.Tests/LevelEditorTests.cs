@@ -1,0 +1,319 @@
+using System.IO;
+using System.Linq;
+using File = System.IO.File;
+using PuzzleCore;
+using Switchcraft.Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Switchcraft.Tests
+{
+    /// <summary>E1-E4: the level editor, started from its own scene on a copy of the game's levels folder (the
+    /// folder of the last edited level, as the editor keeps it in PlayerPrefs).</summary>
+    public class LevelEditorTests : Player
+    {
+        string folder => Path.Combine(Application.persistentDataPath, "levels");
+
+        void OpenEditor(string level, System.Action arrange = null)
+        {
+            Directory.CreateDirectory(folder);
+            foreach (var file in Directory.GetFiles(Path.Combine(Resources.path, "Levels", "levels")))
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            arrange?.Invoke();
+            PlayerPrefs.SetString(LevelEditorLevels.LAST_EDITED_LEVEL, Path.Combine(folder, level + ".json"));
+            PlayerPrefs.Save();
+            Program.Start("LevelEditor");
+        }
+
+        string Saved(string id) => File.ReadAllText(Path.Combine(folder, id + ".json"));
+
+        void Click(string name)
+        {
+            Assert.Equal("", Program.Click(name));
+            Run(0.1f);
+        }
+
+        static void Key(KeyCode key, bool shift = false)
+        {
+            if (shift) Inputs.PressKey(KeyCode.LeftShift);
+            Inputs.PressKey(key);
+            Run(0.05f);
+            Inputs.ReleaseKey(key);
+            Run(0.05f);
+            Inputs.ReleaseKey(KeyCode.LeftShift);
+        }
+
+        Levels List() => JsonUtility.FromJson<Levels>(File.ReadAllText(Path.Combine(folder, "_levellist.json")));
+
+        [Fact]
+        public void OpensTheLastEditedLevelAndKeepsTheFolderList()
+        {
+            OpenEditor("level2");
+
+            Assert.Contains("levelDropdown/Label:  2. level2", Program.Show());
+            Assert.Contains("objective Gem Blue: 0/15", Program.Show());
+            Click("nextLevelButton");
+            Assert.Contains("levelDropdown/Label:  3. level3", Program.Show());
+            Click("duplicateLevelButton");
+            Click("editLevelIdButton");
+            TextEntry.Type("level4");
+            TextEntry.Submit();
+            Click("activeToggle");
+            Click("saveButton");
+            Assert.Contains("levelDropdown/Label:  4. level4", Program.Show());
+            Assert.Contains("\"id\": \"level4\"", Saved("level4"));
+            Click("previousLevelButton");
+            Click("deleteLvlButton");
+            Assert.True(File.Exists(Path.Combine(folder, "level3.json")));
+            Click("deleteLvlButton");
+
+            Assert.False(File.Exists(Path.Combine(folder, "level3.json")));
+            var list = List();
+            Assert.Equal(new[] { "level1", "level2", "level4" }, list.list.ConvertAll(l => l.id));
+            Assert.True(list.list[2].active);
+            Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
+        public void PaintsAStrokeOnTheBoardAndUndoesAndRedoesIt()
+        {
+            OpenEditor("level1");
+
+            Click("Gem BrushGroup Button/button");
+            Click("BrushGroupPanel/next");
+            Click("BrushGroupPanel/next");
+            Click("BrushGroupPanel/next");
+            Assert.Contains("BrushGroupPanel/brushName: Gem 3", Program.Show());
+            Program.Swap(0, 0, 1, 0);
+            Run(0.1f);
+            Assert.Contains("   0 |  o3  o3   o   o", Program.Show());
+            Click("undoButton");
+            Assert.Contains("   0 |   o   o   o   o", Program.Show());
+            Click("redoButton");
+            Assert.Contains("   0 |  o3  o3   o   o", Program.Show());
+            Click("saveButton");
+
+            Assert.Contains("\" o3 | o3 |  o |  o |  o |  o |  o \"", Saved("level1"));
+        }
+
+        [Fact]
+        public void LevelSettingsGoIntoTheSavedLevel()
+        {
+            OpenEditor("level1");
+
+            Click("LevelEditorMovesView/input");
+            TextEntry.Type("12");
+            TextEntry.Submit();
+            Click("possibleObjectivesDropdown");
+            Click("Item 0: BackgroundField");
+            Click("LevelEditorObjectivesListView/addButton");
+            Click("SpawningSetsEditorView/addButton");
+            Click("verticalGroupWithLabelAndButtonTemplate/dropdownTemplate");
+            Click("Item 1: FluidTrickling");
+            Click("PreGameBooster BrushGroup Button/button");
+            Program.Swap(0, 0, 1, 0);
+            Run(0.1f);
+            Click("saveButton");
+
+            var level = JsonUtility.FromJson<Level>(Saved("level1"));
+            Assert.Equal(12, level.moves);
+            Assert.Equal("BackgroundField", level.objectives[1].type);
+            Assert.Equal(new[] { 0, 1 }, level.spawningSets.ConvertAll(set => set.id));
+            Assert.True(level.features.fluidTrickling);
+            Assert.StartsWith("  X |  X |    |", level.preGameBoosters.invalidPositions[level.height - 1]);
+        }
+
+        /// <summary>Paints red, red, yellow, red on the bottom row: swapping its last two cells makes a match.</summary>
+        void PaintAMatchInOneSwap()
+        {
+            Click("Gem BrushGroup Button/button");
+            Click("BrushGroupPanel/next");
+            Program.Swap(0, 0, 1, 0);
+            Program.Swap(3, 0, 3, 0);
+            Click("BrushGroupPanel/next");
+            Program.Swap(2, 0, 2, 0);
+            Run(0.1f);
+        }
+
+        [Fact]
+        public void PlayTestsTheLevelInPlaceAndExportsItsUnitTest()
+        {
+            OpenEditor("level1");
+            PaintAMatchInOneSwap();
+
+            Click("playButton");
+            Run(1f);
+            Program.Swap(2, 0, 3, 0);
+            Run(3f);
+            Assert.Contains("board, moves left 19", Program.Show());
+            Assert.DoesNotContain("objective Gem Red: 0/12", Program.Show());
+            Click("editButton");
+            Assert.Contains("   0 |  o1  o1  o2  o1   o", Program.Show());
+            Click("createUnitTestButton");
+            Assert.Contains("public class Level_level1_Test : TestFixture", GUIUtility.systemCopyBuffer);
+            Assert.Contains("yield return Swap(2, 0, 3, 0);", GUIUtility.systemCopyBuffer);
+            Click("copyCodeToClipboardButton");
+
+            Assert.StartsWith("\t\t\tLevel level = new Level", GUIUtility.systemCopyBuffer);
+            Assert.Contains("\" o1 | o1 | o2 | o1 |  o |  o |  o \"", GUIUtility.systemCopyBuffer);
+        }
+
+        [Fact]
+        public void LoadingListsTheFolderLevelsTheListLacksAndDropsTheOnesWithoutAFile()
+        {
+            OpenEditor("level1", () =>
+            {
+                File.Delete(Path.Combine(folder, "level2.json"));
+                File.WriteAllText(Path.Combine(folder, "bonus.json"), Saved("level1").Replace("\"level1\"", "\"bonus\""));
+            });
+
+            Assert.Contains("AlertView/label: Added Levels to List: / bonus", Program.Show());
+            Click("AlertView/okButton");
+            Assert.DoesNotContain("AlertView/label", Program.Show());
+            Click("levelDropdown");
+            var screen = Program.Show();
+            Assert.Contains("Item 1:  2. level3", screen);
+            Assert.Contains("Item 2:  3. bonus", screen);
+            Assert.DoesNotContain("level2", screen);
+        }
+
+        [Fact]
+        public void SavingKeepsAnUnchangedIdsFileAndRefusesAnInvalidLevel()
+        {
+            OpenEditor("level1");
+
+            Click("editLevelIdButton");
+            TextEntry.Submit();
+            Click("saveButton");
+            Assert.True(File.Exists(Path.Combine(folder, "level1.json")));
+            Assert.Contains("level1", List().list.ConvertAll(l => l.id));
+            var saved = Saved("level1");
+            for (int i = 0; i < 6; i++) Click("entryViewTemplate/removeButton");
+            Click("saveButton");
+
+            Assert.Contains("SpawningSet 0 has no entries.", Program.Show());
+            Assert.Equal(saved, Saved("level1"));
+        }
+
+        [Fact]
+        public void BrushesClearTheBoardAndAddRowsAndColumns()
+        {
+            OpenEditor("level3");
+
+            Click("Clear BrushGroup Button/button");
+            Click("BrushGroupPanel/clearBoard");
+            Assert.DoesNotContain(" o ", Program.Show());
+            Click("undoButton");
+            Click("Add Row/Column BrushGroup Button/button");
+            Program.Swap(0, 0, 0, 0);
+            Run(0.1f);
+            Assert.Contains("   0 |   .   .   .   .   .   ." + System.Environment.NewLine, Program.Show());
+            Assert.Contains("   1 |   o   o   o   o   o   o", Program.Show());
+            Click("BrushGroupPanel/next");
+            Program.Swap(0, 2, 0, 2);
+            Run(0.1f);
+
+            Assert.Contains("   2 |   .   o   o   o   o   o   o", Program.Show());
+        }
+
+        [Fact]
+        public void KeysPickBrushesAndUndoOrRedoStrokes()
+        {
+            OpenEditor("level1");
+
+            Key(KeyCode.G);
+            Key(KeyCode.Alpha3);
+            Assert.Contains("BrushGroupPanel/brushName: Gem 3", Program.Show());
+            Key(KeyCode.Alpha0);
+            Assert.Contains("BrushGroupPanel/brushName: Gem ", Program.Show());
+            Assert.DoesNotContain("Gem 3", Program.Show());
+            Key(KeyCode.Alpha2);
+            Program.Swap(0, 0, 0, 0);
+            Run(0.1f);
+            Assert.Contains("   0 |  o2   o", Program.Show());
+            Key(KeyCode.Z);
+            Assert.Contains("   0 |   o   o", Program.Show());
+            Key(KeyCode.Z, shift: true);
+
+            Assert.Contains("   0 |  o2   o", Program.Show());
+        }
+
+        [Fact]
+        public void AutoAmountsCountThePaintedBoardAndASpawningSetInUseStays()
+        {
+            OpenEditor("level1");
+
+            Click("possibleObjectivesDropdown");
+            Click("Item 40: SpreadingField");
+            Click("LevelEditorObjectivesListView/addButton");
+            Assert.Contains("objective SpreadingField None: 0/0", Program.Show());
+            Click("BackgroundField BrushGroup Button/button");
+            Program.Swap(0, 0, 1, 0);
+            Run(0.1f);
+            Assert.Contains("objective SpreadingField None: 0/2", Program.Show());
+            Click("SpawningSetsEditorView/removeButton");
+
+            Assert.Contains("Grid contains spawner that use this spawning set.", Program.Show());
+            Assert.Contains("dropdown/Label: SpawningSet 0", Program.Show());
+        }
+
+        [Fact]
+        public void CommentsAreKeptPerLevelBesideTheLevels()
+        {
+            OpenEditor("level2");
+
+            Click("commentLevelPanel");
+            Click("commentInput");
+            TextEntry.Type("Too hard");
+            Click("commentEditView/saveButton");
+            Click("nextLevelButton");
+            Click("commentLevelPanel");
+            Assert.Equal("", Object.FindObjectOfType<CommentLevelEditView>().commentInput.text);
+            Click("commentEditView/closeButton");
+            Click("previousLevelButton");
+            Click("commentLevelPanel");
+
+            Assert.Equal("Too hard", Object.FindObjectOfType<CommentLevelEditView>().commentInput.text);
+            var comments = JsonUtility.FromJson<LevelCommentList>(File.ReadAllText(Path.Combine(folder, "levelcomments.json")));
+            Assert.Equal("level2", comments.levels.Single().id);
+        }
+
+        [Fact]
+        public void AWonPlayTestShowsTheMovesLeftAndReturnsToEditing()
+        {
+            OpenEditor("level1");
+            PaintAMatchInOneSwap();
+            Click("prefab/inputField");
+            TextEntry.Type("3");
+            TextEntry.Submit();
+
+            Click("playButton");
+            Run(1f);
+            Program.Swap(2, 0, 3, 0);
+            Run(5f);
+
+            var screen = Program.Show();
+            Assert.Contains("AlertView/label: Level won! / Moves Left: 19", screen);
+            Assert.Contains("[LevelEditorActions/playButton]", screen);
+            Assert.Contains("   0 |  o1  o1  o2  o1   o", screen);
+        }
+
+        [Fact]
+        public void WithoutAFolderTheEditorSavesIntoTheConfigLevelsFolderOnceItExists()
+        {
+            Program.Start("LevelEditor");
+            var levels = Path.Combine(Application.persistentDataPath, "Config", "levels");
+
+            Assert.Contains("levelDropdown/Label:  1. _1", Program.Show());
+            Click("saveButton");
+            Assert.False(Directory.Exists(levels));
+            Assert.False(File.Exists(LevelEditorLevels.LEVEL_LIST_NAME));
+            Directory.CreateDirectory(levels);
+            Click("saveButton");
+
+            Assert.True(File.Exists(Path.Combine(levels, "_1.json")));
+            Assert.Equal(Path.Combine(levels, "_1.json"), PlayerPrefs.GetString(LevelEditorLevels.LAST_EDITED_LEVEL));
+        }
+    }
+}
