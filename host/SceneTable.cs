@@ -23,8 +23,8 @@ namespace Switchcraft.Host
         {
             Scenes.Register(Launcher).Root(typeof(DontEverDestroyServices)).Root(typeof(StartApplication)).Root(typeof(CoroutineRunner));
             Scenes.Register("Loading").Root(typeof(LoadingRoot));
-            Scenes.Register("Application").Root(typeof(ApplicationContextBootstrap));
-            Scenes.Register("Hub").Root(typeof(HubContextBootstrap)).Root(typeof(HubRoot)).Root(typeof(HubUIRoot));
+            Scenes.Register("Application").Root(null, typeof(ApplicationRoot), typeof(ApplicationContextBootstrap));
+            Scenes.Register("Hub").Root(typeof(HubContextBootstrap)).Root(typeof(HubRoot)).Root(typeof(HubUIRoot)).Root(typeof(SpiritBubblesEventSystem));
             Scenes.Register("Gameplay")
                 .Root(typeof(GameplayContextBootstrap))
                 .Root(typeof(GameplayRoot), Injectable)
