@@ -91,7 +91,14 @@ namespace Alsanor.Services.ErrorAnalytics
                 stackTrace = stackTrace ?? string.Empty, breadcrumbs = new List<string>(breadcrumbs),
                 meta = new Dictionary<string, object> { { "environment", environmentId }, { "device_id", deviceId }, { "sbs_user_id", sbsUserId } },
             };
-            updater?.UpdateParsedException(report);
+            try
+            {
+                updater?.UpdateParsedException(report);
+            }
+            catch (Exception)
+            {
+                // A failing updater leaves the report as it was: the report is still sent.
+            }
             reports.Add(report);
             return report;
         }
