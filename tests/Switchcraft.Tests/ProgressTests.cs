@@ -10,9 +10,16 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>The player's progress as the game keeps it: in the local store (and its PlayerPrefs backup).</summary>
-    static class Progress
+    /// <summary>The player's progress as the game keeps it (the local store and its PlayerPrefs backup), and taps.</summary>
+    static class App
     {
+        /// <summary>Taps the named object and lets the game settle, as the host does.</summary>
+        public static void Tap(string name)
+        {
+            Assert.Equal("", Program.Click(name));
+            Program.Run(0.5f);
+        }
+
         /// <summary>Stores a player past the intro, with the journal open, changed as given.</summary>
         public static void Store(Action<UserProgress> change = null) => new SbsLocalStorage(false).Save("user_progress", New(change).ToFormatVersionedData());
 
@@ -38,11 +45,11 @@ namespace Switchcraft.Tests
         public void ANewPlayersProgressIsSavedAndTheNextStartLoadsIt()
         {
             Program.Start(SceneTable.Launcher);
-            Assert.Equal(3500, Progress.Saved().coins);
-            Assert.Equal(5, Progress.Backup().lives.amount);
+            Assert.Equal(3500, App.Saved().coins);
+            Assert.Equal(5, App.Backup().lives.amount);
 
             Restart();
-            Progress.Store(p => p.coins = 1234);
+            App.Store(p => p.coins = 1234);
             Program.Start(SceneTable.Launcher);
 
             Assert.Contains("coinsPanel/amountLabel: 1234", Program.Show());
@@ -52,14 +59,14 @@ namespace Switchcraft.Tests
         [Fact]
         public void WithoutTheLocalStoreTheBackupIsLoadedAndStoredAgain()
         {
-            PlayerPrefs.SetString("PPBACKUP_user_progress", FormatVersionedData.Serialize(Progress.New(p => p.coins = 777).ToFormatVersionedData()));
+            PlayerPrefs.SetString("PPBACKUP_user_progress", FormatVersionedData.Serialize(App.New(p => p.coins = 777).ToFormatVersionedData()));
             PlayerPrefs.Save();
 
             Program.Start(SceneTable.Launcher);
 
             Assert.Contains("coinsPanel/amountLabel: 777", Program.Show());
             Assert.Contains("Warning: Using PlayerPrefs backup for progress", log);
-            Assert.Equal(777, Progress.Saved().coins);
+            Assert.Equal(777, App.Saved().coins);
         }
 
         [Fact]
@@ -69,13 +76,13 @@ namespace Switchcraft.Tests
             Authentication.serverUserId = "user-1";
             try
             {
-                Progress.Store(p => p.coins = 42);
+                App.Store(p => p.coins = 42);
                 Program.Start(SceneTable.Launcher);
 
                 Assert.Equal("user-1", Authentication.GetUserContext().user_id);
                 Assert.Contains("Log: Breadcrumb: WriteDataToServer failed", log);
                 Assert.Empty(ErrorAnalytics.reports);
-                Assert.Equal(42, Progress.Saved().coins);
+                Assert.Equal(42, App.Saved().coins);
             }
             finally
             {
