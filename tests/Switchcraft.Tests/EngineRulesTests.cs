@@ -59,16 +59,16 @@ namespace Switchcraft.Tests
         [Fact]
         public void ASceneLoadWakesItsRootsAndWiresTheirFields()
         {
-            Scenes.Register("Journal").Root(typeof(DebugOnAwake)).Root(typeof(JournalQuestPartsCheckmark), "Injectable");
+            Scenes.Register("QuestParts").Root(typeof(DebugOnAwake)).Root(typeof(JournalQuestPartsCheckmark), "Injectable");
 
-            var load = SceneManager.LoadSceneAsync("Journal", LoadSceneMode.Additive);
+            var load = SceneManager.LoadSceneAsync("QuestParts", LoadSceneMode.Additive);
             Assert.False(load.isDone);
             Run(0.02f);
 
             Assert.True(load.isDone);
             Assert.Contains("Log: Was loaded here!", log);
             var checkmark = Object.FindObjectOfType<JournalQuestPartsCheckmark>();
-            Assert.Equal("Journal", checkmark.gameObject.scene.name);
+            Assert.Equal("QuestParts", checkmark.gameObject.scene.name);
             Assert.Same(checkmark.transform, checkmark.checkmark.transform.parent);
             Assert.Single(GameObject.FindGameObjectsWithTag("Injectable"));
         }
