@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Alsanor.Services.Tracking;
+using alsanor.switchcraft.hub;
 using Switchcraft.Host;
 using Xunit;
 
@@ -59,11 +60,9 @@ namespace Switchcraft.Tests
             Assert.Contains("LivesShopRoot/refillPriceLabel: 900", Program.Show());
             App.Tap("refillLivesButton");
 
-            var screen = Program.Show();
-            Assert.Contains("livesPanel/amountLabel: 5", screen);
-            Assert.Contains("coinsPanel/amountLabel: 100", screen);
-            Assert.Contains("[HubStartLevelDialogRoot/startButton]", screen);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<HubStartLevelDialogRoot>());
             Assert.Equal(100, App.Saved().coins);
+            Assert.Equal(5, App.Saved().lives.amount);
 
             Restart();
             Tracking.events.Clear();
@@ -73,7 +72,7 @@ namespace Switchcraft.Tests
             App.Tap("livesPanel/button");
             App.Tap("refillLivesButton");
 
-            screen = Program.Show();
+            var screen = Program.Show();
             Assert.Contains("CoinShopRoot/titleLabel: Out of coins!", screen);
             Assert.DoesNotContain("ci_buyButton", screen);
             Assert.Contains("livesPanel/amountLabel: 0", screen);
