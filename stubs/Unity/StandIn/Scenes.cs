@@ -13,12 +13,36 @@ namespace UnityEngine.StandIn
     public sealed class SceneSpec
     {
         internal readonly List<(Type[] types, string tag)> roots = new List<(Type[], string)>();
+        internal readonly List<(string name, float length)> clips = new List<(string, float)>();
+        internal readonly Dictionary<string, SceneSpec> prefabs = new Dictionary<string, SceneSpec>();
+        internal readonly Dictionary<string, int> items = new Dictionary<string, int>();
 
         public SceneSpec Root(Type type, string tag = null) => Root(tag, type);
 
         public SceneSpec Root(string tag, params Type[] types)
         {
             roots.Add((types, tag));
+            return this;
+        }
+
+        /// <summary>Clips of the scene's art: every Animation that the scene wires holds them.</summary>
+        public SceneSpec Clips(params (string name, float length)[] clips)
+        {
+            this.clips.AddRange(clips);
+            return this;
+        }
+
+        /// <summary>How many objects the scene's list fields of this name hold (named "field[i]").</summary>
+        public SceneSpec Items(string field, int count)
+        {
+            items[field] = count;
+            return this;
+        }
+
+        /// <summary>The prefab that the scene's GameObject fields of this name refer to: one object with these scripts.</summary>
+        public SceneSpec Prefab(string field, params Type[] types)
+        {
+            prefabs[field] = new SceneSpec().Root(null, types);
             return this;
         }
     }
@@ -68,6 +92,7 @@ namespace UnityEngine.StandIn
     internal static class Wiring
     {
         const int MaxDepth = 4;
+        static SceneSpec building;
 
         internal static IEnumerable<Type> GameTypes() =>
             AppDomain.CurrentDomain.GetAssemblies()
@@ -79,6 +104,8 @@ namespace UnityEngine.StandIn
         internal static List<GameObject> Build(SceneSpec spec, SceneManagement.SceneManager.SceneData scene)
         {
             var roots = new List<GameObject>();
+            var outer = building;
+            building = spec;
             using (GameObject.Constructing())
             {
                 foreach (var (types, tag) in spec.roots)
@@ -91,6 +118,7 @@ namespace UnityEngine.StandIn
                 foreach (var go in roots)
                     foreach (var c in go.components.ToList()) Fill(c, roots, 0);
             }
+            building = outer;
             return roots;
         }
 
@@ -124,7 +152,13 @@ namespace UnityEngine.StandIn
                 }
                 if (t == typeof(string)) f.SetValue(target, "");
                 else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
-                else if (t.IsGenericType) f.SetValue(target, Activator.CreateInstance(t));
+                else if (t.IsGenericType)
+                {
+                    var list = (System.Collections.IList)Activator.CreateInstance(t);
+                    f.SetValue(target, list);
+                    if (owner != null && building != null && building.items.TryGetValue(f.Name, out var count) && typeof(Component).IsAssignableFrom(t.GetGenericArguments()[0]))
+                        for (int i = 0; i < count; i++) list.Add(Wire(t.GetGenericArguments()[0], f.Name + "[" + i + "]", owner, roots, depth));
+                }
                 else if (!typeof(Object).IsAssignableFrom(t))
                 {
                     if (t.IsValueType) continue;
@@ -139,7 +173,8 @@ namespace UnityEngine.StandIn
 
         static Object Wire(Type t, string fieldName, GameObject owner, List<GameObject> roots, int depth)
         {
-            if (t == typeof(GameObject)) return Child(owner, fieldName);
+            if (t == typeof(GameObject))
+                return building != null && building.prefabs.TryGetValue(fieldName, out var prefab) ? Build(prefab, null).Single() : Child(owner, fieldName);
             if (typeof(Component).IsAssignableFrom(t))
             {
                 if (IsGameType(t))
@@ -153,6 +188,8 @@ namespace UnityEngine.StandIn
                 var c = child.AddComponentSilently(t);
                 if (typeof(Transform).IsAssignableFrom(t)) return c;
                 Configure(c);
+                if (c is Animation animation && building != null)
+                    foreach (var (name, length) in building.clips) animation.AddClip(StandIn.Clips.Animation(name, length), name);
                 foreach (var added in child.components.ToList()) Fill(added, roots, depth + 1);
                 return c;
             }
