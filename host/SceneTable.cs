@@ -24,7 +24,13 @@ namespace Switchcraft.Host
             Scenes.Register(Launcher).Root(typeof(DontEverDestroyServices)).Root(typeof(StartApplication)).Root(typeof(CoroutineRunner));
             Scenes.Register("Loading").Root(typeof(LoadingRoot));
             Scenes.Register("Application").Root(typeof(ApplicationContextBootstrap));
-            Scenes.Register("Hub").Root(typeof(HubContextBootstrap)).Root(typeof(HubRoot)).Root(typeof(HubUIRoot));
+            Scenes.Register("Hub").Root(typeof(HubContextBootstrap)).Root(typeof(HubRoot)).Root(typeof(HubUIRoot))
+                .Root(typeof(SpiritBubblesEventSystem)).Root(typeof(DecorationSlot));
+            Scenes.Register("QuestConversation").Root(null, typeof(QuestConversationRoot), typeof(UnityEngine.Canvas));
+            Scenes.Register("DrawSymbolMinigame").Root(typeof(DrawSymbolMinigameRoot))
+                .Clips(("transitionIn", 0.5f), ("transitionOut", 0.5f), ("retryAnimation", 0.5f), ("winAnimation", 0.5f))
+                .Prefab("painterPrefab", typeof(TextureMaskPainting));
+            Scenes.Register("AgeGenderSurvey").Root(typeof(AgeGenderSurveyRoot)).Items("genderToggles", 3).Items("ageGapToggles", 3);
             Scenes.Register("Gameplay")
                 .Root(typeof(GameplayContextBootstrap))
                 .Root(typeof(GameplayRoot), Injectable)
