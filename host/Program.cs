@@ -21,11 +21,15 @@ namespace Switchcraft.Host
     {
         const float FrameLength = 1f / 30f;
         const float SettleSeconds = 0.5f;
+        const int DragFrames = 40;
 
         const string Help = @"commands:
   click <object name>      tap a button (or anything that takes a tap) by its object's name
+  drag <object> <x> <y> <x> <y>...  press a finger on the named object, draw it through the points (fractions of
+                           the object's rectangle: 0 0 its bottom left, 1 1 its top right) and lift it
   swap <x1> <y1> <x2> <y2> drag a gem from one board cell to its neighbour (x from the left, y from the bottom)
   type <text>              type into the focused text field;  submit  presses enter
+  back                     press the device's back button
   wait <seconds>           let the game run
   pause / resume           the app goes to the background and comes back
   show                     what the screen shows
@@ -50,9 +54,11 @@ namespace Switchcraft.Host
                 switch (words[0])
                 {
                     case "click": Console.WriteLine(Click(rest)); Run(SettleSeconds); break;
+                    case "drag" when words.Length >= 6: Console.WriteLine(Drag(words[1], words.Skip(2).Select(w => float.Parse(w, System.Globalization.CultureInfo.InvariantCulture)).ToArray())); Run(SettleSeconds); break;
                     case "swap" when words.Length == 5: Console.WriteLine(Swap(words.Skip(1).Select(int.Parse).ToArray())); Run(SettleSeconds); break;
                     case "type": TextEntry.Type(rest); Run(SettleSeconds); break;
                     case "submit": TextEntry.Submit(); Run(SettleSeconds); break;
+                    case "back": Inputs.PressKey(KeyCode.Escape); Run(FrameLength); Inputs.ReleaseKey(KeyCode.Escape); Run(SettleSeconds); break;
                     case "wait": Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "pause": PlayerLoop.Pause(true); break;
                     case "resume": PlayerLoop.Pause(false); Run(SettleSeconds); break;
@@ -81,14 +87,45 @@ namespace Switchcraft.Host
         /// to the object under the finger. Nothing reaches the game while it blocks input.</summary>
         public static string Click(string name)
         {
-            var target = ActiveObjects().Where(g => Path(g) == name || Path(g).EndsWith("/" + name) || g.name == name)
-                .OrderByDescending(g => ExecuteEvents.GetEventHandler<IPointerClickHandler>(g) != null).FirstOrDefault();
+            var target = Find(name);
             if (target == null) return "nothing named '" + name + "' is on the screen";
             if (BlockInputEngine.IsAnyBlockInputEngineLocked()) return "input is blocked";
             var pointer = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerClickHandler);
+            return "";
+        }
+
+        static GameObject Find(string name) => ActiveObjects().Where(g => Path(g) == name || Path(g).EndsWith("/" + name) || g.name == name)
+            .OrderByDescending(g => ExecuteEvents.GetEventHandler<IPointerClickHandler>(g) != null)
+            .ThenByDescending(g => g.GetComponent<Selectable>()?.IsInteractable() ?? false).FirstOrDefault();
+
+        /// <summary>A finger pressed on the named object, drawn through the given points (x, y as fractions of the
+        /// object's rectangle), each stretch in DragFrames frames, and lifted: pointer down, drag and up as Unity's event system sends them.</summary>
+        public static string Drag(string name, params float[] points)
+        {
+            var target = Find(name);
+            if (target == null) return "nothing named '" + name + "' is on the screen";
+            if (BlockInputEngine.IsAnyBlockInputEngineLocked()) return "input is blocked";
+            var corners = new Vector3[4];
+            ((RectTransform)target.transform).GetWorldCorners(corners);
+            var camera = target.GetComponentInParent<Canvas>()?.worldCamera;
+            Vector2 At(int i) => RectTransformUtility.WorldToScreenPoint(camera, corners[0] + Vector3.Scale(corners[2] - corners[0], new Vector3(points[2 * i], points[2 * i + 1])));
+            var pointer = new PointerEventData(EventSystem.current) { position = At(0) };
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.beginDragHandler);
+            for (int i = 1; i < points.Length / 2; i++)
+            {
+                for (int s = 1; s <= DragFrames; s++)
+                {
+                    pointer.position = Vector2.Lerp(At(i - 1), At(i), (float)s / DragFrames);
+                    ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.dragHandler);
+                    Run(FrameLength);
+                }
+            }
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.endDragHandler);
+            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerUpHandler);
             return "";
         }
 
@@ -125,7 +162,7 @@ namespace Switchcraft.Host
                 var control = go.GetComponent<Selectable>();
                 if (control != null && control.IsInteractable()) screen.AppendLine("  [" + Path(go) + "]");
             }
-            if (PuzzleCore.Injector.Has<Round>() && PuzzleCore.Injector.Has<PuzzleCore.Grid>())
+            if (PuzzleCore.Injector.Has<Round>() && PuzzleCore.Injector.Has<PuzzleCore.Grid>() && PuzzleCore.Injector.Get<PuzzleCore.Grid>().items != null)
             {
                 var round = PuzzleCore.Injector.Get<Round>();
                 var items = PuzzleCore.Injector.Get<PuzzleCore.Grid>().items;
