@@ -1,0 +1,34 @@
+using alsanor.switchcraft.hub;
+using Switchcraft.Host;
+using UnityEngine;
+using Xunit;
+
+namespace Switchcraft.Tests
+{
+    /// <summary>H1: the hub shows the player's coins, lives, stars, level and journal badges.</summary>
+    public class HubScreenTests : HubPlayer
+    {
+        [Fact]
+        public void TheHubShowsTheSavedProgressAndTheJournalBadges()
+        {
+            var progress = Progress(stars: 1);
+            progress.coins = 1234;
+            progress.lives.amount = 3;
+            progress.lives.nextIncrementTimeTicks = System.DateTime.UtcNow.AddMinutes(20).Ticks;
+            Save(progress);
+
+            Program.Start(SceneTable.Launcher);
+
+            var screen = Program.Show();
+            Assert.Contains("coinsPanel/amountLabel: 1234", screen);
+            Assert.Contains("livesPanel/amountLabel: 3", screen);
+            Assert.Contains("storyProgressCurrencyPanel/amountLabel: 1", screen);
+            Assert.Contains("startLevelButton/levelLabel: 2", screen);
+            Assert.Contains("[startLevelButton/button]", screen);
+            Assert.DoesNotContain("DecorationSlot/button", screen);
+            var journal = Object.FindObjectOfType<HubJournalButton>();
+            Assert.True(journal.somethingNewBadge.activeSelf);
+            Assert.True(journal.beatableQuestBadge.activeSelf);
+        }
+    }
+}

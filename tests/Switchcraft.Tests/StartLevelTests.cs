@@ -1,0 +1,37 @@
+using alsanor.switchcraft.gameplay;
+using Switchcraft.Host;
+using UnityEngine;
+using Xunit;
+
+namespace Switchcraft.Tests
+{
+    /// <summary>H2: the start-level dialog from the hub, its pre-game boosters, and Play.</summary>
+    public class StartLevelTests : HubPlayer
+    {
+        [Fact]
+        public void PlayShowsTheLevelSellsABoosterThenSpendsALifeAndStartsGameplay()
+        {
+            Save(Progress(stars: 1));
+            Program.Start(SceneTable.Launcher);
+
+            Tap("startLevelButton/button");
+            var screen = Program.Show();
+            Assert.Contains("HubStartLevelDialogRoot/levelLabel: Level 2", screen);
+            Assert.Contains("HubStartLevelDialogRoot/classNameLabel: Spells Class", screen);
+            Assert.Contains("objectivePrefab/amountLabel: ", screen);
+
+            Run(1.5f);
+            Tap("boosterButtonPrefab(Clone)/button");
+            Assert.Contains("BoosterShopRoot/titleLabel: Line and Bomb", Program.Show());
+            Tap("buyButton");
+            Assert.Equal(2600, Saved().coins);
+            Assert.Equal(3, Saved().boosters.Find(b => b.type == "LineAndBombPreGame").amount);
+
+            Tap("startButton");
+            Run(2f);
+            Assert.True(Saved().lives.isAtRiskOfLosingLife);
+            Assert.NotNull(Object.FindObjectOfType<GameplayRoot>());
+            Assert.Contains("Log: Breadcrumb: Starting level 2", log);
+        }
+    }
+}
