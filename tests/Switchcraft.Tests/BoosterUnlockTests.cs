@@ -1,0 +1,33 @@
+using Switchcraft.Host;
+using Xunit;
+
+namespace Switchcraft.Tests
+{
+    /// <summary>H8: the boosters unlock at their tutorial level, each with its free amount and a dialog.</summary>
+    public class BoosterUnlockTests : HubPlayer
+    {
+        [Fact]
+        public void AtLevelTwoItsBoostersUnlockOneDialogEachWithTheirFreeAmounts()
+        {
+            var progress = Progress(stars: 1);
+            progress.boosters.ForEach(b => b.unlocked = false);
+            Save(progress);
+            Program.Start(SceneTable.Launcher);
+
+            Assert.Contains("BoosterUnlockedDialogRoot/descriptionLabel: Destroys the tile you tap, whatever lies on it.", Program.Show());
+            Tap("BoosterUnlockedDialogRoot/closeButton");
+            Run(1f);
+            Assert.Contains("BoosterUnlockedDialogRoot/descriptionLabel: Start the level with a line gem and a bomb gem on the board.", Program.Show());
+            Tap("BoosterUnlockedDialogRoot/closeButton");
+            Run(1f);
+            Assert.DoesNotContain("BoosterUnlockedDialogRoot", Program.Show());
+
+            var boosters = Saved().boosters;
+            Assert.Equal((true, 3), (boosters[0].unlocked, boosters[0].amount));
+            Assert.Equal((true, 2), (boosters[1].unlocked, boosters[1].amount));
+            Assert.Equal((false, 0), (boosters[2].unlocked, boosters[2].amount));
+            Tap("startLevelButton/button");
+            Assert.Contains("boosterButtonPrefab(Clone)/amountBadgeLabel: 2", Program.Show());
+        }
+    }
+}

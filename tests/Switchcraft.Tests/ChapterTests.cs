@@ -1,0 +1,59 @@
+using System.Linq;
+using alsanor.switchcraft.application;
+using Switchcraft.Host;
+using UnityEngine;
+using Xunit;
+
+namespace Switchcraft.Tests
+{
+    /// <summary>H7: a chapter completes when its quests are done; the next one is announced and starts; after the last
+    /// one the hub asks for feedback.</summary>
+    public class ChapterTests : HubPlayer
+    {
+        static readonly string[] ChapterOne = { "01_01_FindYourPlanner", "01_02_ConfrontCrystal", "01_03_GoToHomeroom" };
+
+        [Fact]
+        public void AfterTheLastQuestTheNextChapterIsAnnouncedAndItsFirstQuestStarts()
+        {
+            Save(Progress(stars: 0, spent: 2, ChapterOne));
+            Program.Start(SceneTable.Launcher);
+
+            Assert.Contains("startChapterButton/chapterLabel: Start chapter 2!", Program.Show());
+            Tap("startChapterButton/button");
+            Run(2f);
+            var screen = Program.Show();
+            Assert.Contains("ChapterAnnouncementRoot/titleLabel: Chapter 2", screen);
+            Assert.Contains("ChapterAnnouncementRoot/subtitleLabel: Detention", screen);
+            Tap("ChapterAnnouncementRoot/continueButton");
+            Assert.Contains("A new term begins. Mind the rules this time.", Program.Show());
+            Tap("continueButton", "continueButton");
+
+            var story = Saved().storyProgress;
+            Assert.Equal(2, story.currentChapter);
+            Assert.True(story.GetChapterProgress(1).didCompleteAllQuests);
+            Assert.True(story.GetChapterProgress(2).sawAnnouncement);
+            Assert.True(story.IsQuestComleted("02_00_NewTerm"));
+            Assert.DoesNotContain("startChapterButton", Program.Show());
+        }
+
+        [Fact]
+        public void AtTheEndOfTheLastChapterTheHubAsksForFeedbackOnTheEnd()
+        {
+            var progress = Progress(stars: 0, spent: 3, ChapterOne.Concat(new[] { "02_00_NewTerm", "02_01_Detention", "02_03_TalkToRosemary" }).ToArray());
+            progress.storyProgress.currentChapter = 2;
+            progress.storyProgress.GetChapterProgress(2).sawAnnouncement = true;
+            Save(progress);
+            Application.openedUrls.Clear();
+            Program.Start(SceneTable.Launcher);
+
+            var screen = Program.Show();
+            Assert.DoesNotContain("startChapterButton", screen);
+            Assert.DoesNotContain("[HubUIRoot/feedbackButton]", screen);
+            Tap("endOfContentFeedbackButton");
+            Tap("giveFeedbackButton");
+
+            Assert.StartsWith("https://feedback.switchcraft.example/end-of-content?user=", Assert.Single(Application.openedUrls));
+            Assert.True(Saved().storyProgress.GetChapterProgress(2).didCompleteAllQuests);
+        }
+    }
+}
