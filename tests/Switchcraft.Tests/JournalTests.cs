@@ -1,3 +1,5 @@
+using System.Linq;
+using FyberPlugin;
 using Switchcraft.Host;
 using Xunit;
 
@@ -26,6 +28,57 @@ namespace Switchcraft.Tests
             var story = Saved().storyProgress;
             Assert.Equal((0, 1), (story.currency, story.currencySpent));
             Assert.True(story.IsQuestComleted("01_01_FindYourPlanner"));
+        }
+    
+        [Fact]
+        public void OnlyQuestsWhosePreviousQuestsAndChoicesAreDoneAreOffered()
+        {
+            foreach (var (consequence, offered) in new[]
+            {
+                ("crystal_ignored", new[] { "Talk to Rosemary" }),
+                ("crystal_confronted", new[] { "Crystal's apology", "Talk to Rosemary" }),
+            })
+            {
+                Restart();
+                var progress = Progress(stars: 0, spent: 3, "01_01_FindYourPlanner", "01_02_ConfrontCrystal", "01_03_GoToHomeroom", "02_00_NewTerm", "02_01_Detention");
+                progress.storyProgress.currentChapter = 2;
+                progress.storyProgress.GetChapterProgress(2).sawAnnouncement = true;
+                progress.storyProgress.AddConsequence(consequence);
+                Save(progress);
+                Program.Start(SceneTable.Launcher);
+
+                Tap("journalButton/button");
+
+                var quests = Program.Show().Split('\n').Where(l => l.Contains("questPanelPrefab(Clone)/label: ")).Select(l => l.Split(": ")[1]);
+                Assert.Equal(offered, quests);
+            }
+        }
+
+        [Fact]
+        public void ShortOfStarsThePlayerIsSentToPlayAndAVideoInTheJournalPaysCoins()
+        {
+            Save(Progress(stars: 0, spent: 1, "01_01_FindYourPlanner"));
+            Program.Start(SceneTable.Launcher);
+            Tap("journalButton/button");
+            Assert.DoesNotContain("videoAdPanel", Program.Show());
+            Tap("doQuestButton", "playMoreLevelsButton");
+            Run(1.5f);
+            Assert.Contains("HubStartLevelDialogRoot/levelLabel: Level 2", Program.Show());
+            Tap("HubStartLevelDialogRoot/closeButton");
+
+            Fyber.adsAvailable = true;
+            try
+            {
+                Run(10f);
+                Tap("journalButton/button", "videoAdPanel/button");
+                Run(2f);
+                Assert.Contains("VideoAdsRewardRoot/coinsRewardLabel: 20", Program.Show());
+                Assert.Equal(3520, Saved().coins);
+            }
+            finally
+            {
+                Fyber.adsAvailable = false;
+            }
         }
     }
 }

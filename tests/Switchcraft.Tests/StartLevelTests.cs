@@ -33,5 +33,26 @@ namespace Switchcraft.Tests
             Assert.NotNull(Object.FindObjectOfType<GameplayRoot>());
             Assert.Contains("Log: Breadcrumb: Starting level 2", log);
         }
+    
+        [Fact]
+        public void WithoutLivesPlayOpensTheLivesShopAndPastTheChaptersLastLevelThereIsNoPlay()
+        {
+            var progress = Progress(stars: 1);
+            progress.lives.amount = 0;
+            progress.lives.nextIncrementTimeTicks = System.DateTime.UtcNow.AddMinutes(20).Ticks;
+            Save(progress);
+            Program.Start(SceneTable.Launcher);
+            Tap("startLevelButton/button");
+            var screen = Program.Show();
+            Assert.Contains("LivesShopRoot", screen);
+            Assert.DoesNotContain("HubStartLevelDialogRoot", screen);
+
+            Restart();
+            Save(Progress(stars: 2));
+            Program.Start(SceneTable.Launcher);
+            screen = Program.Show();
+            Assert.Contains("storyProgressCurrencyPanel/amountLabel: 2", screen);
+            Assert.DoesNotContain("[startLevelButton/button]", screen);
+        }
     }
 }
