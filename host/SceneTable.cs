@@ -31,6 +31,7 @@ namespace Switchcraft.Host
                 .Clips(("transitionIn", 0.5f), ("transitionOut", 0.5f), ("retryAnimation", 0.5f), ("winAnimation", 0.5f))
                 .Prefab("painterPrefab", typeof(TextureMaskPainting));
             Scenes.Register("AgeGenderSurvey").Root(typeof(AgeGenderSurveyRoot)).Items("genderToggles", 3).Items("ageGapToggles", 3);
+            Scenes.Register("QuestConversationStepEditor").Root(typeof(QuestConversationStepEditorRoot)).Items("optionsInputFields", 3).Items("itemPanels", 4);
             Scenes.Register("Gameplay")
                 .Root(typeof(GameplayContextBootstrap))
                 .Root(typeof(GameplayRoot), Injectable)

@@ -32,7 +32,7 @@ namespace UnityEngine.StandIn
             return this;
         }
 
-        /// <summary>How many objects the scene's list fields of this name hold (named "field[i]").</summary>
+        /// <summary>How many objects, each its own, the scene's list fields of this name hold (named "field[i]").</summary>
         public SceneSpec Items(string field, int count)
         {
             items[field] = count;
@@ -157,7 +157,7 @@ namespace UnityEngine.StandIn
                     var list = (System.Collections.IList)Activator.CreateInstance(t);
                     f.SetValue(target, list);
                     if (owner != null && building != null && building.items.TryGetValue(f.Name, out var count) && typeof(Component).IsAssignableFrom(t.GetGenericArguments()[0]))
-                        for (int i = 0; i < count; i++) list.Add(Wire(t.GetGenericArguments()[0], f.Name + "[" + i + "]", owner, roots, depth));
+                        for (int i = 0; i < count; i++) list.Add(Wire(t.GetGenericArguments()[0], f.Name + "[" + i + "]", owner, roots, depth, shared: false));
                 }
                 else if (!typeof(Object).IsAssignableFrom(t))
                 {
@@ -171,13 +171,13 @@ namespace UnityEngine.StandIn
             }
         }
 
-        static Object Wire(Type t, string fieldName, GameObject owner, List<GameObject> roots, int depth)
+        static Object Wire(Type t, string fieldName, GameObject owner, List<GameObject> roots, int depth, bool shared = true)
         {
             if (t == typeof(GameObject))
                 return building != null && building.prefabs.TryGetValue(fieldName, out var prefab) ? Build(prefab, null).Single() : Child(owner, fieldName);
             if (typeof(Component).IsAssignableFrom(t))
             {
-                if (IsGameType(t))
+                if (IsGameType(t) && shared)
                     foreach (var root in roots)
                     {
                         var existing = root.GetComponentInChildren(t, true);
