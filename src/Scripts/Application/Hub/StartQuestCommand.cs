@@ -8,13 +8,15 @@ using alsanor.switchcraft.application;
 namespace alsanor.switchcraft.hub
 {
     /// <summary>
-    /// Buys a quest with story currency and plays its conversation; unless the player quits it, the quest is
-    /// completed, its features unlocked and the chapter checked for completion.
+    /// Buys a quest with story currency and plays its conversation; a conversation a tester edited is saved in its
+    /// chapter's modified copy; unless the player quits it, the quest is completed, its features unlocked and the
+    /// chapter checked for completion.
     /// </summary>
     public class StartQuestCommand : BaseAsyncCommand
     {
         [Inject] protected UserDataModel _userDataModel;
         [Inject] protected HubSignals _hubSignals;
+        [Inject] protected ChapterModel _chapterModel;
 
         public Coroutine ExecuteAsync(QuestConfig quest)
         {
@@ -42,6 +44,13 @@ namespace alsanor.switchcraft.hub
                 yield break;
             }
             yield return conversation;
+
+            if (showConversation.UserAction.modifiedConversation != null)
+            {
+                quest.conversation = showConversation.UserAction.modifiedConversation;
+                string chapterId = _chapterModel.chapterList.GetChapter(storyProgress.currentChapter).id;
+                QuestConversationEditorUtils.SaveModifiedChapterJson(chapterId, QuestConversationEditorUtils.SerializeAsJSONForSaving(DeepCopy.WithJson(_chapterModel.currentChapterConfig)));
+            }
 
             if (showConversation.UserAction.didForceQuit)
             {

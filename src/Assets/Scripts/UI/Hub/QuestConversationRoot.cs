@@ -60,7 +60,11 @@ namespace alsanor.switchcraft.hub
 			uiCamera.depth = UICameraDepthHelper.GetDepth(this);
 
 			continueButton.AddClickListener(HandleContinueButton);
-			ci_QuestConversationTransportControls.gameObject.SetActive(false);
+			ci_QuestConversationTransportControls.gameObject.SetActive(SbsEnvironment.CurrentEnvironment == SbsEnvironment.Environment.CI && !DebugOptions.Instance.isConversationEditingDisabled);
+			ci_QuestConversationTransportControls.quitButton.AddClickListener(() => CompileResultAndDismiss(didForceQuit: true));
+			ci_QuestConversationTransportControls.restartButton.AddClickListener(() => StartConversation(_conversationWorkingCopy));
+			ci_QuestConversationTransportControls.editStepButton.AddClickListener(() => StartCoroutine(EditStepRoutine()));
+			ci_QuestConversationTransportControls.editQuestButton.AddClickListener(() => StartCoroutine(EditQuestRoutine()));
 		}
 
 		public void Configure(ConversationConfig conversationConfig)
@@ -171,6 +175,7 @@ namespace alsanor.switchcraft.hub
 			var result = new Result()
 			{
 				didForceQuit = didForceQuit,
+				modifiedConversation = JsonUtility.ToJson(_conversationWorkingCopy) != JsonUtility.ToJson(_originalConversation) ? _conversationWorkingCopy : null,
 			};
 
 			Dismiss(result);

@@ -75,6 +75,7 @@ namespace alsanor.switchcraft.hub
 			feedbackButton.AddClickListener(HandleFeedbackButton);
 			livesPanel.button.AddClickListener(HandleLivesPanelButton);
 			coinsPanel.button.AddClickListener(HandleCoinsPanelButton);
+			ci_debugOptionsButton.AddClickListener(() => _commandFactory.Get<ShowModalDialogCommand<DebugOptionsRoot>>().ExecuteAsync());
 			
 			_hubSignals.updateHub.AddListener(HandleUpdateUI);
 			_hubSignals.autoUpdateCoins.AddListener(HandleAutoUpdateCoins);
@@ -107,7 +108,7 @@ namespace alsanor.switchcraft.hub
 			coinsPanel.Configure(_userDataModel.progress, true);
 			livesPanel.Configure(_userDataModel.progress.lives, _configService.GetConfig<GeneralConfig>().livesMax);
 
-			ci_debugOptionsButton.gameObject.SetActive(false);
+			ci_debugOptionsButton.gameObject.SetActive(SbsEnvironment.CurrentEnvironment == SbsEnvironment.Environment.CI);
 		}
 
 		private void HandleAutoUpdateCoins(bool isAutoUpdating)
