@@ -51,13 +51,16 @@ namespace Switchcraft.Tests
             }
         }
 
-        /// <summary>Taps the conversation option that says this line (the options' buttons share one name).</summary>
-        protected static void TapOption(string line)
+        /// <summary>Taps this control, one of several that share a name.</summary>
+        protected static void TapOn(Component control)
         {
-            var option = Object.FindObjectsOfType<ConversationOptionPanel>().Single(o => o.Option.line == line);
-            ExecuteEvents.Execute(option.button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            ExecuteEvents.Execute(control.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             Run(0.5f);
         }
+
+        /// <summary>Taps the conversation option that says this line.</summary>
+        protected static void TapOption(string line) =>
+            TapOn(Object.FindObjectsOfType<ConversationOptionPanel>().Single(o => o.Option.line == line).button);
 
         /// <summary>The progress as the game last saved it.</summary>
         protected static UserProgress Saved() => UserProgress.FromFormatVersionedData(new SbsLocalStorage(false).Load(Key));
