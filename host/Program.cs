@@ -75,8 +75,8 @@ namespace Switchcraft.Host
         public static void Start(string scene)
         {
             Application.platform = RuntimePlatform.Android;
-            SceneTable.Fill();
             PlayerLoop.Reset();
+            SceneTable.Fill();
             SceneManager.LoadScene(scene);
             Run(5f);
         }

@@ -19,10 +19,12 @@ namespace UnityEngine.StandIn
         /// <summary>Runs after LateUpdate each frame (the tween engine hooks in here).</summary>
         internal static event Action lateTick;
 
-        /// <summary>Resets the whole engine: no objects, one empty scene, time zero. Hosts and tests start here.</summary>
+        /// <summary>Resets the whole engine: no objects, one empty scene, no declared scenes, time zero. Hosts and tests
+        /// start here.</summary>
         public static void Reset()
         {
             SceneManager.Reset();
+            Scenes.Reset();
             Prefabs.Reset();
             Object.ForgetAll();
             coroutines.Clear();

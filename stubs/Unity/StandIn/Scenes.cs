@@ -66,6 +66,9 @@ namespace UnityEngine.StandIn
 
         internal static List<GameObject> Build(string name, SceneManagement.SceneManager.SceneData scene) =>
             Wiring.Build(Spec(name), scene);
+
+        /// <summary>The program stops: the scenes it declared go with it.</summary>
+        internal static void Reset() => scenes.Clear();
     }
 
     public static class Prefabs
