@@ -41,6 +41,7 @@ namespace Switchcraft.Tests
                 foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                     if (field.Name.TrimStart('_').Equals("instance", StringComparison.OrdinalIgnoreCase) && !field.IsInitOnly && !field.IsLiteral)
                         field.SetValue(null, null);
+            typeof(PuzzleCore.Log).GetField("events", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
         public void Dispose()
