@@ -41,12 +41,14 @@ namespace Switchcraft.Tests
             PlayerPrefs.Save();
         }
 
-        /// <summary>Taps the named objects one after the other, letting the game settle after each.</summary>
-        protected static void Tap(params string[] names)
+        /// <summary>Taps the named objects one after the other, letting the game settle after each; a tap that finds
+        /// nothing fails with the screen and the game's exceptions.</summary>
+        protected void Tap(params string[] names)
         {
             foreach (var name in names)
             {
-                Assert.Equal("", Program.Click(name));
+                var result = Program.Click(name);
+                Assert.True(result == "", result + "\n" + Program.Show() + string.Join("\n", log.Where(l => l.StartsWith("Exception"))));
                 Run(0.5f);
             }
         }

@@ -19,6 +19,7 @@ namespace Switchcraft.Tests
             Assert.Contains("JournalRoot/titleLabel: Chapter 1", screen);
             Assert.Contains("questPanelPrefab(Clone)/label: Find your planner", screen);
             Assert.Contains("questPanelPrefab(Clone)/questPriceLabel: 1", screen);
+            Assert.Contains("chapterProgressBar/progressLabel: 25%", screen);
 
             Tap("doQuestButton");
             Assert.Contains("Have you seen your planner?", Program.Show());
