@@ -19,6 +19,7 @@ namespace Switchcraft.Tests
             Assert.Contains("HubStartLevelDialogRoot/levelLabel: Level 2", screen);
             Assert.Contains("HubStartLevelDialogRoot/classNameLabel: Spells Class", screen);
             Assert.Contains("objectivePrefab/amountLabel: ", screen);
+            Assert.False(Object.FindObjectOfType<alsanor.switchcraft.hub.HubStartLevelDialogRoot>().hardLebelIndicator.activeSelf);
 
             Run(1.5f);
             Tap("boosterButtonPrefab(Clone)/button");
