@@ -25,6 +25,9 @@ namespace UnityEngine.StandIn
         internal readonly Dictionary<string, Type[]> held = new Dictionary<string, Type[]>(), added = new Dictionary<string, Type[]>();
         internal readonly HashSet<string> hidden = new HashSet<string>();
         internal readonly Dictionary<string, string> nested = new Dictionary<string, string>();
+        internal readonly List<(string name, float length)> clips = new List<(string, float)>();
+        internal readonly Dictionary<string, SceneSpec> prefabs = new Dictionary<string, SceneSpec>();
+        internal readonly Dictionary<string, int> items = new Dictionary<string, int>();
 
         public SceneSpec Root(Type type, string tag = null) => Root(tag, type);
 
@@ -78,6 +81,27 @@ namespace UnityEngine.StandIn
             hidden.UnionWith(fields);
             return this;
         }
+
+        /// <summary>Clips of the scene's art: every Animation that the scene wires holds them.</summary>
+        public SceneSpec Clips(params (string name, float length)[] clips)
+        {
+            this.clips.AddRange(clips);
+            return this;
+        }
+
+        /// <summary>How many objects, each its own, the scene's list fields of this name hold (named "field[i]").</summary>
+        public SceneSpec Items(string field, int count)
+        {
+            items[field] = count;
+            return this;
+        }
+
+        /// <summary>The prefab that the scene's GameObject fields of this name refer to: one object with these scripts.</summary>
+        public SceneSpec Prefab(string field, params Type[] types)
+        {
+            prefabs[field] = new SceneSpec().Root(null, types);
+            return this;
+        }
     }
 
     public static class Scenes
@@ -99,6 +123,9 @@ namespace UnityEngine.StandIn
 
         internal static List<GameObject> Build(string name, SceneManagement.SceneManager.SceneData scene) =>
             Wiring.Build(Spec(name), scene);
+
+        /// <summary>The program stops: the scenes it declared go with it.</summary>
+        internal static void Reset() => scenes.Clear();
     }
 
     public static class Prefabs
@@ -129,6 +156,7 @@ namespace UnityEngine.StandIn
     internal static class Wiring
     {
         const int MaxDepth = 4;
+        static SceneSpec building;
 
         internal static IEnumerable<Type> GameTypes() =>
             AppDomain.CurrentDomain.GetAssemblies()
@@ -136,8 +164,6 @@ namespace UnityEngine.StandIn
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } });
 
         internal static bool IsGameType(Type t) => t.Assembly != typeof(Object).Assembly;
-
-        static SceneSpec building;
 
         internal static List<GameObject> Build(SceneSpec spec, SceneManagement.SceneManager.SceneData scene)
         {
@@ -201,7 +227,13 @@ namespace UnityEngine.StandIn
                 }
                 if (t == typeof(string)) f.SetValue(target, "");
                 else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
-                else if (t.IsGenericType) f.SetValue(target, Activator.CreateInstance(t));
+                else if (t.IsGenericType)
+                {
+                    var list = (System.Collections.IList)Activator.CreateInstance(t);
+                    f.SetValue(target, list);
+                    if (owner != null && building != null && building.items.TryGetValue(f.Name, out var count) && typeof(Component).IsAssignableFrom(t.GetGenericArguments()[0]))
+                        for (int i = 0; i < count; i++) list.Add(Wire(t.GetGenericArguments()[0], f.Name + "[" + i + "]", owner, roots, depth, shared: false));
+                }
                 else if (!typeof(Object).IsAssignableFrom(t))
                 {
                     if (t.IsValueType) continue;
@@ -214,12 +246,13 @@ namespace UnityEngine.StandIn
             }
         }
 
-        static Object Wire(Type t, string fieldName, GameObject owner, List<GameObject> roots, int depth)
+        static Object Wire(Type t, string fieldName, GameObject owner, List<GameObject> roots, int depth, bool shared = true)
         {
-            if (t == typeof(GameObject)) return Child(owner, fieldName);
+            if (t == typeof(GameObject))
+                return building != null && building.prefabs.TryGetValue(fieldName, out var prefab) ? Build(prefab, null).Single() : Child(owner, fieldName);
             if (typeof(Component).IsAssignableFrom(t))
             {
-                if (IsGameType(t))
+                if (IsGameType(t) && shared)
                     foreach (var root in roots)
                     {
                         var existing = root.GetComponentInChildren(t, true);
@@ -246,6 +279,8 @@ namespace UnityEngine.StandIn
                         held.AddComponentSilently(ht);
                     }
                 Configure(c);
+                if (c is Animation animation && building != null)
+                    foreach (var (name, length) in building.clips) animation.AddClip(StandIn.Clips.Animation(name, length), name);
                 foreach (var added in child.components.ToList()) Fill(added, roots, depth + 1);
                 return c;
             }
