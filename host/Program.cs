@@ -125,10 +125,11 @@ namespace Switchcraft.Host
                 var control = go.GetComponent<Selectable>();
                 if (control != null && control.IsInteractable()) screen.AppendLine("  [" + Path(go) + "]");
             }
-            if (PuzzleCore.Injector.Has<Round>() && PuzzleCore.Injector.Has<PuzzleCore.Grid>())
+            var onScreen = UnityEngine.Object.FindObjectOfType<BoardView>() != null && PuzzleCore.Injector.Has<Round>() && PuzzleCore.Injector.Has<PuzzleCore.Grid>();
+            var items = onScreen ? PuzzleCore.Injector.Get<PuzzleCore.Grid>().items : null;
+            if (items != null)
             {
                 var round = PuzzleCore.Injector.Get<Round>();
-                var items = PuzzleCore.Injector.Get<PuzzleCore.Grid>().items;
                 screen.AppendLine("  board, moves left " + round.movesLeft + ":");
                 for (int y = items.GetLength(1) - 1; y >= 0; y--)
                 {

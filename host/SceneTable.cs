@@ -1,6 +1,7 @@
 // The scenes and prefabs of Switchcraft, in place of the engine's scene and prefab files: which root scripts each
 // holds and which roots carry the tag "Injectable" (the puzzle core's injector looks for views there). A modal
 // dialog or action panel scene needs no entry: the stand-in loads the root type named after it plus "Root".
+using System.Linq;
 using alsanor.switchcraft;
 using alsanor.switchcraft.application;
 using alsanor.switchcraft.applicationlauncher;
@@ -33,6 +34,8 @@ namespace Switchcraft.Host
                 .Root(typeof(MovesView), Injectable)
                 .Root(typeof(ObjectiveListView), Injectable)
                 .Root(typeof(BoosterListView), Injectable)
+                .PrefabArray<BoosterView>("boosterPrefabs", v => v.state = BoosterState.Available, v => v.state = BoosterState.Active,
+                    v => v.state = BoosterState.Exhausted, v => v.state = BoosterState.Locked)
                 .Root(typeof(LevelLabelView), Injectable)
                 .Root(typeof(SwitchCraftLastHurrahView), Injectable);
             Scenes.Register("ForceUpdate").Root(typeof(ForceUpdateRoot));
@@ -41,6 +44,16 @@ namespace Switchcraft.Host
             Scenes.Register("LevelEditor").Root(typeof(LevelEditorContext), Injectable);
             Scenes.Register("DrawSymbolTestScene").Root(typeof(alsanor.switchcraft.experimental.DrawSymbolTestScene));
             Prefabs.Register("Engine").Root(typeof(Engine));
+            Prefabs.Register("Entities/*").Root(null, typeof(EntityView), typeof(SpriteView), typeof(UnityEngine.Animation)).Setup(HintClips);
+            Prefabs.Register("FX/*").Root(null, typeof(EntityView), typeof(UnityEngine.SpriteRenderer));
+        }
+
+        /// <summary>An entity's hint clips: a nudge towards each neighbour, and the reset to its rest pose.</summary>
+        static void HintClips(UnityEngine.GameObject entity)
+        {
+            var animation = entity.GetComponent<UnityEngine.Animation>();
+            foreach (var name in new[] { "1,0", "-1,0", "0,1", "0,-1" }.Select(d => Animations.Hint + "_" + d).Append("hint_reset"))
+                animation.AddClip(Clips.Animation(name, 1f), name);
         }
     }
 }

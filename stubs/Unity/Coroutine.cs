@@ -1,6 +1,7 @@
 // Stand-in for Unity's coroutines: Coroutine, YieldInstruction and the waits (WaitForSeconds,
 // WaitForSecondsRealtime, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation). A coroutine runs at once up
-// to its first yield; nested IEnumerators run inside it; the player loop resumes it when its wait is over.
+// to its first yield; nested IEnumerators run inside it; the player loop resumes it when its wait is over. One that
+// waits on a coroutine that gets stopped (or whose object is destroyed) waits for ever, as in Unity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +20,7 @@ namespace UnityEngine
         int resumeFrame;
         bool atEndOfFrame;
         internal bool finished;
+        bool stopped;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -38,7 +40,7 @@ namespace UnityEngine
             if (endOfFrame) return false;
             switch (waitingOn)
             {
-                case Coroutine c: return c.finished;
+                case Coroutine c: return c.finished && !c.stopped;
                 case AsyncOperation op: return op.isDone;
                 default: return Time.time >= resumeAt;
             }
@@ -82,7 +84,7 @@ namespace UnityEngine
                         atEndOfFrame = true;
                         return;
                     case Coroutine c:
-                        if (c.finished) continue;
+                        if (c.finished && !c.stopped) continue;
                         waitingOn = c;
                         c.waiters.Add(this);
                         return;
@@ -109,7 +111,7 @@ namespace UnityEngine
         internal void Stop()
         {
             if (finished) return;
-            finished = true;
+            finished = stopped = true;
             StandIn.PlayerLoop.coroutines.Remove(this);
         }
     }

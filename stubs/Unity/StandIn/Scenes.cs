@@ -13,12 +13,29 @@ namespace UnityEngine.StandIn
     public sealed class SceneSpec
     {
         internal readonly List<(Type[] types, string tag)> roots = new List<(Type[], string)>();
+        internal readonly List<(int root, string field, Type type, Action<Component>[] setups)> prefabArrays = new List<(int, string, Type, Action<Component>[])>();
+        internal readonly Dictionary<int, Action<GameObject>> setups = new Dictionary<int, Action<GameObject>>();
 
         public SceneSpec Root(Type type, string tag = null) => Root(tag, type);
 
         public SceneSpec Root(string tag, params Type[] types)
         {
             roots.Add((types, tag));
+            return this;
+        }
+
+        /// <summary>The last root's array field holds prefabs of its element type, one for each setup given (the
+        /// values the editor gave that prefab).</summary>
+        public SceneSpec PrefabArray<T>(string field, params Action<T>[] setups) where T : Component
+        {
+            prefabArrays.Add((roots.Count - 1, field, typeof(T), setups.Select(s => (Action<Component>)(c => s((T)c))).ToArray()));
+            return this;
+        }
+
+        /// <summary>What the editor set on the last root beyond its wired fields (e.g. the clips of its animation).</summary>
+        public SceneSpec Setup(Action<GameObject> setup)
+        {
+            setups[roots.Count - 1] = setup;
             return this;
         }
     }
@@ -49,14 +66,16 @@ namespace UnityEngine.StandIn
         static readonly Dictionary<string, SceneSpec> prefabs = new Dictionary<string, SceneSpec>();
         static readonly Dictionary<string, GameObject> built = new Dictionary<string, GameObject>();
 
-        /// <summary>Declares a prefab that Resources.Load finds under the given path.</summary>
+        /// <summary>Declares a prefab that Resources.Load finds under the given path; a path ending in "*" stands
+        /// for every path that starts with the rest (a folder of prefabs alike).</summary>
         public static SceneSpec Register(string path) => prefabs[path] = new SceneSpec();
 
         /// <summary>The prefab's template: an object in no scene, which Instantiate clones.</summary>
         internal static GameObject Load(string path)
         {
             if (built.TryGetValue(path, out var go) && go) return go;
-            if (!prefabs.TryGetValue(path, out var spec)) return null;
+            if (!prefabs.TryGetValue(path, out var spec) &&
+                (spec = prefabs.FirstOrDefault(p => p.Key.EndsWith("*") && path.StartsWith(p.Key.TrimEnd('*'))).Value) == null) return null;
             go = Wiring.Build(spec, null).Single();
             go.name = Path.GetFileName(path);
             return built[path] = go;
@@ -90,6 +109,21 @@ namespace UnityEngine.StandIn
                 }
                 foreach (var go in roots)
                     foreach (var c in go.components.ToList()) Fill(c, roots, 0);
+                foreach (var (root, field, type, setups) in spec.prefabArrays)
+                {
+                    var owner = roots[root].GetComponent(spec.roots[root].types[0]);
+                    var array = Array.CreateInstance(type, setups.Length);
+                    for (int i = 0; i < setups.Length; i++)
+                    {
+                        var prefab = new GameObject(type.Name, (SceneManagement.SceneManager.SceneData)null).AddComponentSilently(type);
+                        Configure(prefab);
+                        foreach (var c in prefab.gameObject.components.ToList()) Fill(c, roots, 1);
+                        setups[i](prefab);
+                        array.SetValue(prefab, i);
+                    }
+                    Serialization.SerializedFields(owner.GetType()).First(f => f.Name == field).SetValue(owner, array);
+                }
+                foreach (var setup in spec.setups) setup.Value(roots[setup.Key]);
             }
             return roots;
         }
@@ -102,7 +136,8 @@ namespace UnityEngine.StandIn
         }
 
         /// <summary>Fills the serialized fields of a component created by a scene or prefab, as the editor would
-        /// have wired them: a component of a game type that the scene holds, else a new child object; a new child
+        /// have wired them: a component of a game type that the scene holds, else a new child object (a mesh filter
+        /// with the renderer that draws it, a TMP text as UI text); a new child
         /// for a GameObject; a new instance for a ScriptableObject (configured as a component is); a blank placeholder
         /// for art; empty collections.</summary>
         static void Fill(object target, List<GameObject> roots, int depth)
@@ -140,6 +175,7 @@ namespace UnityEngine.StandIn
         static Object Wire(Type t, string fieldName, GameObject owner, List<GameObject> roots, int depth)
         {
             if (t == typeof(GameObject)) return Child(owner, fieldName);
+            if (t == typeof(TMPro.TMP_Text)) t = typeof(TMPro.TextMeshProUGUI);
             if (typeof(Component).IsAssignableFrom(t))
             {
                 if (IsGameType(t))
@@ -151,6 +187,7 @@ namespace UnityEngine.StandIn
                 if (t.IsAbstract) return null;
                 var child = Child(owner, fieldName);
                 var c = child.AddComponentSilently(t);
+                if (t == typeof(MeshFilter)) child.AddComponentSilently(typeof(MeshRenderer));
                 if (typeof(Transform).IsAssignableFrom(t)) return c;
                 Configure(c);
                 foreach (var added in child.components.ToList()) Fill(added, roots, depth + 1);
