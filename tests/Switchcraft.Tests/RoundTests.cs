@@ -1,0 +1,113 @@
+using System.Linq;
+using Switchcraft.Host;
+using Xunit;
+
+namespace Switchcraft.Tests
+{
+    /// <summary>G1 and G2: a round as the app plays it, from the hub's Play to its end.</summary>
+    public class RoundTests : RoundPlayer
+    {
+        [Fact]
+        public void PlayInTheHubPutsALifeAtRiskAndSetsUpTheRoundBehindItsTutorial()
+        {
+            Program.Start(SceneTable.Launcher);
+            Tap("startLevelButton/button", "HubStartLevelDialogRoot/startButton");
+            Run(4f);
+
+            var screen = Program.Show();
+            Assert.Contains("GameplayTutorialRoot/title: Match 3", screen);
+            Assert.Contains("LevelLabelView/textLabel: Level / 1", screen);
+            Assert.Contains("board, moves left 20:", screen);
+            Assert.Contains("objective Gem Red: 0/12", screen);
+            Assert.True(Saved().lives.isAtRiskOfLosingLife);
+            Assert.Contains(Tracked("round_start"), e => e.Contains("level=1,"));
+
+            CloseTutorial();
+            Assert.Contains("MovesView/movesValue: 20", Program.Show());
+            SwapAnyMove();
+            Assert.Contains("MovesView/movesValue: 19", Program.Show());
+        }
+
+        [Fact]
+        public void AWinPaysCoinsAStarAndLastHurrahCoinsKeepsTheLifeAndTheVictoryDialogLeadsToTheHub()
+        {
+            PlayLevel(AtLevel(6));
+            CloseTutorial();
+
+            Swap(2, 2, 3, 2);
+            Run(25f);
+
+            var screen = Program.Show();
+            Assert.Contains("objective LineGem None: 2/2", screen);
+            Assert.Contains("GameplayVictoryDialogRoot/storyCurrencyRewardLabel: 1", screen);
+            var saved = Saved();
+            int coins = int.Parse(screen.Split('\n').Single(l => l.Contains("coinsRewardLabel")).Split(": ")[1]);
+            Assert.Equal(3500 + coins, saved.coins);
+            Assert.True(coins > 50, "the last hurrah turns the 9 moves left into coins");
+            Assert.Equal(6, saved.storyProgress.currency);
+            Assert.Equal(5, saved.lives.amount);
+            Assert.False(saved.lives.isAtRiskOfLosingLife);
+
+            Tap("GameplayVictoryDialogRoot/continueButton");
+            Run(2f);
+            screen = Program.Show();
+            Assert.Contains("storyProgressCurrencyPanel/amountLabel: 6", screen);
+            Assert.Contains("coinsPanel/amountLabel: " + (3500 + coins), screen);
+            Assert.DoesNotContain("board, moves left", screen);
+        }
+
+        [Fact]
+        public void OutOfMovesSellsFiveMovesForCoinsOpensTheCoinShopWhenShortAndAGiveUpCostsTheLife()
+        {
+            PlayLevel(AtLevel(3, coins: 600));
+            CloseTutorial();
+
+            for (int i = 0; i < 5; i++) SwapAnyMove();
+            Assert.Contains("GameplayOutOfMovesDialogRoot/extraMovesPriceLabel: 500", ScreenWith("GameplayOutOfMovesDialogRoot"));
+            Tap("GameplayOutOfMovesDialogRoot/buyExtraMovesButton");
+            Assert.Contains("MovesView/movesValue: 5", Program.Show());
+            Assert.Equal(100, Saved().coins);
+
+            for (int i = 0; i < 5; i++) SwapAnyMove();
+            Tap("GameplayOutOfMovesDialogRoot/buyExtraMovesButton");
+            Assert.Contains("CoinShopRoot", Program.Show());
+            Tap("CoinShopRoot/closeButton", "GameplayOutOfMovesDialogRoot/giveUpButton");
+
+            Assert.Contains("HubStartLevelDialogRoot/startButtonLabel: Retry", Program.Show());
+            Assert.Equal(4, Saved().lives.amount);
+            Assert.Contains(Tracked("round_end"), e => e.Contains("mvs_xtra=5"));
+            Tap("HubStartLevelDialogRoot/closeButton");
+            Run(2f);
+            Assert.Contains("livesPanel/amountLabel: 4", Program.Show());
+        }
+
+        [Fact]
+        public void PauseResumesOrGivesUpAfterAskingAndRetryStartsTheLevelAgainWithAnotherLife()
+        {
+            Program.Start(SceneTable.Launcher);
+            Tap("startLevelButton/button", "HubStartLevelDialogRoot/startButton");
+            Run(4f);
+            CloseTutorial();
+
+            Tap("GameplayRoot/pauseButton", "GameplayPauseDialogRoot/resumeButton");
+            SwapAnyMove();
+            Tap("GameplayRoot/pauseButton", "GameplayPauseDialogRoot/giveUpButton", "GameplayGiveUpDialogRoot/noButton");
+            Assert.DoesNotContain("GameplayPauseDialogRoot", Program.Show());
+            SwapAnyMove();
+            Assert.Contains("MovesView/movesValue: 18", Program.Show());
+
+            Tap("GameplayRoot/pauseButton", "GameplayPauseDialogRoot/giveUpButton", "GameplayGiveUpDialogRoot/yesButton");
+            Assert.Contains("HubStartLevelDialogRoot/startButtonLabel: Retry", Program.Show());
+            Assert.Contains(Tracked("round_end"), e => e.Contains("move=2,"));
+            Tap("HubStartLevelDialogRoot/startButton");
+            Run(4f);
+
+            var screen = Program.Show();
+            Assert.Contains("GameplayTutorialRoot/title: Match 3", screen);
+            Assert.Contains("board, moves left 20:", screen);
+            var saved = Saved();
+            Assert.Equal(4, saved.lives.amount);
+            Assert.True(saved.lives.isAtRiskOfLosingLife);
+        }
+    }
+}
