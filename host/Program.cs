@@ -114,7 +114,7 @@ namespace Switchcraft.Host
         static string Path(GameObject go) => go.transform.parent == null ? go.name : go.transform.parent.name + "/" + go.name;
 
         /// <summary>The screen as text: the buttons that can be tapped and the texts shown, scene by scene, then the
-        /// board as rows of cell codes with the moves left and the objectives.</summary>
+        /// board as rows of cell codes (a cover before the item it covers, as i:o1) with the moves left and the objectives.</summary>
         public static string Show()
         {
             var screen = new StringBuilder();
@@ -126,7 +126,8 @@ namespace Switchcraft.Host
                 if (control != null && control.IsInteractable()) screen.AppendLine("  [" + Path(go) + "]");
             }
             var onScreen = UnityEngine.Object.FindObjectOfType<BoardView>() != null && PuzzleCore.Injector.Has<Round>() && PuzzleCore.Injector.Has<PuzzleCore.Grid>();
-            var items = onScreen ? PuzzleCore.Injector.Get<PuzzleCore.Grid>().items : null;
+            var grid = onScreen ? PuzzleCore.Injector.Get<PuzzleCore.Grid>() : null;
+            var items = grid?.items;
             if (items != null)
             {
                 var round = PuzzleCore.Injector.Get<Round>();
@@ -137,7 +138,8 @@ namespace Switchcraft.Host
                     for (int x = 0; x < items.GetLength(0); x++)
                     {
                         var e = items[x, y];
-                        screen.Append((e == null ? "." : e.definition + ((int)e.color > 0 ? ((int)e.color).ToString() : "")).PadLeft(4));
+                        var cover = grid.covers[x, y];
+                        screen.Append(((cover == null ? "" : cover.definition + ":") + (e == null ? "." : e.definition + ((int)e.color > 0 ? ((int)e.color).ToString() : ""))).PadLeft(5));
                     }
                     screen.AppendLine();
                 }

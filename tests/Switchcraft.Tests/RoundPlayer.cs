@@ -87,13 +87,21 @@ namespace Switchcraft.Tests
             Run(3f);
         }
 
-        /// <summary>Makes a move the board offers once it is at rest, as a player who spots one.</summary>
+        /// <summary>Makes a move the board offers, once it is at rest if the round runs, as a player who spots one.</summary>
         protected static void SwapAnyMove()
         {
+            PossibleMove Find() => PuzzleCore.Injector.Get<FindMatches>().FindPossibleMove(PuzzleCore.Injector.Get<Grid>().items);
             PossibleMove move = null;
-            for (int i = 0; i < 100 && (!PuzzleCore.Injector.Get<Core>().EntitiesSettled ||
-                (move = PuzzleCore.Injector.Get<FindMatches>().FindPossibleMove(PuzzleCore.Injector.Get<Grid>().items)) == null); i++) Run(0.1f);
+            for (int i = 0; i < 100 && (!PuzzleCore.Injector.Get<Core>().EntitiesSettled || (move = Find()) == null); i++) Run(0.1f);
+            move = move ?? Find();
             Swap(move.origin.gridPosition.x, move.origin.gridPosition.y, move.target.gridPosition.x, move.target.gridPosition.y);
+        }
+
+        /// <summary>The code of a board cell as the screen shows it (x from the left, y from the bottom).</summary>
+        protected static string Cell(int x, int y)
+        {
+            var row = Program.Show().Split('\n').Single(l => l.StartsWith("  " + y.ToString().PadLeft(2) + " |"));
+            return row.Substring(row.IndexOf('|') + 1).Split(' ', System.StringSplitOptions.RemoveEmptyEntries)[x];
         }
 
         protected static string[] Tracked(string call) =>

@@ -1,0 +1,31 @@
+using Switchcraft.Host;
+using Xunit;
+
+namespace Switchcraft.Tests
+{
+    /// <summary>P3: board elements in the app's round: a chain, ice and a static blocker (level 4).</summary>
+    public class BoardElementTests : RoundPlayer
+    {
+        [Fact]
+        public void AChainedGemStaysAndAMatchBreaksTheIceInItAndTheBlockerBesideIt()
+        {
+            PlayLevel(AtLevel(4));
+            CloseTutorial();
+
+            Swap(0, 1, 1, 1);
+            Assert.Equal("c:o2", Cell(0, 1));
+            Assert.Contains("board, moves left 15:", Program.Show());
+
+            Assert.Equal("i:o1", Cell(1, 3));
+            Assert.Equal("s", Cell(2, 2));
+            Swap(3, 3, 3, 2);
+            var screen = Program.Show();
+            Assert.Contains("objective Ice None: 1/1", screen);
+            Assert.Contains("objective StaticBlocker None: 1/1", screen);
+            Assert.DoesNotContain("i:", Cell(1, 3));
+            Assert.NotEqual("s", Cell(2, 2));
+            Run(40f);
+            Assert.Contains("GameplayVictoryDialogRoot", Program.Show());
+        }
+    }
+}
