@@ -28,7 +28,7 @@ namespace Switchcraft.Host
             Scenes.Register("Hub").Root(typeof(HubContextBootstrap)).Root(typeof(HubRoot)).Root(typeof(HubUIRoot));
             Scenes.Register("Gameplay")
                 .Root(typeof(GameplayContextBootstrap))
-                .Root(typeof(GameplayRoot), Injectable)
+                .Root(typeof(GameplayRoot), Injectable).Setup(GameplayLayout)
                 .Root(typeof(BoardView), Injectable)
                 .Root(typeof(CanvasView), Injectable)
                 .Root(typeof(MovesView), Injectable)
@@ -46,6 +46,18 @@ namespace Switchcraft.Host
             Prefabs.Register("Engine").Root(typeof(Engine));
             Prefabs.Register("Entities/*").Root(null, typeof(EntityView), typeof(SpriteView), typeof(UnityEngine.Animation)).Setup(HintClips);
             Prefabs.Register("FX/*").Root(null, typeof(EntityView), typeof(UnityEngine.SpriteRenderer));
+        }
+
+        /// <summary>The gameplay screen's layout: the round's HUD (moves, objectives, boosters, level) in the UI root
+        /// that the round shows once its intro is over, the CI buttons in the CI panel.</summary>
+        static void GameplayLayout(UnityEngine.GameObject gameplay)
+        {
+            var root = gameplay.GetComponent<GameplayRoot>();
+            root.ci_winButton.transform.SetParent(root.ci_debugPanel.transform);
+            root.ci_outOfMovesButton.transform.SetParent(root.ci_debugPanel.transform);
+            foreach (var hud in gameplay.scene.GetRootGameObjects().Where(g => g.GetComponent<MovesView>() || g.GetComponent<ObjectiveListView>() ||
+                g.GetComponent<BoosterListView>() || g.GetComponent<LevelLabelView>()))
+                hud.transform.SetParent(root.uiRoot.transform);
         }
 
         /// <summary>An entity's hint clips: a nudge towards each neighbour, and the reset to its rest pose.</summary>

@@ -16,14 +16,16 @@ namespace Switchcraft.Tests
 
             var screen = Program.Show();
             Assert.Contains("GameplayTutorialRoot/title: Match 3", screen);
-            Assert.Contains("LevelLabelView/textLabel: Level / 1", screen);
+            Assert.DoesNotContain("MovesView", screen);
             Assert.Contains("board, moves left 20:", screen);
             Assert.Contains("objective Gem Red: 0/12", screen);
             Assert.True(Saved().lives.isAtRiskOfLosingLife);
             Assert.Contains(Tracked("round_start"), e => e.Contains("level=1,"));
 
             CloseTutorial();
-            Assert.Contains("MovesView/movesValue: 20", Program.Show());
+            screen = Program.Show();
+            Assert.Contains("MovesView/movesValue: 20", screen);
+            Assert.Contains("LevelLabelView/textLabel: Level / 1", screen);
             SwapAnyMove();
             Assert.Contains("MovesView/movesValue: 19", Program.Show());
         }
