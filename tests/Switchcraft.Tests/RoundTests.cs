@@ -86,9 +86,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void PauseResumesOrGivesUpAfterAskingAndRetryStartsTheLevelAgainWithAnotherLife()
         {
-            Program.Start(SceneTable.Launcher);
-            Tap("startLevelButton/button", "HubStartLevelDialogRoot/startButton");
-            Run(4f);
+            PlayLevel(AtLevel(1));
             CloseTutorial();
 
             Tap("GameplayRoot/pauseButton", "GameplayPauseDialogRoot/resumeButton");
@@ -110,6 +108,28 @@ namespace Switchcraft.Tests
             var saved = Saved();
             Assert.Equal(4, saved.lives.amount);
             Assert.True(saved.lives.isAtRiskOfLosingLife);
+        }
+
+        [Fact]
+        public void ARetryWithoutLivesOffersTheLivesShopAndClosingItLeadsBackToTheHub()
+        {
+            var progress = AtLevel(1);
+            progress.lives.amount = 1;
+            progress.lives.nextIncrementTimeTicks = System.DateTime.UtcNow.AddMinutes(30).Ticks;
+            PlayLevel(progress);
+            CloseTutorial();
+            Tap("GameplayRoot/pauseButton", "GameplayPauseDialogRoot/giveUpButton", "GameplayGiveUpDialogRoot/yesButton");
+            Assert.Equal(0, Saved().lives.amount);
+
+            Tap("HubStartLevelDialogRoot/startButton");
+            Assert.Contains("[LivesShopRoot/refillLivesButton]", Program.Show());
+            Tap("LivesShopRoot/closeButton");
+            Run(3f);
+
+            var screen = Program.Show();
+            Assert.Contains("livesPanel/amountLabel: 0", screen);
+            Assert.DoesNotContain("board, moves left", screen);
+            Assert.DoesNotContain("HubStartLevelDialogRoot", screen);
         }
     }
 }

@@ -137,9 +137,8 @@ namespace UnityEngine.StandIn
 
         /// <summary>Fills the serialized fields of a component created by a scene or prefab, as the editor would
         /// have wired them: a component of a game type that the scene holds, else a new child object (a mesh filter
-        /// with the renderer that draws it, a TMP text as UI text); a new child
-        /// for a GameObject; a new instance for a ScriptableObject (configured as a component is); a blank placeholder
-        /// for art; empty collections.</summary>
+        /// with the renderer that draws it, a TMP text as UI text); a new child for a GameObject; a new instance for a
+        /// ScriptableObject (configured as a component is); a blank placeholder for art; empty collections.</summary>
         static void Fill(object target, List<GameObject> roots, int depth)
         {
             var owner = (target as Component)?.gameObject;
