@@ -8,14 +8,18 @@ namespace Switchcraft.Tests
     public class RoundTests : RoundPlayer
     {
         [Fact]
-        public void PlayInTheHubPutsALifeAtRiskAndSetsUpTheRoundBehindItsTutorial()
+        public void PlayInTheHubPutsALifeAtRiskAndSetsUpTheRoundBehindItsObjectivesAndTutorial()
         {
             Program.Start(SceneTable.Launcher);
             Tap("startLevelButton/button", "HubStartLevelDialogRoot/startButton");
-            Run(4f);
+            ScreenWith("board, moves left");
+            Run(0.5f);
+            Assert.Contains("objectivePrefab/amountLabel: 12", Program.Show());
+            Run(3f);
 
             var screen = Program.Show();
             Assert.Contains("GameplayTutorialRoot/title: Match 3", screen);
+            Assert.DoesNotContain("objectivePrefab", screen);
             Assert.DoesNotContain("MovesView", screen);
             Assert.Contains("board, moves left 20:", screen);
             Assert.Contains("objective Gem Red: 0/12", screen);
@@ -28,6 +32,7 @@ namespace Switchcraft.Tests
             Assert.Contains("LevelLabelView/textLabel: Level / 1", screen);
             SwapAnyMove();
             Assert.Contains("MovesView/movesValue: 19", Program.Show());
+            Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
         }
 
         [Fact]
