@@ -166,7 +166,7 @@ namespace Switchcraft.Host
         static string Path(GameObject go) => go.transform.parent == null ? go.name : go.transform.parent.name + "/" + go.name;
 
         /// <summary>The screen as text: the buttons that can be tapped and the texts shown, scene by scene, then the
-        /// board as rows of cell codes with the moves left and the objectives.</summary>
+        /// board as rows of cell codes (a cover before the item it covers, as i:o1) with the moves left and the objectives.</summary>
         public static string Show()
         {
             var screen = new StringBuilder();
@@ -177,10 +177,12 @@ namespace Switchcraft.Host
                 var control = go.GetComponent<Selectable>();
                 if (control != null && control.IsInteractable()) screen.AppendLine("  [" + Path(go) + "]");
             }
-            if (PuzzleCore.Injector.Has<Round>() && PuzzleCore.Injector.Has<PuzzleCore.Grid>() && PuzzleCore.Injector.Get<PuzzleCore.Grid>().items != null)
+            var onScreen = UnityEngine.Object.FindObjectOfType<BoardView>() != null && PuzzleCore.Injector.Has<Round>() && PuzzleCore.Injector.Has<PuzzleCore.Grid>();
+            var grid = onScreen ? PuzzleCore.Injector.Get<PuzzleCore.Grid>() : null;
+            var items = grid?.items;
+            if (items != null)
             {
                 var round = PuzzleCore.Injector.Get<Round>();
-                var items = PuzzleCore.Injector.Get<PuzzleCore.Grid>().items;
                 screen.AppendLine("  board, moves left " + round.movesLeft + ":");
                 for (int y = items.GetLength(1) - 1; y >= 0; y--)
                 {
@@ -188,7 +190,8 @@ namespace Switchcraft.Host
                     for (int x = 0; x < items.GetLength(0); x++)
                     {
                         var e = items[x, y];
-                        screen.Append((e == null ? "." : e.definition + ((int)e.color > 0 ? ((int)e.color).ToString() : "")).PadLeft(4));
+                        var cover = grid.covers[x, y];
+                        screen.Append(((cover == null ? "" : cover.definition + ":") + (e == null ? "." : e.definition + ((int)e.color > 0 ? ((int)e.color).ToString() : ""))).PadLeft(5));
                     }
                     screen.AppendLine();
                 }

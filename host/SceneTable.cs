@@ -1,6 +1,7 @@
 // The scenes and prefabs of Switchcraft, in place of the engine's scene and prefab files: which root scripts each
 // holds and which roots carry the tag "Injectable" (the puzzle core's injector looks for views there). A modal
 // dialog or action panel scene needs no entry: the stand-in loads the root type named after it plus "Root".
+using System.Linq;
 using alsanor.switchcraft;
 using alsanor.switchcraft.application;
 using alsanor.switchcraft.applicationlauncher;
@@ -38,12 +39,14 @@ namespace Switchcraft.Host
             Scenes.Register("QuestConversationStepEditor").Root(typeof(QuestConversationStepEditorRoot)).Items("optionsInputFields", 3).Items("itemPanels", 4);
             Scenes.Register("Gameplay")
                 .Root(typeof(GameplayContextBootstrap))
-                .Root(typeof(GameplayRoot), Injectable)
+                .Root(typeof(GameplayRoot), Injectable).Setup(GameplayLayout)
                 .Root(typeof(BoardView), Injectable)
                 .Root(typeof(CanvasView), Injectable)
                 .Root(typeof(MovesView), Injectable)
                 .Root(typeof(ObjectiveListView), Injectable)
                 .Root(typeof(BoosterListView), Injectable)
+                .PrefabArray<BoosterView>("boosterPrefabs", v => v.state = BoosterState.Available, v => v.state = BoosterState.Active,
+                    v => v.state = BoosterState.Exhausted, v => v.state = BoosterState.Locked)
                 .Root(typeof(LevelLabelView), Injectable)
                 .Root(typeof(SwitchCraftLastHurrahView), Injectable);
             Scenes.Register("ForceUpdate").Root(typeof(ForceUpdateRoot));
@@ -77,21 +80,44 @@ namespace Switchcraft.Host
             Scenes.Register("DrawSymbolTestScene").Root(null, typeof(DrawSymbolTestScene), typeof(Canvas)).Adds("targetPanel", typeof(Image));
             foreach (var color in new[] { "White", "Red", "Blue" }) Prefabs.Register("DrawSymbolTestScene/" + color).Root(typeof(PaintColor));
             Prefabs.Register("Engine").Root(typeof(Engine));
-            // Entity views the puzzle core loads by path, and the prefabs the level editor's view config points to.
+            // Entity views the puzzle core loads by path ("Entities/<type>", with the hint clips), effects, and the
+            // prefabs the level editor's view config points to; some hold more parts than the common entity view.
+            Prefabs.Register("Entities/*").Root(null, typeof(EntityView), typeof(SpriteView), typeof(UnityEngine.Animation)).Setup(HintClips);
+            Prefabs.Register("FX/*").Root(null, typeof(EntityView), typeof(UnityEngine.SpriteRenderer));
             foreach (var path in new[] { "Entities/Gem", "Entities/LineGemH", "Entities/LineGemV", "Entities/XBombGem", "Entities/HiddenShape",
                 "Entities/ColorReplacer", "LevelEditor/ReshuffleControl", "LevelEditor/ColorBox", "LevelEditor/DropItem",
                 "LevelEditor/FreeMoveGem", "LevelEditor/SpawnerVisual" })
-                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteView), typeof(SpriteRenderer));
+                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteView), typeof(SpriteRenderer), typeof(UnityEngine.Animation)).Setup(HintClips);
             foreach (var path in new[] { "Entities/GemGrowerGem1", "Entities/GemGrowerGem2", "Entities/GemGrowerGem3", "Entities/GemGrowerGem4",
                 "Entities/GemGrowerGem5", "Entities/GemGrowerGem6", "LevelEditor/BackgroundField", "LevelEditor/Dirt", "LevelEditor/StaticBlocker", "LevelEditor/StrongStaticBlocker" })
-                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(HitpointsView), typeof(SpriteRenderer));
+                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(HitpointsView), typeof(SpriteRenderer), typeof(UnityEngine.Animation)).Setup(HintClips);
             Prefabs.Register("LevelEditor/BoosterSelected").Root(typeof(BoosterView));
             Prefabs.Register("LevelEditor/BoosterUnselected").Root(typeof(BoosterView));
             foreach (var path in new[] { "Entities/SpreadingField", "Entities/BombGem", "Entities/SwappableObjectiveRemover", "Entities/Gold",
                 "Entities/Box", "Entities/GoldBox", "Entities/TransparentBox", "Entities/Granite", "Entities/Dirt", "Entities/Chain",
                 "Entities/DirtWithItem", "Entities/SwappableTricklingBlocker", "Entities/MultiTileBlocker", "Entities/DropItemRadiusTarget",
                 "Entities/DropItemRadiusMovingTarget", "LevelEditor/Spawner", "LevelEditor/FluidSpawnerReceiver", "LevelEditor/EmptyField" })
-                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteRenderer));
+                Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteRenderer), typeof(UnityEngine.Animation)).Setup(HintClips);
+        }
+
+        /// <summary>The gameplay screen's layout: the round's HUD (moves, objectives, boosters, level) in the UI root
+        /// that the round shows once its intro is over, the CI buttons in the CI panel.</summary>
+        static void GameplayLayout(UnityEngine.GameObject gameplay)
+        {
+            var root = gameplay.GetComponent<GameplayRoot>();
+            root.ci_winButton.transform.SetParent(root.ci_debugPanel.transform);
+            root.ci_outOfMovesButton.transform.SetParent(root.ci_debugPanel.transform);
+            foreach (var hud in gameplay.scene.GetRootGameObjects().Where(g => g.GetComponent<MovesView>() || g.GetComponent<ObjectiveListView>() ||
+                g.GetComponent<BoosterListView>() || g.GetComponent<LevelLabelView>()))
+                hud.transform.SetParent(root.uiRoot.transform);
+        }
+
+        /// <summary>An entity's hint clips: a nudge towards each neighbour, and the reset to its rest pose.</summary>
+        static void HintClips(UnityEngine.GameObject entity)
+        {
+            var animation = entity.GetComponent<UnityEngine.Animation>();
+            foreach (var name in new[] { "1,0", "-1,0", "0,1", "0,-1" }.Select(d => Animations.Hint + "_" + d).Append("hint_reset"))
+                animation.AddClip(Clips.Animation(name, 1f), name);
         }
     }
 }

@@ -15,11 +15,15 @@ namespace Switchcraft.Tests
     {
         string folder => Path.Combine(Application.persistentDataPath, "levels");
 
+        /// <summary>The editor on a folder of the first three shipped levels and their list.</summary>
         void OpenEditor(string level, System.Action arrange = null)
         {
             Directory.CreateDirectory(folder);
-            foreach (var file in Directory.GetFiles(Path.Combine(Resources.path, "Levels", "levels")))
-                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            var shipped = Path.Combine(Resources.path, "Levels", "levels");
+            var list = JsonUtility.FromJson<Levels>(File.ReadAllText(Path.Combine(shipped, "_levellist.json")));
+            list.list = list.list.Take(3).ToList();
+            File.WriteAllText(Path.Combine(folder, "_levellist.json"), JsonUtility.ToJson(list, true));
+            foreach (var id in list.list) File.Copy(Path.Combine(shipped, id.id + ".json"), Path.Combine(folder, id.id + ".json"));
             arrange?.Invoke();
             PlayerPrefs.SetString(LevelEditorLevels.LAST_EDITED_LEVEL, Path.Combine(folder, level + ".json"));
             PlayerPrefs.Save();
@@ -87,11 +91,11 @@ namespace Switchcraft.Tests
             Assert.Contains("BrushGroupPanel/brushName: Gem 3", Program.Show());
             Program.Swap(0, 0, 1, 0);
             Run(0.1f);
-            Assert.Contains("   0 |  o3  o3   o   o", Program.Show());
+            Assert.Contains("   0 |   o3   o3    o    o", Program.Show());
             Click("undoButton");
-            Assert.Contains("   0 |   o   o   o   o", Program.Show());
+            Assert.Contains("   0 |    o    o    o    o", Program.Show());
             Click("redoButton");
-            Assert.Contains("   0 |  o3  o3   o   o", Program.Show());
+            Assert.Contains("   0 |   o3   o3    o    o", Program.Show());
             Click("saveButton");
 
             Assert.Contains("\" o3 | o3 |  o |  o |  o |  o |  o \"", Saved("level1"));
@@ -149,7 +153,7 @@ namespace Switchcraft.Tests
             Assert.Contains("board, moves left 19", Program.Show());
             Assert.DoesNotContain("objective Gem Red: 0/12", Program.Show());
             Click("editButton");
-            Assert.Contains("   0 |  o1  o1  o2  o1   o", Program.Show());
+            Assert.Contains("   0 |   o1   o1   o2   o1    o", Program.Show());
             Click("createUnitTestButton");
             Assert.Contains("public class Level_level1_Test : TestFixture", GUIUtility.systemCopyBuffer);
             Assert.Contains("yield return Swap(2, 0, 3, 0);", GUIUtility.systemCopyBuffer);
@@ -208,13 +212,13 @@ namespace Switchcraft.Tests
             Click("Add Row/Column BrushGroup Button/button");
             Program.Swap(0, 0, 0, 0);
             Run(0.1f);
-            Assert.Contains("   0 |   .   .   .   .   .   ." + System.Environment.NewLine, Program.Show());
-            Assert.Contains("   1 |   o   o   o   o   o   o", Program.Show());
+            Assert.Contains("   0 |    .    .    .    .    .    ." + System.Environment.NewLine, Program.Show());
+            Assert.Contains("   1 |    o    o    o    o    o    o", Program.Show());
             Click("BrushGroupPanel/next");
             Program.Swap(0, 2, 0, 2);
             Run(0.1f);
 
-            Assert.Contains("   2 |   .   o   o   o   o   o   o", Program.Show());
+            Assert.Contains("   2 |    .    o    o    o    o    o    o", Program.Show());
         }
 
         [Fact]
@@ -231,12 +235,12 @@ namespace Switchcraft.Tests
             Key(KeyCode.Alpha2);
             Program.Swap(0, 0, 0, 0);
             Run(0.1f);
-            Assert.Contains("   0 |  o2   o", Program.Show());
+            Assert.Contains("   0 |   o2    o", Program.Show());
             Key(KeyCode.Z);
-            Assert.Contains("   0 |   o   o", Program.Show());
+            Assert.Contains("   0 |    o    o", Program.Show());
             Key(KeyCode.Z, shift: true);
 
-            Assert.Contains("   0 |  o2   o", Program.Show());
+            Assert.Contains("   0 |   o2    o", Program.Show());
         }
 
         [Fact]
@@ -296,7 +300,7 @@ namespace Switchcraft.Tests
             var screen = Program.Show();
             Assert.Contains("AlertView/label: Level won! / Moves Left: 19", screen);
             Assert.Contains("[LevelEditorActions/playButton]", screen);
-            Assert.Contains("   0 |  o1  o1  o2  o1   o", screen);
+            Assert.Contains("   0 |   o1   o1   o2   o1    o", screen);
         }
 
         [Fact]

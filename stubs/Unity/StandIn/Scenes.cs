@@ -28,12 +28,29 @@ namespace UnityEngine.StandIn
         internal readonly List<(string name, float length)> clips = new List<(string, float)>();
         internal readonly Dictionary<string, SceneSpec> prefabs = new Dictionary<string, SceneSpec>();
         internal readonly Dictionary<string, int> items = new Dictionary<string, int>();
+        internal readonly List<(int root, string field, Type type, Action<Component>[] setups)> prefabArrays = new List<(int, string, Type, Action<Component>[])>();
+        internal readonly Dictionary<int, Action<GameObject>> setups = new Dictionary<int, Action<GameObject>>();
 
         public SceneSpec Root(Type type, string tag = null) => Root(tag, type);
 
         public SceneSpec Root(string tag, params Type[] types)
         {
             roots.Add(new Entry { types = types, tag = tag });
+            return this;
+        }
+
+        /// <summary>The last root's array field holds prefabs of its element type, one for each setup given (the
+        /// values the editor gave that prefab).</summary>
+        public SceneSpec PrefabArray<T>(string field, params Action<T>[] setups) where T : Component
+        {
+            prefabArrays.Add((roots.Count - 1, field, typeof(T), setups.Select(s => (Action<Component>)(c => s((T)c))).ToArray()));
+            return this;
+        }
+
+        /// <summary>What the editor set on the last root beyond its wired fields (e.g. the clips of its animation).</summary>
+        public SceneSpec Setup(Action<GameObject> setup)
+        {
+            setups[roots.Count - 1] = setup;
             return this;
         }
 
@@ -133,15 +150,17 @@ namespace UnityEngine.StandIn
         static readonly Dictionary<string, SceneSpec> prefabs = new Dictionary<string, SceneSpec>();
         static readonly Dictionary<string, GameObject> built = new Dictionary<string, GameObject>();
 
-        /// <summary>Declares a prefab that Resources.Load finds under the given path; its scripts take their values
-        /// from the JSON file at that path in Resources, if there is one.</summary>
+        /// <summary>Declares a prefab that Resources.Load finds under the given path (a path ending in "*" stands for
+        /// every path that starts with the rest: a folder of prefabs alike); its scripts take their values from the
+        /// JSON file at that path in Resources, if there is one.</summary>
         public static SceneSpec Register(string path) => prefabs[path] = new SceneSpec();
 
         /// <summary>The prefab's template: an object in no scene, which Instantiate clones.</summary>
         internal static GameObject Load(string path)
         {
             if (built.TryGetValue(path, out var go) && go) return go;
-            if (!prefabs.TryGetValue(path, out var spec)) return null;
+            if (!prefabs.TryGetValue(path, out var spec) &&
+                (spec = prefabs.FirstOrDefault(p => p.Key.EndsWith("*") && path.StartsWith(p.Key.TrimEnd('*'))).Value) == null) return null;
             go = Wiring.Build(spec, null).Single();
             go.name = Path.GetFileName(path);
             var json = Resources.ReadText(path);
@@ -191,6 +210,21 @@ namespace UnityEngine.StandIn
                 var roots = all.Where((go, i) => spec.roots[i].parent < 0).ToList();
                 foreach (var go in all)
                     foreach (var c in go.components.ToList()) Fill(c, roots, 0);
+                foreach (var (root, field, type, setups) in spec.prefabArrays)
+                {
+                    var owner = all[root].GetComponent(spec.roots[root].types[0]);
+                    var array = Array.CreateInstance(type, setups.Length);
+                    for (int i = 0; i < setups.Length; i++)
+                    {
+                        var prefab = new GameObject(type.Name, (SceneManagement.SceneManager.SceneData)null).AddComponentSilently(type);
+                        Configure(prefab);
+                        foreach (var c in prefab.gameObject.components.ToList()) Fill(c, roots, 1);
+                        setups[i](prefab);
+                        array.SetValue(prefab, i);
+                    }
+                    Serialization.SerializedFields(owner.GetType()).First(f => f.Name == field).SetValue(owner, array);
+                }
+                foreach (var setup in spec.setups) setup.Value(all[setup.Key]);
                 building = outer;
                 return roots;
             }
@@ -205,7 +239,7 @@ namespace UnityEngine.StandIn
 
         /// <summary>Fills the serialized fields of a component created by a scene or prefab, as the editor would
         /// have wired them: a component of a game type that the scene holds, else a new child object (a mesh filter
-        /// with its mesh renderer, a dropdown with its caption label); a new child
+        /// with its mesh renderer, a dropdown with its caption label, a TMP text as UI text); a new child
         /// for a GameObject; a new instance for a ScriptableObject (configured as a component is); a blank placeholder
         /// for art; empty collections.</summary>
         static void Fill(object target, List<GameObject> roots, int depth)
@@ -258,6 +292,7 @@ namespace UnityEngine.StandIn
                         var existing = root.GetComponentInChildren(t, true);
                         if (existing != null) return existing;
                     }
+                if (t == typeof(TMPro.TMP_Text)) t = typeof(TMPro.TextMeshProUGUI);
                 if (t.IsAbstract) return null;
                 var child = Child(owner, fieldName);
                 var c = child.AddComponentSilently(t);
