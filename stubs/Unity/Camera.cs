@@ -6,10 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public struct Matrix4x4
-    {
-        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-    }
+    public struct Matrix4x4 { }
 
     public sealed class Camera : Behaviour
     {

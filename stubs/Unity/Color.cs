@@ -25,7 +25,6 @@ namespace UnityEngine
         public static Color yellow => new Color(1, 0.92156863f, 0.015686275f, 1);
         public static Color cyan => new Color(0, 1, 1, 1);
         public static Color magenta => new Color(1, 0, 1, 1);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
 
         public static Color Lerp(Color a, Color b, float t)
         {

@@ -174,7 +174,6 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Live().Where(g => g.activeInHierarchy && g._tag == tag).ToArray();
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 
         public static GameObject Find(string name) => Live().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
 

@@ -103,9 +103,7 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) =>
             StandIn.PlayerLoop.ScheduleInvoke(this, methodName, Time.time + time);
 
-        public void CancelInvoke() => StandIn.PlayerLoop.CancelInvokes(this, null);
 
-        public void CancelInvoke(string methodName) => StandIn.PlayerLoop.CancelInvokes(this, methodName);
 
         internal void InvokeNow(string methodName)
         {
@@ -119,6 +117,5 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, this); }
         }
 
-        public static void print(object message) => Debug.Log(message);
     }
 }

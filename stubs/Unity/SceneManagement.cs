@@ -18,7 +18,6 @@ namespace UnityEngine.SceneManagement
         public string name => data?.name;
         public string path => data == null ? null : "Assets/Scenes/" + data.name + ".unity";
         public bool isLoaded => data != null && data.loaded;
-        public int rootCount => data?.roots.Count ?? 0;
         public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects() => data?.roots.Where(g => g).ToArray() ?? new GameObject[0];
 

@@ -114,6 +114,5 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => properties[name] = value;
         public Color GetColor(string name) => properties.TryGetValue(name, out var c) ? (Color)c : Color.white;
         public void SetFloat(string name, float value) => properties[name] = value;
-        public float GetFloat(string name) => properties.TryGetValue(name, out var f) ? (float)f : 0f;
     }
 }

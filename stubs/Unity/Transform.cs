@@ -92,7 +92,6 @@ namespace UnityEngine
         }
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public Transform Find(string path)
         {
@@ -199,8 +198,6 @@ namespace UnityEngine
             t._sizeDelta = _sizeDelta;
         }
 
-        public Vector2 anchorMin { get { return _anchorMin; } set { _anchorMin = value; } }
-        public Vector2 anchorMax { get { return _anchorMax; } set { _anchorMax = value; } }
         public Vector2 pivot { get { return _pivot; } set { _pivot = value; } }
         public Vector2 sizeDelta { get { return _sizeDelta; } set { _sizeDelta = value; } }
 

@@ -170,7 +170,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, e) => h.OnEndDrag(ValidateEventData<PointerEventData>(e));
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, e) => h.OnSelect(e);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, e) => h.OnDeselect(e);
-        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, e) => h.OnSubmit(e);
 
         /// <summary>Sends the event to every enabled handler of type T on the object (an active one); an exception in
         /// a handler is logged and the others still run. True if there was a handler.</summary>

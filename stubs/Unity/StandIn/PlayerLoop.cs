@@ -122,8 +122,5 @@ namespace UnityEngine.StandIn
         internal static void ScheduleDestroy(Object target, float at) => destroys.Add((target, at));
 
         internal static void ScheduleInvoke(MonoBehaviour target, string method, float at) => invokes.Add((target, method, at));
-
-        internal static void CancelInvokes(MonoBehaviour target, string method) =>
-            invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
     }
 }

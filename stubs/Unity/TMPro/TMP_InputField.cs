@@ -54,7 +54,6 @@ namespace TMPro
             }
         }
 
-        public bool isFocused => m_AllowInput;
 
         public void ActivateInputField()
         {
