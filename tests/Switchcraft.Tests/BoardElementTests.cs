@@ -9,7 +9,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void AChainedGemStaysAndAMatchBreaksTheIceInItAndTheBlockerBesideIt()
         {
-            PlayLevel(AtLevel(4));
+            PlayLevel(4);
             CloseTutorial();
 
             Swap(0, 1, 1, 1);

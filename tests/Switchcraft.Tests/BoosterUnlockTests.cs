@@ -4,15 +4,12 @@ using Xunit;
 namespace Switchcraft.Tests
 {
     /// <summary>H8: the boosters unlock at their tutorial level, each with its free amount and a dialog.</summary>
-    public class BoosterUnlockTests : HubPlayer
+    public class BoosterUnlockTests : Player
     {
         [Fact]
         public void AtLevelTwoItsBoostersUnlockOneDialogEachWithTheirFreeAmounts()
         {
-            var progress = Progress(stars: 1);
-            progress.boosters.ForEach(b => b.unlocked = false);
-            Save(progress);
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 2, change: p => p.boosters.ForEach(b => b.unlocked = false)));
 
             Assert.Contains("BoosterUnlockedDialogRoot/descriptionLabel: Destroys the tile you tap, whatever lies on it.", Program.Show());
             Tap("BoosterUnlockedDialogRoot/closeButton");

@@ -1,5 +1,4 @@
 using System.Linq;
-using alsanor.switchcraft.application;
 using Switchcraft.Host;
 using UnityEngine;
 using Xunit;
@@ -8,15 +7,14 @@ namespace Switchcraft.Tests
 {
     /// <summary>H7: a chapter completes when its quests are done; the next one is announced and starts; after the last
     /// one the hub asks for feedback.</summary>
-    public class ChapterTests : HubPlayer
+    public class ChapterTests : Player
     {
         static readonly string[] ChapterOne = { "01_01_FindYourPlanner", "01_02_ConfrontCrystal", "01_03_GoToHomeroom" };
 
         [Fact]
         public void AfterTheLastQuestTheNextChapterIsAnnouncedAndItsFirstQuestStarts()
         {
-            Save(Progress(stars: 0, spent: 2, ChapterOne));
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 3, stars: 0, questsDone: ChapterOne));
 
             Assert.Contains("startChapterButton/chapterLabel: Start chapter 2!", Program.Show());
             Tap("startChapterButton/button");
@@ -42,12 +40,8 @@ namespace Switchcraft.Tests
         [Fact]
         public void AtTheEndOfTheLastChapterTheHubAsksForFeedbackOnTheEnd()
         {
-            var progress = Progress(stars: 0, spent: 3, ChapterOne.Concat(new[] { "02_00_NewTerm", "02_01_Detention", "02_03_TalkToRosemary" }).ToArray());
-            progress.storyProgress.currentChapter = 2;
-            progress.storyProgress.GetChapterProgress(2).sawAnnouncement = true;
-            Save(progress);
             Application.openedUrls.Clear();
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 4, stars: 0, chapter: 2, questsDone: ChapterOne.Concat(new[] { "02_00_NewTerm", "02_01_Detention", "02_03_TalkToRosemary" }).ToArray()));
 
             var screen = Program.Show();
             Assert.DoesNotContain("startChapterButton", screen);

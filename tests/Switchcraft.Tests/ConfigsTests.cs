@@ -60,7 +60,7 @@ namespace Switchcraft.Tests
             Program.Run(5);
 
             Assert.Equal("  [ForceUpdateRoot/updateButton]" + Environment.NewLine, Program.Show());
-            App.Tap("updateButton");
+            Tap("updateButton");
             Assert.Equal(new[] { "https://play.google.com/store/apps/details?id=net.example.switchcraft" }, Application.openedUrls);
         }
     }

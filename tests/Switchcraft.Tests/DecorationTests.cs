@@ -8,17 +8,13 @@ using Xunit;
 namespace Switchcraft.Tests
 {
     /// <summary>H6: the hub's decoration slot, where the player chooses among the decorations the story unlocked.</summary>
-    public class DecorationTests : HubPlayer
+    public class DecorationTests : Player
     {
         [Fact]
         public void ThePlayerChoosesAnUnlockedDecorationForTheSlotAndTheHubShowsIt()
         {
-            var progress = Progress(stars: 0);
-            progress.storyProgress.AddDecoration("plant_lavender");
-            progress.storyProgress.AddDecoration("plant_cactus");
-            Save(progress);
             int tracked = Tracking.events.Count;
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(change: p => { p.storyProgress.AddDecoration("plant_lavender"); p.storyProgress.AddDecoration("plant_cactus"); }));
             var slot = Object.FindObjectOfType<DecorationSlot>();
             Assert.False(slot.decorationImage.gameObject.activeSelf);
 
@@ -39,11 +35,11 @@ namespace Switchcraft.Tests
         [Fact]
         public void TappingTheChosenDecorationAgainTakesItAwayAndTheSlotAsksForOne()
         {
-            var progress = Progress(stars: 0);
-            progress.storyProgress.AddDecoration("plant_lavender");
-            progress.storyProgress.GetDecorationPreference("plant").selectedDecorationId = "plant_lavender";
-            Save(progress);
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(change: p =>
+            {
+                p.storyProgress.AddDecoration("plant_lavender");
+                p.storyProgress.GetDecorationPreference("plant").selectedDecorationId = "plant_lavender";
+            }));
             var slot = Object.FindObjectOfType<DecorationSlot>();
             Assert.True(slot.decorationImage.gameObject.activeSelf);
             Assert.False(slot.buttonImage.enabled);

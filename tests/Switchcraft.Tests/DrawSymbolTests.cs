@@ -6,15 +6,14 @@ using Xunit;
 namespace Switchcraft.Tests
 {
     /// <summary>H5: the draw-symbol minigame of the homeroom quest: the player traces the banishing symbol (an X).</summary>
-    public class DrawSymbolTests : HubPlayer
+    public class DrawSymbolTests : Player
     {
         int tracked;
 
         void StartTheMinigame()
         {
-            Save(Progress(stars: 0, spent: 2, "01_01_FindYourPlanner", "01_02_ConfrontCrystal"));
             tracked = Tracking.events.Count;
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 3, stars: 0, questsDone: new[] { "01_01_FindYourPlanner", "01_02_ConfrontCrystal" }));
             Tap("journalButton/button", "doQuestButton", "continueButton");
             TapOption("About the school?");
             Tap("continueButton");

@@ -17,8 +17,7 @@ namespace Switchcraft.Tests
         public void AnUnexpectedExceptionShowsTheErrorOverlayWhoseRestartBringsTheHubBack()
         {
             ErrorAnalytics.reports.Clear();
-            App.Store();
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice());
 
             Debug.LogException(new InvalidOperationException("broken"));
             Program.Run(1);
@@ -29,7 +28,7 @@ namespace Switchcraft.Tests
             Assert.Contains("Loading hub", report.breadcrumbs);
             Assert.Equal(3500, report.meta["hac"]);
 
-            App.Tap("restartButton");
+            Tap("restartButton");
             Program.Run(5);
 
             var screen = Program.Show();

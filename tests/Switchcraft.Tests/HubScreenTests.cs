@@ -1,4 +1,3 @@
-using alsanor.switchcraft.hub;
 using Switchcraft.Host;
 using UnityEngine;
 using Xunit;
@@ -6,18 +5,12 @@ using Xunit;
 namespace Switchcraft.Tests
 {
     /// <summary>H1: the hub shows the player's coins, lives, stars, level and journal badges.</summary>
-    public class HubScreenTests : HubPlayer
+    public class HubScreenTests : Player
     {
         [Fact]
         public void TheHubShowsTheSavedProgressAndTheJournalBadges()
         {
-            var progress = Progress(stars: 1);
-            progress.coins = 1234;
-            progress.lives.amount = 3;
-            progress.lives.nextIncrementTimeTicks = System.DateTime.UtcNow.AddMinutes(20).Ticks;
-            Save(progress);
-
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 2, coins: 1234, change: Lives(3, nextInMinutes: 20)));
 
             var screen = Program.Show();
             Assert.Contains("coinsPanel/amountLabel: 1234", screen);

@@ -9,7 +9,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void TheTileDestroyerIsBoughtInTheShopThenDestroysTheTappedBlockerWithoutCostingAMove()
         {
-            PlayLevel(AtLevel(2));
+            PlayLevel(2);
             CloseTutorial();
             Assert.Contains("BoosterView/label: 0", Program.Show());
 

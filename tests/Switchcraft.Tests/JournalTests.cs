@@ -6,13 +6,12 @@ using Xunit;
 namespace Switchcraft.Tests
 {
     /// <summary>H3: the journal sells the next quests for stars.</summary>
-    public class JournalTests : HubPlayer
+    public class JournalTests : Player
     {
         [Fact]
         public void AQuestBoughtWithAStarPlaysAndTheHubCountsTheStarSpent()
         {
-            Save(Progress(stars: 1));
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 2));
 
             Tap("journalButton/button");
             var screen = Program.Show();
@@ -41,12 +40,8 @@ namespace Switchcraft.Tests
             })
             {
                 Restart();
-                var progress = Progress(stars: 0, spent: 3, "01_01_FindYourPlanner", "01_02_ConfrontCrystal", "01_03_GoToHomeroom", "02_00_NewTerm", "02_01_Detention");
-                progress.storyProgress.currentChapter = 2;
-                progress.storyProgress.GetChapterProgress(2).sawAnnouncement = true;
-                progress.storyProgress.AddConsequence(consequence);
-                Save(progress);
-                Program.Start(SceneTable.Launcher);
+                Launch(Alice(level: 4, stars: 0, chapter: 2, questsDone: new[] { "01_01_FindYourPlanner", "01_02_ConfrontCrystal", "01_03_GoToHomeroom", "02_00_NewTerm", "02_01_Detention" },
+                    change: p => p.storyProgress.AddConsequence(consequence)));
 
                 Tap("journalButton/button");
 
@@ -58,8 +53,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void ShortOfStarsThePlayerIsSentToPlayAndAVideoInTheJournalPaysCoins()
         {
-            Save(Progress(stars: 0, spent: 1, "01_01_FindYourPlanner"));
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 2, stars: 0, questsDone: new[] { "01_01_FindYourPlanner" }));
             Tap("journalButton/button");
             Assert.DoesNotContain("videoAdPanel", Program.Show());
             Tap("doQuestButton", "playMoreLevelsButton");

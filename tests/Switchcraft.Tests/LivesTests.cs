@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Alsanor.Services.Tracking;
 using alsanor.switchcraft.hub;
@@ -14,12 +13,10 @@ namespace Switchcraft.Tests
         [Fact]
         public void ALevelPutsALifeAtRiskThatIsLostWhenTheRoundIsLeftUnfinished()
         {
-            App.Store();
-            Program.Start(SceneTable.Launcher);
-            App.Tap("startLevelButton/button");
-            App.Tap("startButton");
+            Launch(Alice());
+            Tap("startLevelButton/button", "startButton");
 
-            var lives = App.Saved().lives;
+            var lives = Saved().lives;
             Assert.True(lives.isAtRiskOfLosingLife);
             Assert.Equal(5, lives.amount);
 
@@ -29,22 +26,20 @@ namespace Switchcraft.Tests
             var screen = Program.Show();
             Assert.Contains("livesPanel/amountLabel: 4", screen);
             Assert.Contains("livesPanel/timerLabel: 29:5", screen);
-            Assert.False(App.Saved().lives.isAtRiskOfLosingLife);
+            Assert.False(Saved().lives.isAtRiskOfLosingLife);
         }
 
         [Fact]
         public void LivesComeBackOneEachHalfHourUpToTheMaximum()
         {
-            App.Store(p => { p.lives.amount = 2; p.lives.nextIncrementTimeTicks = DateTime.UtcNow.AddMinutes(-31).Ticks; });
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(change: Lives(2, nextInMinutes: -31)));
 
             var screen = Program.Show();
             Assert.Contains("livesPanel/amountLabel: 4", screen);
             Assert.Contains("livesPanel/timerLabel: 28:5", screen);
 
             Restart();
-            App.Store(p => { p.lives.amount = 4; p.lives.nextIncrementTimeTicks = DateTime.UtcNow.AddHours(-5).Ticks; });
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(change: Lives(4, nextInMinutes: -5 * 60)));
 
             Assert.Contains("livesPanel/amountLabel: 5", Program.Show());
             Assert.Contains("livesPanel/timerLabel: Full", Program.Show());
@@ -53,24 +48,21 @@ namespace Switchcraft.Tests
         [Fact]
         public void WithoutLivesTheShopRefillsThemForCoinsOrOpensTheCoinShop()
         {
-            App.Store(p => { p.lives.amount = 0; p.coins = 1000; p.lives.nextIncrementTimeTicks = DateTime.UtcNow.AddMinutes(10).Ticks; });
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(coins: 1000, change: Lives(0, nextInMinutes: 10)));
 
-            App.Tap("startLevelButton/button");
+            Tap("startLevelButton/button");
             Assert.Contains("LivesShopRoot/refillPriceLabel: 900", Program.Show());
-            App.Tap("refillLivesButton");
+            Tap("refillLivesButton");
 
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<HubStartLevelDialogRoot>());
-            Assert.Equal(100, App.Saved().coins);
-            Assert.Equal(5, App.Saved().lives.amount);
+            Assert.Equal(100, Saved().coins);
+            Assert.Equal(5, Saved().lives.amount);
 
             Restart();
             Tracking.events.Clear();
-            App.Store(p => { p.lives.amount = 0; p.coins = 899; p.lives.nextIncrementTimeTicks = DateTime.UtcNow.AddMinutes(10).Ticks; });
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(coins: 899, change: Lives(0, nextInMinutes: 10)));
 
-            App.Tap("livesPanel/button");
-            App.Tap("refillLivesButton");
+            Tap("livesPanel/button", "refillLivesButton");
 
             var screen = Program.Show();
             Assert.Contains("CoinShopRoot/titleLabel: Out of coins!", screen);

@@ -16,8 +16,7 @@ namespace Switchcraft.Tests
         public void LeavingSchedulesLivesRefilledAndThreeEveningRemindersThatComingBackCancels()
         {
             var refilled = DateTime.UtcNow.AddMinutes(10 + 30);
-            App.Store(p => { p.lives.amount = 3; p.lives.nextIncrementTimeTicks = DateTime.UtcNow.AddMinutes(10).Ticks; });
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(change: Lives(3, nextInMinutes: 10)));
             Program.Run(1);
 
             PlayerLoop.Pause(true);
@@ -38,8 +37,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void WithFullLivesOnlyRemindersAreScheduledAndLeavingAgainSoonAddsNothing()
         {
-            App.Store();
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice());
             Program.Run(1);
 
             PlayerLoop.Pause(true);

@@ -4,7 +4,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using alsanor.spiritbubbles.foundation;
+using alsanor.switchcraft.application;
+using alsanor.switchcraft.hub;
+using PuzzleCore;
+using Switchcraft.Host;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -13,7 +19,8 @@ using Xunit;
 namespace Switchcraft.Tests
 {
     /// <summary>Each test starts the player afresh: no objects, one empty scene, an empty save folder; the
-    /// player log is kept for the test to read.</summary>
+    /// player log is kept for the test to read. The player taps, and starts from a progress saved where the game reads
+    /// it back (its local store, and the PlayerPrefs backup), as the game saves it.</summary>
     public abstract class Player : IDisposable
     {
         protected readonly List<string> log = new List<string>();
@@ -67,5 +74,76 @@ namespace Switchcraft.Tests
             PlayerLoop.Reset();
             if (Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
         }
+
+        const string ProgressKey = "user_progress", BackupKey = "PPBACKUP_" + ProgressKey;
+
+        /// <summary>Alice past the intro (the journal unlocked), at the level: the stars of the levels before it, those
+        /// not spent on the quests done (all by default); in the chapter, its announcement seen; the boosters of that
+        /// level unlocked (none in stock); changed as given.</summary>
+        protected static UserProgress Alice(int level = 1, int? stars = null, int chapter = 1, int coins = 3500,
+            string[] questsDone = null, Action<UserProgress> change = null)
+        {
+            var progress = new UserProgress { name = "Alice", coins = coins };
+            var story = progress.storyProgress;
+            progress.featuresUnlocked.Add(UnlockableFeatures.JOURNAL);
+            story.currency = stars ?? level - 1;
+            story.currencySpent = level - 1 - story.currency;
+            story.currentChapter = chapter;
+            story.GetChapterProgress(chapter).sawAnnouncement = true;
+            foreach (var quest in (questsDone ?? Array.Empty<string>()).Prepend("01_00_Intro")) story.GetQuestProgress(quest).isCompleted = true;
+            foreach (var (type, at) in new[] { ("TileDestroy", 2), ("LineAndBombPreGame", 2), ("RainbowPreGame", 3), ("DoubleObjectiveRemoverGemPreGame", 3) })
+                progress.boosters.Add(new Booster { type = type, index = progress.boosters.Count, unlocked = level >= at });
+            change?.Invoke(progress);
+            return progress;
+        }
+
+        /// <summary>A change to a progress: the lives left, the next one due in so many minutes (due already if past).</summary>
+        protected static Action<UserProgress> Lives(int amount, double nextInMinutes) =>
+            p => { p.lives.amount = amount; p.lives.nextIncrementTimeTicks = DateTime.UtcNow.AddMinutes(nextInMinutes).Ticks; };
+
+        /// <summary>Saves the progress where the game reads it back: its local store (unless only the backup is
+        /// asked for) and its PlayerPrefs backup.</summary>
+        protected static void Save(UserProgress progress, bool backupOnly = false)
+        {
+            if (!backupOnly) new SbsLocalStorage(false).Save(ProgressKey, progress.ToFormatVersionedData());
+            PlayerPrefs.SetString(BackupKey, FormatVersionedData.Serialize(progress.ToFormatVersionedData()));
+            PlayerPrefs.Save();
+        }
+
+        /// <summary>The progress as the game last saved it, in its local store (or its PlayerPrefs backup).</summary>
+        protected static UserProgress Saved(bool backup = false) => UserProgress.FromFormatVersionedData(backup
+            ? FormatVersionedData.Deserialize(PlayerPrefs.GetString(BackupKey)) : new SbsLocalStorage(false).Load(ProgressKey));
+
+        /// <summary>Saves the progress and starts the game from the launcher.</summary>
+        protected static void Launch(UserProgress progress)
+        {
+            Save(progress);
+            Program.Start(SceneTable.Launcher);
+        }
+
+        /// <summary>Taps the named objects one after the other, each once it is on the screen and takes taps (within
+        /// ten seconds), letting the game settle after each; a tap that never lands fails with the screen and the game's
+        /// exceptions.</summary>
+        protected void Tap(params string[] names)
+        {
+            foreach (var name in names)
+            {
+                string result;
+                for (int i = 0; (result = Program.Click(name)) != "" && i < 100; i++) Run(0.1f);
+                Assert.True(result == "", result + "\n" + Program.Show() + string.Join("\n", log.Where(l => l.StartsWith("Exception"))));
+                Run(0.5f);
+            }
+        }
+
+        /// <summary>Taps this control, one of several that share a name.</summary>
+        protected static void TapOn(Component control)
+        {
+            ExecuteEvents.Execute(control.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Run(0.5f);
+        }
+
+        /// <summary>Taps the conversation option that says this line.</summary>
+        protected static void TapOption(string line) =>
+            TapOn(UnityEngine.Object.FindObjectsOfType<ConversationOptionPanel>().Single(o => o.Option.line == line).button);
     }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using Switchcraft.Host;
 using Xunit;
 
 namespace Switchcraft.Tests
@@ -10,10 +9,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void TheChosenLineAndBombBoosterPutsALineGemAndABombGemOnTheBoard()
         {
-            var progress = AtLevel(2);
-            progress.boosters.Find(b => b.type == "LineAndBombPreGame").amount = 1;
-            Save(progress);
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 2, change: p => p.boosters.Find(b => b.type == "LineAndBombPreGame").amount = 1));
             Tap("startLevelButton/button", "boosterButtonPrefab(Clone)/button", "HubStartLevelDialogRoot/startButton");
             Run(4f);
             CloseTutorial();

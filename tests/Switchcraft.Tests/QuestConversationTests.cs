@@ -11,7 +11,7 @@ using Xunit;
 namespace Switchcraft.Tests
 {
     /// <summary>H4: a quest's conversation plays its steps, saves its results and is tracked.</summary>
-    public class QuestConversationTests : HubPlayer
+    public class QuestConversationTests : Player
     {
         [Fact]
         public void TheIntroAsksTheNameShowsTheBellAndUnlocksTheJournal()
@@ -52,9 +52,8 @@ namespace Switchcraft.Tests
             })
             {
                 Restart();
-                Save(Progress(stars: 1, spent: 1, "01_01_FindYourPlanner"));
                 int tracked = Tracking.events.Count;
-                Program.Start(SceneTable.Launcher);
+                Launch(Alice(level: 3, stars: 1, questsDone: new[] { "01_01_FindYourPlanner" }));
                 Tap("journalButton/button", "doQuestButton", "continueButton");
                 TapOption(choice);
                 var transcript = Program.Show();
@@ -75,8 +74,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void TheDiscussAllGateReturnsToTheChoiceUntilEveryOptionWasTried()
         {
-            Save(Progress(stars: 0, spent: 2, "01_01_FindYourPlanner", "01_02_ConfrontCrystal"));
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 3, stars: 0, questsDone: new[] { "01_01_FindYourPlanner", "01_02_ConfrontCrystal" }));
             Tap("journalButton/button", "doQuestButton", "continueButton");
 
             TapOption("About magic?");

@@ -14,7 +14,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void AfterFiveIdleSecondsAGemNudgesTowardsAMoveThatTheBoardTakes()
         {
-            PlayLevel(AtLevel(1));
+            PlayLevel(1);
             CloseTutorial();
 
             Run(3f);
@@ -32,7 +32,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void ABoardWithoutAMoveIsReshuffledAtTheStartIntoOneThatHasOne()
         {
-            PlayLevel(AtLevel(8));
+            PlayLevel(8);
             string Board() => string.Join(" ", Enumerable.Range(0, 25).Select(i => Cell(i % 5, i / 5)));
             var designed = Board();
             Assert.Equal("o2 o3 o1 o2 o3 o1 o2 o3 o1 o2 o3 o1 o2 o3 o1 o2 o3 o1 o2 o3 o1 o2 o3 o1 o2", designed);

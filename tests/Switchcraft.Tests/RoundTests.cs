@@ -38,7 +38,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void AWinPaysCoinsAStarAndLastHurrahCoinsKeepsTheLifeAndTheVictoryDialogLeadsToTheHub()
         {
-            PlayLevel(AtLevel(6));
+            PlayLevel(6);
             CloseTutorial();
 
             Swap(2, 2, 3, 2);
@@ -66,7 +66,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void OutOfMovesSellsFiveMovesForCoinsOpensTheCoinShopWhenShortAndAGiveUpCostsTheLife()
         {
-            PlayLevel(AtLevel(3, coins: 600));
+            PlayLevel(3, coins: 600);
             CloseTutorial();
 
             for (int i = 0; i < 5; i++) SwapAnyMove();
@@ -91,7 +91,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void PauseResumesOrGivesUpAfterAskingAndRetryStartsTheLevelAgainWithAnotherLife()
         {
-            PlayLevel(AtLevel(1));
+            PlayLevel(1);
             CloseTutorial();
 
             Tap("GameplayRoot/pauseButton", "GameplayPauseDialogRoot/resumeButton");
@@ -118,10 +118,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void ARetryWithoutLivesOffersTheLivesShopAndClosingItLeadsBackToTheHub()
         {
-            var progress = AtLevel(1);
-            progress.lives.amount = 1;
-            progress.lives.nextIncrementTimeTicks = System.DateTime.UtcNow.AddMinutes(30).Ticks;
-            PlayLevel(progress);
+            PlayLevel(1, change: Lives(1, nextInMinutes: 30));
             CloseTutorial();
             Tap("GameplayRoot/pauseButton", "GameplayPauseDialogRoot/giveUpButton", "GameplayGiveUpDialogRoot/yesButton");
             Assert.Equal(0, Saved().lives.amount);

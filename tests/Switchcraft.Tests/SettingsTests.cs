@@ -16,23 +16,18 @@ namespace Switchcraft.Tests
         [Fact]
         public void SettingsAreKeptAndTheNewNameSaved()
         {
-            App.Store(p => p.name = "Maya");
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(change: p => p.name = "Maya"));
 
-            App.Tap("settingsButton");
-            App.Tap("soundsToggle");
-            App.Tap("musicToggle");
-            App.Tap("batteryFriendlyModeToggle");
-            App.Tap("playerNameInputPanel/inputField");
+            Tap("settingsButton", "soundsToggle", "musicToggle", "batteryFriendlyModeToggle", "playerNameInputPanel/inputField");
             TextEntry.Type("Alice");
-            App.Tap("playerNameInputPanel/confirmationButton");
+            Tap("playerNameInputPanel/confirmationButton");
 
             Assert.DoesNotContain("HubSettingsRoot", Program.Show());
-            Assert.Equal("Alice", App.Saved().name);
+            Assert.Equal("Alice", Saved().name);
 
             Restart();
             Program.Start(SceneTable.Launcher);
-            App.Tap("settingsButton");
+            Tap("settingsButton");
 
             Assert.True(Toggle("soundsToggle").isOn);
             Assert.True(Toggle("musicToggle").isOn);

@@ -8,13 +8,12 @@ using Xunit;
 namespace Switchcraft.Tests
 {
     /// <summary>H9: the hub's small dialogs: the age/gender survey, beta info, copyright, feedback and quit.</summary>
-    public class SmallDialogsTests : HubPlayer
+    public class SmallDialogsTests : Player
     {
         [Fact]
         public void AfterItsLevelTheSurveyAsksOnceSavesTheAnswersAndThanks()
         {
-            Save(Progress(stars: 0, spent: 11));
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 12, stars: 0));
 
             Tap("genderToggles[1]", "ageGapToggles[2]", "submitButton");
             Run(1f);
@@ -32,9 +31,8 @@ namespace Switchcraft.Tests
         [Fact]
         public void BetaInfoIsShownUntilReadCopyrightIsInTheSettingsAndFeedbackOpensTheFeedbackPage()
         {
-            Save(Progress(stars: 0));
             Application.openedUrls.Clear();
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice());
 
             Tap("HubUIRoot/betaInfoButton", "BetaInfoRoot/closeButton");
             Assert.DoesNotContain("betaInfoButton", Program.Show());
@@ -50,9 +48,8 @@ namespace Switchcraft.Tests
         [Fact]
         public void TheBackButtonInTheHubAsksBeforeQuitting()
         {
-            Save(Progress(stars: 0));
             Application.quitRequested = false;
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice());
 
             Back();
             Assert.Contains("[QuitDialogRoot/quitButton]", Program.Show());

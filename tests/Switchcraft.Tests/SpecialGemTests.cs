@@ -10,7 +10,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void FiveInARowMakeARainbowThatClearsTheColourItIsSwappedWith()
         {
-            PlayLevel(AtLevel(5));
+            PlayLevel(5);
             CloseTutorial();
 
             Swap(2, 3, 2, 2);

@@ -6,13 +6,12 @@ using Xunit;
 namespace Switchcraft.Tests
 {
     /// <summary>H2: the start-level dialog from the hub, its pre-game boosters, and Play.</summary>
-    public class StartLevelTests : HubPlayer
+    public class StartLevelTests : Player
     {
         [Fact]
         public void PlayShowsTheLevelSellsABoosterThenSpendsALifeAndStartsGameplay()
         {
-            Save(Progress(stars: 1));
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 2));
 
             Tap("startLevelButton/button");
             var screen = Program.Show();
@@ -38,19 +37,14 @@ namespace Switchcraft.Tests
         [Fact]
         public void WithoutLivesPlayOpensTheLivesShopAndPastTheChaptersLastLevelThereIsNoPlay()
         {
-            var progress = Progress(stars: 1);
-            progress.lives.amount = 0;
-            progress.lives.nextIncrementTimeTicks = System.DateTime.UtcNow.AddMinutes(20).Ticks;
-            Save(progress);
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 2, change: Lives(0, nextInMinutes: 20)));
             Tap("startLevelButton/button");
             var screen = Program.Show();
             Assert.Contains("LivesShopRoot", screen);
             Assert.DoesNotContain("HubStartLevelDialogRoot", screen);
 
             Restart();
-            Save(Progress(stars: 2));
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 3));
             screen = Program.Show();
             Assert.Contains("storyProgressCurrencyPanel/amountLabel: 2", screen);
             Assert.DoesNotContain("[startLevelButton/button]", screen);

@@ -11,7 +11,7 @@ namespace Switchcraft.Tests
 {
     /// <summary>H10: the story tools of a testers' build (the CI environment): debug options, the conversation's step
     /// and branch editors, and the chapter editor of the modified chapters.</summary>
-    public class StoryToolsTests : HubPlayer, IDisposable
+    public class StoryToolsTests : Player, IDisposable
     {
         static string ModifiedChapterOne => Path.Combine(Application.persistentDataPath, "ModifiedChapters", "chapter01.json");
 
@@ -26,8 +26,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void AnEditedLineIsKeptInTheChaptersModifiedCopyUntilTheChapterEditorDeletesIt()
         {
-            Save(Progress(stars: 1));
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 2));
             Tap("journalButton/button", "doQuestButton", "editStepButton", "linesInputField");
             TextEntry.Type("Where is your planner?");
             Tap("QuestConversationStepEditorRoot/applyButton");
@@ -47,8 +46,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void AStepDeletedInTheBranchEditorIsLeftOutWhenTheQuestPlaysOn()
         {
-            Save(Progress(stars: 1));
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(level: 2));
             Tap("journalButton/button", "doQuestButton", "editQuestButton", "editModeToggle");
             var unlockDecoration = UnityEngine.Object.FindObjectsOfType<QuestConversationBranchEditorStepPanel>().Single(p => p.StepAndLane.step.id == 2);
             TapOn(unlockDecoration.deleteStepButton);

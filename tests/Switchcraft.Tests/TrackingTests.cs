@@ -18,8 +18,7 @@ namespace Switchcraft.Tests
             Tracking.events.Clear();
             Adjust.config = null;
             int activations = FB.appActivations;
-            App.Store(p => p.coins = 1234);
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice(coins: 1234));
 
             Assert.Equal(new object[] { "loading_0", "loading_100" }, Tracking.events.Where(e => e.call == "funnel").Select(e => e.parameters["step_description"]));
             Assert.Equal("YOUR_FACEBOOK_APP_ID_PRODUCTION", FB.AppId);

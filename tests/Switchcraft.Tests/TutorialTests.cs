@@ -9,7 +9,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void TheTutorialPagesOnThenClosesAndOnlyThenTheBoardTakesMoves()
         {
-            PlayLevel(AtLevel(3));
+            PlayLevel(3);
 
             var screen = Program.Show();
             Assert.Contains("GameplayTutorialRoot/title: Bombs", screen);

@@ -3,7 +3,6 @@ using System.Linq;
 using alsanor.switchcraft.application;
 using Alsanor.Services.Tracking;
 using FyberPlugin;
-using PuzzleCore;
 using Switchcraft.Host;
 using Xunit;
 
@@ -15,23 +14,40 @@ namespace Switchcraft.Tests
     {
         /// <summary>A player at level 2 (where journal ads unlock), past the booster tutorials, changed as given, starts
         /// while the ad network has ads or not, and opens the journal once the ad service has warmed up.</summary>
-        static string OpenJournal(bool adsAvailable, Action<UserProgress> change = null)
+        string OpenJournal(bool adsAvailable, Action<UserProgress> change = null)
         {
             Restart();
-            App.Store(p =>
+            WithAds(adsAvailable, () =>
             {
-                p.storyProgress.currency = 1;
-                p.boosters.Add(new Booster { type = "TileDestroy", unlocked = true });
-                p.boosters.Add(new Booster { type = "LineAndBombPreGame", unlocked = true });
-                change?.Invoke(p);
+                Launch(Alice(level: 2, change: change));
+                Program.Run(10);
+                Tap("journalButton/button");
             });
-            Fyber.adsAvailable = adsAvailable;
+            return Program.Show();
+        }
+
+        /// <summary>Watches the journal's video ad (the network has one), does what is given in the reward dialog and
+        /// claims the reward.</summary>
+        void WatchAd(Action inRewardDialog) => WithAds(true, () =>
+        {
+            Tap("videoAdPanel/button");
+            Program.Run(1);
+            inRewardDialog();
+            Tap("claimRewardButton");
+            Program.Run(2);
+        });
+
+        /// <summary>A change to the progress: the videos watched today, the daily cap's reset due in so many hours.</summary>
+        static Action<UserProgress> Watched(int today, int resetInHours) =>
+            p => { p.videoAdsInventory.journalVideoAdsToday = today; p.videoAdsInventory.nextVideoAdCapsResetTime = DateTime.Now.AddHours(resetInHours); };
+
+        /// <summary>Plays while the ad network has ads or not; it has none afterwards.</summary>
+        static void WithAds(bool available, Action play)
+        {
+            Fyber.adsAvailable = available;
             try
             {
-                Program.Start(SceneTable.Launcher);
-                Program.Run(10);
-                App.Tap("journalButton/button");
-                return Program.Show();
+                play();
             }
             finally
             {
@@ -44,24 +60,12 @@ namespace Switchcraft.Tests
         {
             Tracking.events.Clear();
             Assert.Contains("[videoAdPanel/button]", OpenJournal(true));
-            Fyber.adsAvailable = true;
-            try
-            {
-                App.Tap("videoAdPanel/button");
-                Program.Run(1);
-                Assert.Contains("VideoAdsRewardRoot/coinsRewardLabel: 20", Program.Show());
-                App.Tap("claimRewardButton");
-                Program.Run(2);
-            }
-            finally
-            {
-                Fyber.adsAvailable = false;
-            }
+            WatchAd(() => Assert.Contains("VideoAdsRewardRoot/coinsRewardLabel: 20", Program.Show()));
 
             var screen = Program.Show();
             Assert.DoesNotContain("VideoAdsRewardRoot", screen);
             Assert.Contains("coinsPanel/amountLabel: 3520", screen);
-            Assert.Equal(1, App.Saved().videoAdsInventory.journalVideoAdsToday);
+            Assert.Equal(1, Saved().videoAdsInventory.journalVideoAdsToday);
             Assert.Equal(new object[] { "start", "end" }, Tracking.events.Where(e => e.call == "video_ads").Select(e => e.parameters["user_action"]));
         }
 
@@ -75,10 +79,10 @@ namespace Switchcraft.Tests
         [Fact]
         public void TheDailyCapEndsTheVideosUntilItsResetTime()
         {
-            Assert.DoesNotContain("videoAdPanel", OpenJournal(true, p => { p.videoAdsInventory.journalVideoAdsToday = 5; p.videoAdsInventory.nextVideoAdCapsResetTime = DateTime.Now.AddHours(1); }));
+            Assert.DoesNotContain("videoAdPanel", OpenJournal(true, Watched(5, resetInHours: 1)));
 
-            Assert.Contains("[videoAdPanel/button]", OpenJournal(true, p => { p.videoAdsInventory.journalVideoAdsToday = 5; p.videoAdsInventory.nextVideoAdCapsResetTime = DateTime.Now.AddHours(-1); }));
-            var inventory = App.Saved().videoAdsInventory;
+            Assert.Contains("[videoAdPanel/button]", OpenJournal(true, Watched(5, resetInHours: -1)));
+            var inventory = Saved().videoAdsInventory;
             Assert.Equal(0, inventory.journalVideoAdsToday);
             Assert.Equal(2, inventory.nextVideoAdCapsResetTime.Hour);
             Assert.True(inventory.nextVideoAdCapsResetTime > DateTime.Now);
@@ -87,25 +91,16 @@ namespace Switchcraft.Tests
         [Fact]
         public void WatchingMoreFromTheRewardDialogRewardsAgainUntilTheCap()
         {
-            Assert.Contains("[videoAdPanel/button]", OpenJournal(true, p => { p.videoAdsInventory.journalVideoAdsToday = 3; p.videoAdsInventory.nextVideoAdCapsResetTime = DateTime.Now.AddHours(1); }));
-            Fyber.adsAvailable = true;
-            try
+            Assert.Contains("[videoAdPanel/button]", OpenJournal(true, Watched(3, resetInHours: 1)));
+            WatchAd(() =>
             {
-                App.Tap("videoAdPanel/button");
-                Program.Run(1);
-                App.Tap("watchMoreButton");
+                Tap("watchMoreButton");
                 Program.Run(3);
                 Assert.DoesNotContain("watchMoreButton", Program.Show());
-                App.Tap("claimRewardButton");
-                Program.Run(2);
-            }
-            finally
-            {
-                Fyber.adsAvailable = false;
-            }
+            });
 
             Assert.Contains("coinsPanel/amountLabel: 3540", Program.Show());
-            Assert.Equal(5, App.Saved().videoAdsInventory.journalVideoAdsToday);
+            Assert.Equal(5, Saved().videoAdsInventory.journalVideoAdsToday);
         }
     }
 }
