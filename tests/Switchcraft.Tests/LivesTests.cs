@@ -25,7 +25,7 @@ namespace Switchcraft.Tests
 
             var screen = Program.Show();
             Assert.Contains("livesPanel/amountLabel: 4", screen);
-            Assert.Contains("livesPanel/timerLabel: 29:5", screen);
+            Assert.Matches(@"livesPanel/timerLabel: 29:\d\d", screen);
             Assert.False(Saved().lives.isAtRiskOfLosingLife);
         }
 

@@ -57,7 +57,7 @@ namespace Switchcraft.Tests
                 Tap("journalButton/button", "doQuestButton", "continueButton");
                 TapOption(choice);
                 var transcript = Program.Show();
-                while (Program.Click("continueButton") == "")
+                for (int i = 0; i < 100 && Program.Click("continueButton") == ""; i++)
                 {
                     Run(0.5f);
                     transcript += Program.Show();

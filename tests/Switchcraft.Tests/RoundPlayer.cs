@@ -26,7 +26,7 @@ namespace Switchcraft.Tests
         /// <summary>Reads the tutorial to its last page and closes it: the round starts.</summary>
         protected void CloseTutorial()
         {
-            while (Program.Show().Contains("[GameplayTutorialRoot/continueButton]")) Tap("GameplayTutorialRoot/continueButton");
+            for (int i = 0; i < 20 && Program.Show().Contains("[GameplayTutorialRoot/continueButton]"); i++) Tap("GameplayTutorialRoot/continueButton");
             Tap("GameplayTutorialRoot/closeButton");
             Run(1f);
         }
