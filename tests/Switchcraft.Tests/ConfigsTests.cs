@@ -17,7 +17,7 @@ namespace Switchcraft.Tests
         static string CacheFile => Path.Combine(Application.persistentDataPath, "configs", SbsEnvironment.ID_PRODUCTION + "_1.0.0.json");
 
         /// <summary>Configs as an earlier fetch left them: the bundled ones, changed as given.</summary>
-        static void Fetched(Action<JObject> change, string abTests = null)
+        internal static void Fetched(Action<JObject> change, string abTests = null)
         {
             var configs = JObject.Parse(Resources.Load<TextAsset>("Config/bundled_configs").text);
             change(configs);
