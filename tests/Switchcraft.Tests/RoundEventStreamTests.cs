@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using PuzzleCore;
+using Switchcraft.Host;
+using UnityEngine;
+using Xunit;
+
+namespace Switchcraft.Tests
+{
+    /// <summary>P6 in the app: a testers' build (the CI environment) saves a round's event stream, which plays back.</summary>
+    public class RoundEventStreamTests : RoundPlayer, IDisposable
+    {
+        public RoundEventStreamTests() => SbsEnvironment.CurrentEnvironment = SbsEnvironment.Environment.CI;
+
+        public new void Dispose()
+        {
+            SbsEnvironment.CurrentEnvironment = SbsEnvironment.Environment.PRODUCTION;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void ARoundPlayedInTheAppIsSavedAtTheNextRoundAndPlayedBackFromItsTouchesEndsTheSameWay()
+        {
+            PlayLevel(6);
+            CloseTutorial();
+            Swap(2, 2, 3, 2);
+            Run(25f);
+            var recorded = Program.Show();
+            Tap("GameplayVictoryDialogRoot/continueButton", "startLevelButton/button", "HubStartLevelDialogRoot/startButton");
+            Run(4f);
+            var stream = Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "EventStreams"), "level6_*.stream"));
+
+            Restart();
+            PlayerPrefs.SetString(EnginePrefs.EnginePrefsKey, JsonUtility.ToJson(new EnginePrefs { recordMode = false, playbackPath = stream }));
+            PlayLevel(6);
+            CloseTutorial();
+            Run(25f);
+
+            Assert.True(Engine.isPlayback);
+            Assert.Contains("GameplayVictoryDialogRoot", recorded);
+            Assert.Equal(recorded, Program.Show());
+            Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+        }
+    }
+}
