@@ -169,7 +169,11 @@ namespace UnityEngine.StandIn
             return built[path] = go;
         }
 
-        internal static void Reset() => built.Clear();
+        internal static void Reset()
+        {
+            prefabs.Clear();
+            built.Clear();
+        }
     }
 
     internal static class Wiring
