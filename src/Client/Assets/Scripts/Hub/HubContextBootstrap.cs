@@ -1,13 +1,16 @@
 using alsanor.spiritbubbles;
 using alsanor.spiritbubbles.application;
 using alsanor.spiritbubbles.foundation;
+using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace alsanor.switchcraft.hub
 {
     /// <summary>
     /// The Hub scene's context, started under the application context each time the scene is shown. The hub's
     /// models outlive a context, since the scene is kept while gameplay runs and its roots hook up to them once;
-    /// dialogs start on a fresh stack each time.
+    /// dialogs start on a fresh stack each time. The scene's event system is destroyed when gameplay loads, so the
+    /// hub makes itself a new one when it is shown again.
     /// </summary>
     public class HubContextBootstrap : ChildContextBootstrap
     {
@@ -34,6 +37,11 @@ namespace alsanor.switchcraft.hub
             injector.Bind(_questConversationTrackingModel);
 
             context.Start();
+
+            if (EventSystem.current == null)
+            {
+                new GameObject("SpiritBubblesEventSystem", typeof(SpiritBubblesEventSystem)).transform.SetParent(transform);
+            }
 
             injector.Inject(hubRoot);
             injector.Inject(hubUIRoot);
