@@ -1,5 +1,6 @@
 using System.Linq;
 using Switchcraft.Host;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Switchcraft.Tests
@@ -89,7 +90,7 @@ namespace Switchcraft.Tests
         }
 
         [Fact]
-        public void PauseResumesOrGivesUpAfterAskingAndRetryStartsTheLevelAgainWithAnotherLife()
+        public void PauseResumesOrGivesUpAfterAskingAndRetryStartsTheLevelAgainWithAnotherLifeThatPausesTheSame()
         {
             PlayLevel(1);
             CloseTutorial();
@@ -113,6 +114,28 @@ namespace Switchcraft.Tests
             var saved = Saved();
             Assert.Equal(4, saved.lives.amount);
             Assert.True(saved.lives.isAtRiskOfLosingLife);
+
+            CloseTutorial();
+            Tap("GameplayRoot/pauseButton");
+            Assert.Single(Program.Show().Split('\n'), l => l.Contains("[GameplayPauseDialogRoot/resumeButton]"));
+            Tap("GameplayPauseDialogRoot/resumeButton");
+            SwapAnyMove();
+            Assert.Contains("MovesView/movesValue: 19", Program.Show());
+            Tap("GameplayRoot/pauseButton", "GameplayPauseDialogRoot/giveUpButton", "GameplayGiveUpDialogRoot/yesButton");
+            Assert.Equal(3, Saved().lives.amount);
+        }
+
+        [Fact]
+        public void BackInTheHubAfterARoundANameTypedInTheSettingsIsSaved()
+        {
+            PlayLevel(1);
+            CloseTutorial();
+            Tap("GameplayRoot/pauseButton", "GameplayPauseDialogRoot/giveUpButton", "GameplayGiveUpDialogRoot/yesButton",
+                "HubStartLevelDialogRoot/closeButton", "settingsButton", "playerNameInputPanel/inputField");
+            TextEntry.Type("Maya");
+            Tap("playerNameInputPanel/confirmationButton");
+
+            Assert.Equal("Maya", Saved().name);
         }
 
         [Fact]
