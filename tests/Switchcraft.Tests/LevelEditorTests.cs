@@ -164,6 +164,20 @@ namespace Switchcraft.Tests
         }
 
         [Fact]
+        public void APlayTestStartsOnceAnObjectiveWasAdded()
+        {
+            OpenEditor("level1");
+            Click("possibleObjectivesDropdown");
+            Click("Item 2: Box");
+            Click("LevelEditorObjectivesListView/addButton");
+            Click("playButton");
+            Run(1f);
+
+            Assert.Contains("[LevelEditorActions/editButton]", Program.Show());
+            Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
         public void LoadingListsTheFolderLevelsTheListLacksAndDropsTheOnesWithoutAFile()
         {
             OpenEditor("level1", () =>
@@ -284,7 +298,7 @@ namespace Switchcraft.Tests
         }
 
         [Fact]
-        public void AWonPlayTestShowsTheMovesLeftAndReturnsToEditing()
+        public void AWonPlayTestShowsTheMovesLeftReturnsToEditingAndItsUnitTestAssertsWhatItEndedWith()
         {
             OpenEditor("level1");
             PaintAMatchInOneSwap();
@@ -301,6 +315,9 @@ namespace Switchcraft.Tests
             Assert.Contains("AlertView/label: Level won! / Moves Left: 19", screen);
             Assert.Contains("[LevelEditorActions/playButton]", screen);
             Assert.Contains("   0 |   o1   o1   o2   o1    o", screen);
+            Click("createUnitTestButton");
+            Assert.Contains("round.movesMade == 1,", GUIUtility.systemCopyBuffer);
+            Assert.Contains("currentAmount == 3,", GUIUtility.systemCopyBuffer);
         }
 
         [Fact]

@@ -652,6 +652,7 @@ namespace PuzzleCore
 			gemGrower.OnLevelEnded ();
 			swapper.OnLevelEnded ();
 			switchcraftFrameRateServiceIntegration.OnLevelEnded ();
+			unitTestGenerator.OnLevelEnded ();
 			levelEditor.OnLevelEnded ();
 		}
 
