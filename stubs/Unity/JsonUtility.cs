@@ -34,16 +34,19 @@ namespace UnityEngine
                     p.ShouldSerialize = _ => false;
                 }
                 else if (typeof(Object).IsAssignableFrom(p.PropertyType)) p.Ignored = true;
-                if (p.PropertyType == typeof(string)) p.ValueProvider = new NullAsEmpty(p.ValueProvider);
+                if (!p.PropertyType.IsValueType) p.ValueProvider = new NullAsEmpty(p.ValueProvider, p.PropertyType);
                 return p;
             }
 
-            /// <summary>Unity writes a null string as "".</summary>
+            /// <summary>Unity writes a null string as "", a null array or list as [] and a null serializable class
+            /// as a default instance.</summary>
             sealed class NullAsEmpty : IValueProvider
             {
                 readonly IValueProvider inner;
-                public NullAsEmpty(IValueProvider inner) { this.inner = inner; }
-                public object GetValue(object target) => inner.GetValue(target) ?? "";
+                readonly Type type;
+                public NullAsEmpty(IValueProvider inner, Type type) { this.inner = inner; this.type = type; }
+                public object GetValue(object target) => inner.GetValue(target) ?? (type == typeof(string) ? ""
+                    : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type, true));
                 public void SetValue(object target, object value) => inner.SetValue(target, value);
             }
 

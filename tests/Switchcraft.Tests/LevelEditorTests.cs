@@ -319,5 +319,18 @@ namespace Switchcraft.Tests
             Assert.True(File.Exists(Path.Combine(levels, "_1.json")));
             Assert.Equal(Path.Combine(levels, "_1.json"), PlayerPrefs.GetString(LevelEditorLevels.LAST_EDITED_LEVEL));
         }
+
+        [Fact]
+        public void ANewLevelIsSavedWithDefaultObjectsAndEmptyListsWhereNothingWasSet()
+        {
+            OpenEditor("level1");
+
+            Click("newLevelButton");
+            Click("saveButton");
+
+            var saved = Saved("levels_2");
+            Assert.DoesNotContain("null", saved);
+            Assert.NotNull(JsonUtility.FromJson<Level>(saved).preGameBoosters.invalidPositions);
+        }
     }
 }
