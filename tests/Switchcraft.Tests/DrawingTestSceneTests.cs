@@ -31,5 +31,16 @@ namespace Switchcraft.Tests
             Assert.True(scene.subdivTrailPainting.lineRenderer.enabled);
             Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
         }
+
+        [Fact]
+        public void TheDpiSliderDraggedSetsThePaintingsDpiFromWhereTheFingerStops()
+        {
+            Program.Start("DrawSymbolTestScene");
+
+            Assert.Equal("", Program.Drag("dpiSlider", 0.2f, 0.5f, 0.75f, 0.5f));
+
+            Assert.Equal(9, Object.FindObjectOfType<DrawSymbolTestScene>().screenMeshPainting.Dpi);
+            Assert.Contains("DrawSymbolTestScene/dpiValue: 9", Program.Show());
+        }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.UI's controls: Selectable, Button, Toggle, ToggleGroup, Slider and Scrollbar, with
 // Unity's rules: a control reacts only while active and interactable (a disabled CanvasGroup above it blocks it
 // too), a press selects it in the EventSystem, a click presses a button or flips a toggle, a toggle group keeps one
-// toggle on, values are clamped and changes fire the control's event.
+// toggle on, a press or drag on a slider moves it, values are clamped and changes fire the control's event.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -163,7 +163,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         [SerializeField] float m_MinValue = 0f;
         [SerializeField] float m_MaxValue = 1f;
@@ -183,6 +183,22 @@ namespace UnityEngine.UI
                 m_Value = v;
                 onValueChanged.Invoke(v);
             }
+        }
+
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            base.OnPointerDown(eventData);
+            OnDrag(eventData);
+        }
+
+        /// <summary>As Unity's slider (left to right): the value from the pointer's place along its rectangle.</summary>
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || eventData.button != PointerEventData.InputButton.Left) return;
+            var rt = (RectTransform)transform;
+            RectTransformUtility.ScreenPointToWorldPointInRectangle(rt, eventData.position, GetComponentInParent<Canvas>()?.worldCamera, out var world);
+            var r = rt.rect;
+            value = Mathf.Lerp(m_MinValue, m_MaxValue, (rt.InverseTransformPoint(world).x - r.x) / r.width);
         }
     }
 
