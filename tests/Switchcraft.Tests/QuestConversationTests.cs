@@ -28,9 +28,9 @@ namespace Switchcraft.Tests
             Tap("continueButton");
             Assert.Contains("This is going to be an interesting year.", Program.Show());
             Run(1f);
-            var audio = (AudioService)Object.FindObjectOfType<HubContextBootstrap>().context.injector.GetInstance<IAudioService>();
-            Assert.Contains("school_bell", audio.playedSounds);
-            Assert.Equal("mainTheme", audio.CurrentMusic);
+            var audio = Object.FindObjectsOfType<AudioSource>();
+            Assert.Contains(audio.Single(s => !s.loop).oneShots, clip => clip.name == "school_bell");
+            Assert.Equal("mainTheme", audio.Single(s => s.loop && s.isPlaying).clip.name);
             Tap("continueButton");
 
             var progress = Saved();

@@ -9,7 +9,7 @@ namespace Switchcraft.Tests
 {
     /// <summary>A9: the settings dialog switches sound, music and the battery-friendly mode and renames the player;
     /// the next start keeps them.</summary>
-    public class SettingsTests : Player
+    public class SettingsTests : RoundPlayer
     {
         static Toggle Toggle(string name) => Object.FindObjectsOfType<Toggle>().Single(t => t.name == name);
 
@@ -33,6 +33,30 @@ namespace Switchcraft.Tests
             Assert.True(Toggle("musicToggle").isOn);
             Assert.True(Toggle("batteryFriendlyModeToggle").isOn);
             Assert.Equal(0, PlayerPrefs.GetInt("AUDIO_SOUND_ON", 1));
+        }
+
+        /// <summary>A round's music loops on the game's audio source; the pause dialog's switches stop and start it
+        /// and silence the buttons.</summary>
+        [Fact]
+        public void TheRoundsMusicAndSoundsFollowThePauseDialogsSwitches()
+        {
+            PlayLevel(1);
+            CloseTutorial();
+            var audio = Object.FindObjectsOfType<AudioSource>();
+            var music = audio.Single(s => s.loop);
+            var sounds = audio.Single(s => !s.loop).oneShots;
+            Assert.True(music.isPlaying);
+            Assert.Equal("mainTheme", music.clip.name);
+
+            Tap("GameplayRoot/pauseButton", "GameplayPauseDialogRoot/musicToggle");
+            Assert.False(music.isPlaying);
+            Assert.Equal("button_default", sounds.Last().name);
+            Tap("GameplayPauseDialogRoot/musicToggle", "GameplayPauseDialogRoot/soundsToggle");
+            Assert.True(music.isPlaying);
+            int played = sounds.Count;
+            Tap("GameplayPauseDialogRoot/resumeButton");
+
+            Assert.Equal(played, sounds.Count);
         }
     }
 }

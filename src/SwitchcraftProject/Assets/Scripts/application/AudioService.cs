@@ -4,8 +4,9 @@ using UnityEngine;
 
 namespace alsanor.switchcraft
 {
-    /// <summary>Sounds and music by name. There is no sound device: a sound that plays is added to playedSounds,
-    /// and CurrentMusic names the music started. The on/off switches and the music volume are kept in PlayerPrefs.</summary>
+    /// <summary>Sounds and music by name, clips loaded from Resources "Audio/name" and played through the engine's
+    /// AudioSources, as SimpleSoundFeature plays its sounds: music on a looping source, sounds as one-shots. The
+    /// on/off switches and the music volume are kept in PlayerPrefs.</summary>
     public class AudioService : IAudioService
     {
         private const string MUSIC_ON_KEY = "AUDIO_MUSIC_ON";
@@ -14,18 +15,24 @@ namespace alsanor.switchcraft
         private const string NONE = "None";
         private const string DEFAULT_MUSIC = "mainTheme";
         private const string BUTTON_SOUND = "button_default";
+        private const string CLIPS_PATH = "Audio/";
 
         private static AudioService _instance;
 
         private readonly Dictionary<string, int> _playsBeforeMute = new Dictionary<string, int>();
 
-        public readonly List<string> playedSounds = new List<string>();
-
-        public string CurrentMusic { get; private set; }
+        private readonly AudioSource _music;
+        private readonly AudioSource _sounds;
 
         public AudioService()
         {
             _instance = this;
+            var audio = new GameObject("AudioService");
+            Object.DontDestroyOnLoad(audio);
+            _music = audio.AddComponent<AudioSource>();
+            _music.loop = true;
+            _music.volume = MusicVolume;
+            _sounds = audio.AddComponent<AudioSource>();
         }
 
         public static void PlaySound(string sound) => _instance?.Play(sound);
@@ -34,7 +41,9 @@ namespace alsanor.switchcraft
 
         public void StartMusic(string music)
         {
-            if (!string.IsNullOrEmpty(music) && music != NONE) CurrentMusic = music;
+            if (string.IsNullOrEmpty(music) || music == NONE) return;
+            _music.clip = Resources.Load<AudioClip>(CLIPS_PATH + music);
+            if (IsMusicOn) _music.Play();
         }
 
         public void StartMusic() => StartMusic(DEFAULT_MUSIC);
@@ -47,12 +56,17 @@ namespace alsanor.switchcraft
                 if (playsLeft <= 0) return;
                 _playsBeforeMute[sound] = playsLeft - 1;
             }
-            playedSounds.Add(sound);
+            _sounds.PlayOneShot(Resources.Load<AudioClip>(CLIPS_PATH + sound));
         }
 
         public bool IsMusicOn => PlayerPrefs.GetInt(MUSIC_ON_KEY, 1) == 1;
 
-        public void ToggleMusic(bool isOn) => SetInt(MUSIC_ON_KEY, isOn ? 1 : 0);
+        public void ToggleMusic(bool isOn)
+        {
+            SetInt(MUSIC_ON_KEY, isOn ? 1 : 0);
+            if (isOn) _music.Play();
+            else _music.Stop();
+        }
 
         public float MusicVolume
         {
@@ -61,6 +75,7 @@ namespace alsanor.switchcraft
             {
                 PlayerPrefs.SetString(MUSIC_VOLUME_KEY, value.ToString(CultureInfo.InvariantCulture));
                 PlayerPrefs.Save();
+                _music.volume = value;
             }
         }
 
