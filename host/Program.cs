@@ -35,14 +35,18 @@ namespace Switchcraft.Host
   show                     what the screen shows
   quit";
 
+        /// <summary>The environment the game runs in, applied at each start: the testers' build (configuration CI) runs
+        /// in CI; --environment sets another; else the bundled Config/SbsEnvironmentId (production) holds.</summary>
+#if CI
+        public static SbsEnvironment.Environment? environment = SbsEnvironment.Environment.CI;
+#else
+        public static SbsEnvironment.Environment? environment;
+#endif
+
         public static int Main(string[] args)
         {
-            string scene = SceneTable.Launcher;
-            for (int i = 0; i < args.Length - 1; i++)
-                if (args[i] == "--scene") scene = args[i + 1];
-
             Application.persistentDataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Switchcraft");
-            Start(scene);
+            Start(Options(args));
             Console.WriteLine(Show());
 
             string line;
@@ -71,11 +75,22 @@ namespace Switchcraft.Host
             return 0;
         }
 
-        /// <summary>The player starts: an Android device, the scene table filled, the given scene loaded and a few
-        /// seconds run so that the start settles.</summary>
+        /// <summary>The command line's options: --environment CI|STAGING|PRODUCTION, --scene <name>. Returns the scene to start.</summary>
+        public static string Options(params string[] args)
+        {
+            string scene = SceneTable.Launcher;
+            for (int i = 0; i < args.Length - 1; i++)
+                if (args[i] == "--scene") scene = args[i + 1];
+                else if (args[i] == "--environment") environment = Enum.Parse<SbsEnvironment.Environment>(args[i + 1], true);
+            return scene;
+        }
+
+        /// <summary>The player starts: an Android device in the chosen environment, the scene table filled, the given
+        /// scene loaded and a few seconds run so that the start settles.</summary>
         public static void Start(string scene)
         {
             Application.platform = RuntimePlatform.Android;
+            if (environment != null) SbsEnvironment.CurrentEnvironment = environment.Value;
             PlayerLoop.Reset();
             SceneTable.Fill();
             SceneManager.LoadScene(scene);

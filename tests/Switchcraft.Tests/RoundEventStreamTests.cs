@@ -1,4 +1,4 @@
-using System;
+#if CI
 using System.IO;
 using PuzzleCore;
 using Switchcraft.Host;
@@ -7,17 +7,11 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>P6 in the app: a testers' build (the CI environment) saves a round's event stream, which plays back.</summary>
-    public class RoundEventStreamTests : RoundPlayer, IDisposable
+    /// <summary>P6 in the app: the testers' build (configuration CI, in the CI environment) saves a round's event
+    /// stream, which plays back.</summary>
+    [Trait("Build", "CI")]
+    public class RoundEventStreamTests : RoundPlayer
     {
-        public RoundEventStreamTests() => SbsEnvironment.CurrentEnvironment = SbsEnvironment.Environment.CI;
-
-        public new void Dispose()
-        {
-            SbsEnvironment.CurrentEnvironment = SbsEnvironment.Environment.PRODUCTION;
-            base.Dispose();
-        }
-
         [Fact]
         public void ARoundPlayedInTheAppIsSavedAtTheNextRoundAndPlayedBackFromItsTouchesEndsTheSameWay()
         {
@@ -43,3 +37,4 @@ namespace Switchcraft.Tests
         }
     }
 }
+#endif

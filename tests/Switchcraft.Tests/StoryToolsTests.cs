@@ -1,4 +1,4 @@
-using System;
+#if CI
 using System.IO;
 using System.Linq;
 using alsanor.switchcraft.hub;
@@ -9,18 +9,24 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H10: the story tools of a testers' build (the CI environment): debug options, the conversation's step
-    /// and branch editors, and the chapter editor of the modified chapters.</summary>
-    public class StoryToolsTests : Player, IDisposable
+    /// <summary>H10: the story tools of the testers' build (configuration CI, in the CI environment): debug options, the
+    /// conversation's step and branch editors, and the chapter editor of the modified chapters.</summary>
+    [Trait("Build", "CI")]
+    public class StoryToolsTests : Player
     {
         static string ModifiedChapterOne => Path.Combine(Application.persistentDataPath, "ModifiedChapters", "chapter01.json");
 
-        public StoryToolsTests() => SbsEnvironment.CurrentEnvironment = SbsEnvironment.Environment.CI;
-
-        public new void Dispose()
+        [Fact]
+        public void ResetInTheDebugOptionsForgetsTheProgressAndRestartsTheAppForANewUser()
         {
-            SbsEnvironment.CurrentEnvironment = SbsEnvironment.Environment.PRODUCTION;
-            base.Dispose();
+            Launch(Alice(level: 3, coins: 1000));
+            Tap("ci_debugOptionsButton", "resetButton");
+            Run(5f);
+
+            var screen = Program.Show();
+            Assert.Contains("coinsPanel/amountLabel: 3500", screen);
+            Assert.Contains("startLevelButton/levelLabel: 1", screen);
+            Assert.Contains("characterSpeechPanel/speechLabel: Welcome to our school.", screen);
         }
 
         [Fact]
@@ -63,3 +69,4 @@ namespace Switchcraft.Tests
         }
     }
 }
+#endif

@@ -61,10 +61,10 @@ namespace alsanor.switchcraft.hub
 
 			continueButton.AddClickListener(HandleContinueButton);
 			ci_QuestConversationTransportControls.gameObject.SetActive(SbsEnvironment.CurrentEnvironment == SbsEnvironment.Environment.CI && !DebugOptions.Instance.isConversationEditingDisabled);
-			ci_QuestConversationTransportControls.quitButton.AddClickListener(() => CompileResultAndDismiss(didForceQuit: true));
-			ci_QuestConversationTransportControls.restartButton.AddClickListener(() => StartConversation(_conversationWorkingCopy));
-			ci_QuestConversationTransportControls.editStepButton.AddClickListener(() => StartCoroutine(EditStepRoutine()));
-			ci_QuestConversationTransportControls.editQuestButton.AddClickListener(() => StartCoroutine(EditQuestRoutine()));
+			ci_QuestConversationTransportControls.quitButton.AddClickListener(() => CI_HandleQuitButton());
+			ci_QuestConversationTransportControls.restartButton.AddClickListener(() => CI_HandleRestartButton());
+			ci_QuestConversationTransportControls.editStepButton.AddClickListener(() => CI_HandleEditStepButton());
+			ci_QuestConversationTransportControls.editQuestButton.AddClickListener(() => CI_HandleEditQuestButton());
 		}
 
 		public void Configure(ConversationConfig conversationConfig)

@@ -31,6 +31,12 @@ namespace alsanor.spiritbubbles
             switchcraft.ErrorService.Instance.LogError(exception, message);
         }
 
+        /// <summary>Whether the game runs inside the savegame creator's test harness, which this program is not.</summary>
+        public static bool IsInsideTestHarness()
+        {
+            return false;
+        }
+
         static string WithDetails(string message, string details) => string.IsNullOrEmpty(details) ? message : message + "\n" + details;
     }
 }

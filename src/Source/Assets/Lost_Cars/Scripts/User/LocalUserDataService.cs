@@ -95,6 +95,7 @@ namespace alsanor.spiritbubbles.application
 		public void CI_Reset()
 		{
 			CI_ResetInternal();
+			CI_DeletePlayerPrefsBackup();
 		}
 
 		[System.Diagnostics.Conditional("CI")]

@@ -84,6 +84,7 @@ namespace alsanor.switchcraft.hub
       closeButton.AddClickListener(Dismiss);
       resetButton.AddClickListener(delegate
       {
+        _commandFactory.Get<ResetUserCommand>().CI_Execute();
       });
       starsMinusButton.AddClickListener(delegate
       {
