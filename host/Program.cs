@@ -75,13 +75,15 @@ namespace Switchcraft.Host
             return 0;
         }
 
-        /// <summary>The command line's options: --environment CI|STAGING|PRODUCTION, --scene <name>. Returns the scene to start.</summary>
+        /// <summary>The command line's options: --environment CI|STAGING|PRODUCTION, --playback <file> (the engine plays
+        /// that event stream back in the next round, saved in the player's prefs), --scene <name>. Returns the scene to start.</summary>
         public static string Options(params string[] args)
         {
             string scene = SceneTable.Launcher;
             for (int i = 0; i < args.Length - 1; i++)
                 if (args[i] == "--scene") scene = args[i + 1];
                 else if (args[i] == "--environment") environment = Enum.Parse<SbsEnvironment.Environment>(args[i + 1], true);
+                else if (args[i] == "--playback") EnginePrefs.SwitchToPlayback(System.IO.Path.GetFullPath(args[i + 1]));
             return scene;
         }
 

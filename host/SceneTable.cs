@@ -48,7 +48,8 @@ namespace Switchcraft.Host
                 .PrefabArray<BoosterView>("boosterPrefabs", v => v.state = BoosterState.Available, v => v.state = BoosterState.Active,
                     v => v.state = BoosterState.Exhausted, v => v.state = BoosterState.Locked)
                 .Root(typeof(LevelLabelView), Injectable)
-                .Root(typeof(SwitchCraftLastHurrahView), Injectable);
+                .Root(typeof(SwitchCraftLastHurrahView), Injectable)
+                .Root(typeof(ShareEventStreamButton));
             Scenes.Register("ForceUpdate").Root(typeof(ForceUpdateRoot));
             Scenes.Register("ErrorOverlay").Root(typeof(ErrorOverlay));
             Scenes.Register("Empty");
@@ -100,15 +101,15 @@ namespace Switchcraft.Host
                 Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteRenderer), typeof(UnityEngine.Animation)).Setup(HintClips);
         }
 
-        /// <summary>The gameplay screen's layout: the round's HUD (moves, objectives, boosters, level) in the UI root
-        /// that the round shows once its intro is over, the CI buttons in the CI panel.</summary>
+        /// <summary>The gameplay screen's layout: the round's HUD (moves, objectives, boosters, level, the staging build's
+        /// share button) in the UI root that the round shows once its intro is over, the CI buttons in the CI panel.</summary>
         static void GameplayLayout(UnityEngine.GameObject gameplay)
         {
             var root = gameplay.GetComponent<GameplayRoot>();
             root.ci_winButton.transform.SetParent(root.ci_debugPanel.transform);
             root.ci_outOfMovesButton.transform.SetParent(root.ci_debugPanel.transform);
             foreach (var hud in gameplay.scene.GetRootGameObjects().Where(g => g.GetComponent<MovesView>() || g.GetComponent<ObjectiveListView>() ||
-                g.GetComponent<BoosterListView>() || g.GetComponent<LevelLabelView>()))
+                g.GetComponent<BoosterListView>() || g.GetComponent<LevelLabelView>() || g.GetComponent<ShareEventStreamButton>()))
                 hud.transform.SetParent(root.uiRoot.transform);
         }
 

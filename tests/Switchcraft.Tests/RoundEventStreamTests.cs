@@ -8,7 +8,7 @@ using Xunit;
 namespace Switchcraft.Tests
 {
     /// <summary>P6 in the app: the testers' build (configuration CI, in the CI environment) saves a round's event
-    /// stream, which plays back.</summary>
+    /// stream, which the host's --playback plays back.</summary>
     [Trait("Build", "CI")]
     public class RoundEventStreamTests : RoundPlayer
     {
@@ -25,7 +25,7 @@ namespace Switchcraft.Tests
             var stream = Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "EventStreams"), "level6_*.stream"));
 
             Restart();
-            PlayerPrefs.SetString(EnginePrefs.EnginePrefsKey, JsonUtility.ToJson(new EnginePrefs { recordMode = false, playbackPath = stream }));
+            Program.Options("--playback", stream);
             PlayLevel(6);
             CloseTutorial();
             Run(25f);

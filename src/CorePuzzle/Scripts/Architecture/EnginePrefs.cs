@@ -17,10 +17,17 @@ namespace PuzzleCore
 
 		public static void Save()
 		{
+			PlayerPrefs.SetString(EnginePrefsKey, JsonUtility.ToJson(_instance));
+			PlayerPrefs.Save();
 		}
 
 		public static void SwitchToPlayback(string path)
 		{
+			string prefs = PlayerPrefs.GetString(EnginePrefsKey);
+			_instance = _instance ?? (string.IsNullOrEmpty(prefs) ? new EnginePrefs() : JsonUtility.FromJson<EnginePrefs>(prefs));
+			_instance.playbackPath = path;
+			_instance.recordMode = false;
+			Save();
 		}
 	}
 }
