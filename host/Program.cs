@@ -24,15 +24,17 @@ namespace Switchcraft.Host
         const int DragFrames = 40;
 
         const string Help = @"commands:
-  click <object name>      tap a button (or anything that takes a tap) by its object's name
+  click <object name>      tap a button (or anything that takes a tap) by its object's name; name#N takes the
+                           N-th of that name in the order show lists them (name#2 the second)
   drag <object> <x> <y> <x> <y>...  press a finger on the named object, draw it through the points (fractions of
                            the object's rectangle: 0 0 its bottom left, 1 1 its top right) and lift it
   swap <x1> <y1> <x2> <y2> drag a gem from one board cell to its neighbour (x from the left, y from the bottom)
   type <text>              type into the focused text field;  submit  presses enter
   back                     press the device's back button
+  key <KeyCode>            press and release a key of the keyboard (Z, Alpha3, shift+Z...)
   wait <seconds>           let the game run
   pause / resume           the app goes to the background and comes back
-  show                     what the screen shows
+  show                     what the screen shows, and the clipboard when it holds text
   quit";
 
         public static int Main(string[] args)
@@ -58,6 +60,7 @@ namespace Switchcraft.Host
                     case "swap" when words.Length == 5: Console.WriteLine(Swap(words.Skip(1).Select(int.Parse).ToArray())); Run(SettleSeconds); break;
                     case "type": TextEntry.Type(rest); Run(SettleSeconds); break;
                     case "submit": TextEntry.Submit(); Run(SettleSeconds); break;
+                    case "key": Console.WriteLine(Key(rest)); Run(SettleSeconds); break;
                     case "back": Inputs.PressKey(KeyCode.Escape); Run(FrameLength); Inputs.ReleaseKey(KeyCode.Escape); Run(SettleSeconds); break;
                     case "wait": Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "pause": PlayerLoop.Pause(true); break;
@@ -88,9 +91,8 @@ namespace Switchcraft.Host
         /// sends them to the object under the finger. Nothing reaches the game while it blocks input.</summary>
         public static string Click(string name)
         {
-            var target = Find<IPointerClickHandler>(name);
-            if (target == null) return "nothing named '" + name + "' is on the screen";
-            if (BlockInputEngine.IsAnyBlockInputEngineLocked()) return "input is blocked";
+            var answer = Find<IPointerClickHandler>(name, out var target);
+            if (answer != "") return answer;
             var pointer = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerEnterHandler);
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerDownHandler);
@@ -104,8 +106,8 @@ namespace Switchcraft.Host
         /// object's rectangle) and lifted.</summary>
         public static string Drag(string name, params float[] points)
         {
-            var target = Find<IDragHandler>(name);
-            if (target == null) return "nothing named '" + name + "' is on the screen";
+            var answer = Find<IDragHandler>(name, out var target);
+            if (answer != "") return answer;
             var corners = new Vector3[4];
             ((RectTransform)target.transform).GetWorldCorners(corners);
             var camera = target.GetComponentInParent<Canvas>()?.worldCamera;
@@ -118,9 +120,8 @@ namespace Switchcraft.Host
         /// event system sends them.</summary>
         public static string Drag(string name, params Vector2[] points)
         {
-            var target = Find<IDragHandler>(name);
-            if (target == null) return "nothing named '" + name + "' is on the screen";
-            if (BlockInputEngine.IsAnyBlockInputEngineLocked()) return "input is blocked";
+            var answer = Find<IDragHandler>(name, out var target);
+            if (answer != "") return answer;
             var pointer = new PointerEventData(EventSystem.current) { position = points[0] };
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.beginDragHandler);
@@ -138,11 +139,40 @@ namespace Switchcraft.Host
             return "";
         }
 
-        /// <summary>The object by name (or parent/name): one that takes the event first, an enabled control next.</summary>
-        static GameObject Find<THandler>(string name) where THandler : IEventSystemHandler =>
-            ActiveObjects().Where(g => Path(g) == name || Path(g).EndsWith("/" + name) || g.name == name)
-                .OrderByDescending(g => ExecuteEvents.GetEventHandler<THandler>(g) != null)
-                .ThenByDescending(g => g.GetComponent<Selectable>()?.IsInteractable() ?? false).FirstOrDefault();
+        /// <summary>The object by name (or parent/name), names compared without trailing spaces: for a name ending in
+        /// #N the N-th of them that Show lists, else one that a tap reaches first, one that takes the event next, an
+        /// enabled control next. While a modal dialog is open a touch reaches only the topmost one (the last opened)
+        /// and what lies above it. Answers "" if the event can reach the object, else why not, as the game would.</summary>
+        static string Find<THandler>(string name, out GameObject target) where THandler : IEventSystemHandler
+        {
+            var nth = System.Text.RegularExpressions.Regex.Match(name, @"^(.*)#(\d+)$");
+            var key = (nth.Success ? nth.Groups[1].Value : name).TrimEnd();
+            var screen = ActiveObjects().ToList();
+            var dialog = screen.FindLastIndex(g => g.GetComponent<alsanor.spiritbubbles.foundation.IModalSceneRoot>() != null);
+            var named = screen.Where(g => Path(g).TrimEnd() == key || Path(g).TrimEnd().EndsWith("/" + key) || g.name.TrimEnd() == key);
+            target = nth.Success ? named.Where(Listed).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1)
+                : named.OrderByDescending(g => screen.IndexOf(g) >= dialog).ThenByDescending(g => ExecuteEvents.GetEventHandler<THandler>(g) != null)
+                    .ThenByDescending(g => g.GetComponent<Selectable>()?.IsInteractable() ?? false).FirstOrDefault();
+            if (target == null) return "nothing named '" + name + "' is on the screen";
+            if (EventSystem.current == null) return "no event system";
+            if (BlockInputEngine.IsAnyBlockInputEngineLocked()) return "input is blocked";
+            return screen.IndexOf(target) < dialog ? "'" + name + "' is behind an open dialog" : "";
+        }
+
+        /// <summary>A key pressed and released over a frame, as back presses Escape; shift+ holds the left shift key
+        /// down with it and lifts it a frame later.</summary>
+        public static string Key(string name)
+        {
+            bool shift = name.StartsWith("shift+");
+            if (!Enum.TryParse(shift ? name.Substring(6) : name, out KeyCode key)) return "no key named '" + name + "'";
+            if (shift) Inputs.PressKey(KeyCode.LeftShift);
+            Inputs.PressKey(key);
+            Run(FrameLength);
+            Inputs.ReleaseKey(key);
+            Run(FrameLength);
+            Inputs.ReleaseKey(KeyCode.LeftShift);
+            return "";
+        }
 
         /// <summary>A finger drags from one board cell to another, as the board's camera sees them.</summary>
         public static string Swap(params int[] cells)
@@ -165,14 +195,20 @@ namespace Switchcraft.Host
         /// <summary>An object's name with its parent's, which tells apart the many objects named "button".</summary>
         static string Path(GameObject go) => go.transform.parent == null ? go.name : go.transform.parent.name + "/" + go.name;
 
+        static string TextOf(GameObject go) => go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text;
+
+        /// <summary>Whether Show lists the object: it shows a text or is a control that can be tapped.</summary>
+        static bool Listed(GameObject go) => !string.IsNullOrWhiteSpace(TextOf(go)) || (go.GetComponent<Selectable>()?.IsInteractable() ?? false);
+
         /// <summary>The screen as text: the buttons that can be tapped and the texts shown, scene by scene, then the
-        /// board as rows of cell codes (a cover before the item it covers, as i:o1) with the moves left and the objectives.</summary>
+        /// board as rows of cell codes (a cover before the item it covers, as i:o1) with the moves left and the
+        /// objectives, and last the clipboard when it holds text.</summary>
         public static string Show()
         {
             var screen = new StringBuilder();
             foreach (var go in ActiveObjects())
             {
-                var text = go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text;
+                var text = TextOf(go);
                 if (!string.IsNullOrWhiteSpace(text)) screen.AppendLine("  " + Path(go) + ": " + text.Replace("\n", " / "));
                 var control = go.GetComponent<Selectable>();
                 if (control != null && control.IsInteractable()) screen.AppendLine("  [" + Path(go) + "]");
@@ -197,6 +233,7 @@ namespace Switchcraft.Host
                 }
                 foreach (var o in round.objectiveProgress) screen.AppendLine("  objective " + o.type + " " + o.color + ": " + o.currentAmount + "/" + o.targetAmount);
             }
+            if (!string.IsNullOrEmpty(GUIUtility.systemCopyBuffer)) screen.AppendLine("  clipboard: " + GUIUtility.systemCopyBuffer);
             return screen.ToString();
         }
     }

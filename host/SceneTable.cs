@@ -49,7 +49,7 @@ namespace Switchcraft.Host
                     v => v.state = BoosterState.Exhausted, v => v.state = BoosterState.Locked)
                 .Root(typeof(LevelLabelView), Injectable)
                 .Root(typeof(SwitchCraftLastHurrahView), Injectable);
-            Scenes.Register("ForceUpdate").Root(typeof(ForceUpdateRoot));
+            Scenes.Register("ForceUpdate").Root(typeof(ForceUpdateRoot)).Root(typeof(UnityEngine.EventSystems.EventSystem));
             Scenes.Register("ErrorOverlay").Root(typeof(ErrorOverlay));
             Scenes.Register("Empty");
             Scenes.Register("LevelEditor")
@@ -77,7 +77,8 @@ namespace Switchcraft.Host
                 .Hidden("commentEditView", "tooltip", "template", "ToggleButton", "verticalGroupTemplate", "verticalGroupWithLabelAndButtonTemplate", "horizontalLayoutGroup",
                     "dropdownTemplate", "dropdownWithImageTemplate", "inputFieldTemplate", "buttonTemplate", "toggleTemplate", "labelTemplate",
                     "imageTemplate");
-            Scenes.Register("DrawSymbolTestScene").Root(null, typeof(DrawSymbolTestScene), typeof(Canvas)).Adds("targetPanel", typeof(Image));
+            Scenes.Register("DrawSymbolTestScene").Root(null, typeof(DrawSymbolTestScene), typeof(Canvas)).Adds("targetPanel", typeof(Image))
+                .Root(typeof(UnityEngine.EventSystems.EventSystem));
             foreach (var color in new[] { "White", "Red", "Blue" }) Prefabs.Register("DrawSymbolTestScene/" + color).Root(typeof(PaintColor));
             Prefabs.Register("Engine").Root(typeof(Engine));
             // Entity views the puzzle core loads by path ("Entities/<type>", with the hint clips), effects, and the

@@ -15,10 +15,7 @@ namespace Switchcraft.Tests
             tracked = Tracking.events.Count;
             Launch(Alice(level: 3, stars: 0, questsDone: new[] { "01_01_FindYourPlanner", "01_02_ConfrontCrystal" }));
             Tap("journalButton/button", "doQuestButton", "continueButton");
-            TapOption("About the school?");
-            Tap("continueButton");
-            TapOption("About magic?");
-            Tap("continueButton", "continueButton");
+            Tap("optionPanelPrefab(Clone)/button#1", "continueButton", "optionPanelPrefab(Clone)/button#1", "continueButton", "continueButton");
             Run(1f);
             Assert.Contains("speechPanel/speechLabel: Trace the symbol with your finger.", Program.Show());
         }

@@ -48,6 +48,8 @@ namespace Switchcraft.Tests
                 var quests = Program.Show().Split('\n').Where(l => l.Contains("questPanelPrefab(Clone)/label: ")).Select(l => l.Split(": ")[1]);
                 Assert.Equal(offered, quests);
             }
+            Tap("doQuestButton#2");
+            Assert.Contains("I heard you got detention. Are you all right?", Program.Show());
         }
 
         [Fact]

@@ -38,15 +38,7 @@ namespace Switchcraft.Tests
             Run(0.1f);
         }
 
-        static void Key(KeyCode key, bool shift = false)
-        {
-            if (shift) Inputs.PressKey(KeyCode.LeftShift);
-            Inputs.PressKey(key);
-            Run(0.05f);
-            Inputs.ReleaseKey(key);
-            Run(0.05f);
-            Inputs.ReleaseKey(KeyCode.LeftShift);
-        }
+        static void Key(string key) => Assert.Equal("", Program.Key(key));
 
         Levels List() => JsonUtility.FromJson<Levels>(File.ReadAllText(Path.Combine(folder, "_levellist.json")));
 
@@ -115,6 +107,8 @@ namespace Switchcraft.Tests
             Click("SpawningSetsEditorView/addButton");
             Click("verticalGroupWithLabelAndButtonTemplate/dropdownTemplate");
             Click("Item 1: FluidTrickling");
+            Click("verticalGroupWithLabelAndButtonTemplate/dropdownTemplate#2");
+            Click("Item 2: swipeDirection");
             Click("PreGameBooster BrushGroup Button/button");
             Program.Swap(0, 0, 1, 0);
             Run(0.1f);
@@ -125,6 +119,7 @@ namespace Switchcraft.Tests
             Assert.Equal("BackgroundField", level.objectives[1].type);
             Assert.Equal(new[] { 0, 1 }, level.spawningSets.ConvertAll(set => set.id));
             Assert.True(level.features.fluidTrickling);
+            Assert.Equal(TricklingMode.swipeDirection, level.tricklingConfig.tricklingMode);
             Assert.StartsWith("  X |  X |    |", level.preGameBoosters.invalidPositions[level.height - 1]);
         }
 
@@ -155,12 +150,12 @@ namespace Switchcraft.Tests
             Click("editButton");
             Assert.Contains("   0 |   o1   o1   o2   o1    o", Program.Show());
             Click("createUnitTestButton");
-            Assert.Contains("public class Level_level1_Test : TestFixture", GUIUtility.systemCopyBuffer);
-            Assert.Contains("yield return Swap(2, 0, 3, 0);", GUIUtility.systemCopyBuffer);
+            Assert.Contains("public class Level_level1_Test : TestFixture", Program.Show());
+            Assert.Contains("yield return Swap(2, 0, 3, 0);", Program.Show());
             Click("copyCodeToClipboardButton");
 
-            Assert.StartsWith("\t\t\tLevel level = new Level", GUIUtility.systemCopyBuffer);
-            Assert.Contains("\" o1 | o1 | o2 | o1 |  o |  o |  o \"", GUIUtility.systemCopyBuffer);
+            Assert.Contains("clipboard: \t\t\tLevel level = new Level", Program.Show());
+            Assert.Contains("\" o1 | o1 | o2 | o1 |  o |  o |  o \"", Program.Show());
         }
 
         [Fact]
@@ -226,19 +221,19 @@ namespace Switchcraft.Tests
         {
             OpenEditor("level1");
 
-            Key(KeyCode.G);
-            Key(KeyCode.Alpha3);
+            Key("G");
+            Key("Alpha3");
             Assert.Contains("BrushGroupPanel/brushName: Gem 3", Program.Show());
-            Key(KeyCode.Alpha0);
+            Key("Alpha0");
             Assert.Contains("BrushGroupPanel/brushName: Gem ", Program.Show());
             Assert.DoesNotContain("Gem 3", Program.Show());
-            Key(KeyCode.Alpha2);
+            Key("Alpha2");
             Program.Swap(0, 0, 0, 0);
             Run(0.1f);
             Assert.Contains("   0 |   o2    o", Program.Show());
-            Key(KeyCode.Z);
+            Key("Z");
             Assert.Contains("   0 |    o    o", Program.Show());
-            Key(KeyCode.Z, shift: true);
+            Key("shift+Z");
 
             Assert.Contains("   0 |   o2    o", Program.Show());
         }

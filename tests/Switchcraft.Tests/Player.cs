@@ -6,11 +6,9 @@ using System.Linq;
 using System.Reflection;
 using alsanor.spiritbubbles.foundation;
 using alsanor.switchcraft.application;
-using alsanor.switchcraft.hub;
 using PuzzleCore;
 using Switchcraft.Host;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -18,7 +16,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>Each test starts the player afresh: no objects, one empty scene, an empty save folder; the
+    /// <summary>Each test starts the player afresh: no objects, one empty scene, an empty save folder and clipboard; the
     /// player log is kept for the test to read. The player taps, and starts from a progress saved where the game reads
     /// it back (its local store, and the PlayerPrefs backup), as the game saves it.</summary>
     public abstract class Player : IDisposable
@@ -30,6 +28,7 @@ namespace Switchcraft.Tests
         {
             Application.persistentDataPath = saveFolder;
             Debug.logWriter = null;
+            GUIUtility.systemCopyBuffer = "";
             Restart();
             Application.logMessageReceived += OnLog;
         }
@@ -134,16 +133,5 @@ namespace Switchcraft.Tests
                 Run(0.5f);
             }
         }
-
-        /// <summary>Taps this control, one of several that share a name.</summary>
-        protected static void TapOn(Component control)
-        {
-            ExecuteEvents.Execute(control.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Run(0.5f);
-        }
-
-        /// <summary>Taps the conversation option that says this line.</summary>
-        protected static void TapOption(string line) =>
-            TapOn(UnityEngine.Object.FindObjectsOfType<ConversationOptionPanel>().Single(o => o.Option.line == line).button);
     }
 }

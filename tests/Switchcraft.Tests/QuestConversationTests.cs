@@ -55,7 +55,7 @@ namespace Switchcraft.Tests
                 int tracked = Tracking.events.Count;
                 Launch(Alice(level: 3, stars: 1, questsDone: new[] { "01_01_FindYourPlanner" }));
                 Tap("journalButton/button", "doQuestButton", "continueButton");
-                TapOption(choice);
+                Tap("optionPanelPrefab(Clone)/button#" + (index + 1));
                 var transcript = Program.Show();
                 for (int i = 0; i < 100 && Program.Click("continueButton") == ""; i++)
                 {
@@ -77,13 +77,11 @@ namespace Switchcraft.Tests
             Launch(Alice(level: 3, stars: 0, questsDone: new[] { "01_01_FindYourPlanner", "01_02_ConfrontCrystal" }));
             Tap("journalButton/button", "doQuestButton", "continueButton");
 
-            TapOption("About magic?");
-            Tap("continueButton");
+            Tap("optionPanelPrefab(Clone)/button#2", "continueButton");
             var screen = Program.Show();
             Assert.Contains("What should I ask?", screen);
             Assert.False(Object.FindObjectsOfType<ConversationOptionPanel>().Single(o => o.Option.line == "About magic?").button.interactable);
-            TapOption("About the school?");
-            Tap("continueButton");
+            Tap("optionPanelPrefab(Clone)/button#1", "continueButton");
             Assert.Contains("Now you try: draw the banishing symbol!", Program.Show());
         }
     }

@@ -14,11 +14,11 @@ namespace Switchcraft.Tests
     {
         protected RoundPlayer() => Tracking.events.Clear();
 
-        /// <summary>Starts the game with Alice at the level (in chapter 2 from level 3, where its levels begin), changed as
-        /// given, and taps Play in the hub: the round is set up, its tutorial (if any) on the screen.</summary>
+        /// <summary>Starts the game with Alice at the level (in chapter 2 from level 3, where its levels begin, past its
+        /// opening conversation), changed as given, and taps Play in the hub: the round is set up, its tutorial (if any) on the screen.</summary>
         protected void PlayLevel(int level, int coins = 3500, Action<UserProgress> change = null)
         {
-            Launch(Alice(level, chapter: level >= 3 ? 2 : 1, coins: coins, change: change));
+            Launch(Alice(level, chapter: level >= 3 ? 2 : 1, coins: coins, questsDone: level >= 3 ? new[] { "02_00_NewTerm" } : null, change: change));
             Tap("startLevelButton/button", "HubStartLevelDialogRoot/startButton");
             Run(4f);
         }

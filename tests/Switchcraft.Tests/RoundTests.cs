@@ -10,7 +10,7 @@ namespace Switchcraft.Tests
         [Fact]
         public void PlayInTheHubPutsALifeAtRiskAndSetsUpTheRoundBehindItsObjectivesAndTutorial()
         {
-            Program.Start(SceneTable.Launcher);
+            Launch(Alice());
             Tap("startLevelButton/button", "HubStartLevelDialogRoot/startButton");
             ScreenWith("board, moves left");
             Run(0.5f);

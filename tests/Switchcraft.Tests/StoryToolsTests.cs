@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using alsanor.switchcraft.hub;
 using Switchcraft.Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -48,8 +46,7 @@ namespace Switchcraft.Tests
         {
             Launch(Alice(level: 2));
             Tap("journalButton/button", "doQuestButton", "editQuestButton", "editModeToggle");
-            var unlockDecoration = UnityEngine.Object.FindObjectsOfType<QuestConversationBranchEditorStepPanel>().Single(p => p.StepAndLane.step.id == 2);
-            TapOn(unlockDecoration.deleteStepButton);
+            Tap("deleteStepButton#3");
             Assert.DoesNotContain("DECORATION: plant_lavender", Program.Show());
             Tap("QuestConversationBranchEditorRoot/applyButton", "continueButton", "planner", "findObjectMinigamePanel/continueButton");
 

@@ -15,6 +15,7 @@ namespace Switchcraft.Tests
             Assert.Contains("GameplayTutorialRoot/title: Bombs", screen);
             Assert.Contains("GameplayTutorialRoot/text: Match gems in an L or T shape to make a bomb.", screen);
             Assert.DoesNotContain("[GameplayTutorialRoot/closeButton]", screen);
+            Assert.Equal("'pauseButton' is behind an open dialog", Program.Click("pauseButton"));
             SwapAnyMove();
             Assert.Contains("board, moves left 5:", Program.Show());
 
