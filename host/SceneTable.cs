@@ -50,7 +50,8 @@ namespace Switchcraft.Host
                 .Root(typeof(LevelLabelView), Injectable)
                 .Root(typeof(SwitchCraftLastHurrahView), Injectable);
             Scenes.Register("ForceUpdate").Root(typeof(ForceUpdateRoot)).Root(typeof(UnityEngine.EventSystems.EventSystem));
-            Scenes.Register("ErrorOverlay").Root(typeof(ErrorOverlay));
+            Scenes.Register("ErrorOverlay").Root(typeof(ErrorOverlay)).Setup(ErrorOverlayLayout);
+            Scenes.Register("AvatarSelection").Root(typeof(AvatarSelectionRoot)).Setup(Avatars);
             Scenes.Register("Empty");
             Scenes.Register("LevelEditor")
                 .Root(typeof(CreateEngine))
@@ -77,7 +78,7 @@ namespace Switchcraft.Host
                 .Hidden("commentEditView", "tooltip", "template", "ToggleButton", "verticalGroupTemplate", "verticalGroupWithLabelAndButtonTemplate", "horizontalLayoutGroup",
                     "dropdownTemplate", "dropdownWithImageTemplate", "inputFieldTemplate", "buttonTemplate", "toggleTemplate", "labelTemplate",
                     "imageTemplate");
-            Scenes.Register("DrawSymbolTestScene").Root(null, typeof(DrawSymbolTestScene), typeof(Canvas)).Adds("targetPanel", typeof(Image))
+            Scenes.Register("DrawSymbolTestScene").Root(null, typeof(DrawSymbolTestScene), typeof(Canvas)).Setup(DrawingTestCamera).Adds("targetPanel", typeof(Image))
                 .Root(typeof(UnityEngine.EventSystems.EventSystem));
             foreach (var color in new[] { "White", "Red", "Blue" }) Prefabs.Register("DrawSymbolTestScene/" + color).Root(typeof(PaintColor));
             Prefabs.Register("Engine").Root(typeof(Engine));
@@ -111,6 +112,30 @@ namespace Switchcraft.Host
             foreach (var hud in gameplay.scene.GetRootGameObjects().Where(g => g.GetComponent<MovesView>() || g.GetComponent<ObjectiveListView>() ||
                 g.GetComponent<BoosterListView>() || g.GetComponent<LevelLabelView>()))
                 hud.transform.SetParent(root.uiRoot.transform);
+        }
+
+        /// <summary>The error overlay's layout: the CI-only controls in the CI-only exception panel.</summary>
+        static void ErrorOverlayLayout(UnityEngine.GameObject overlay)
+        {
+            var root = overlay.GetComponent<ErrorOverlay>();
+            foreach (var control in new Component[] { root.ci_exceptionTextInputField, root.ci_continueButton, root.ci_restartButton })
+                control.transform.SetParent(root.ci_exceptionPanel.transform);
+        }
+
+        /// <summary>The avatars of the intro's avatar step: placeholders of their art.</summary>
+        static void Avatars(UnityEngine.GameObject root)
+        {
+            root.GetComponent<AvatarSelectionRoot>().avatarSelectionPanel.avatars = Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>("avatar" + i)).ToArray();
+        }
+
+        /// <summary>The drawing test scene's one UI camera: the canvas's camera, through which each painter reads the finger.</summary>
+        static void DrawingTestCamera(UnityEngine.GameObject root)
+        {
+            var scene = root.GetComponent<DrawSymbolTestScene>();
+            var camera = scene.screenMeshPainting.uiCamera;
+            camera.transform.SetParent(root.transform);
+            UnityEngine.Object.Destroy(scene.subdivTrailPainting.uiCamera.gameObject);
+            root.GetComponent<Canvas>().worldCamera = scene.subdivTrailPainting.uiCamera = camera;
         }
 
         /// <summary>An entity's hint clips: a nudge towards each neighbour, and the reset to its rest pose.</summary>

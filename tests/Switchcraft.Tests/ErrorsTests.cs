@@ -23,6 +23,7 @@ namespace Switchcraft.Tests
             Program.Run(1);
 
             Assert.Contains("[ErrorOverlay/restartButton]", Program.Show());
+            Assert.DoesNotContain("ci_continueButton", Program.Show());
             var report = ErrorAnalytics.reports.Single();
             Assert.Equal(0, report.meta["whitelisted"]);
             Assert.Contains("Loading hub", report.breadcrumbs);

@@ -23,7 +23,9 @@ namespace Switchcraft.Tests
             TextEntry.Type("Alice");
             Tap("confirmationButton");
             Assert.Contains("Welcome, Alice. Now, how do you wish to look?", Program.Show());
-            Tap("continueButton", "avatarSelectionPanel/nextButton", "avatarSelectionPanel/confirmButton");
+            Tap("continueButton", "avatarSelectionPanel/nextButton");
+            Assert.Equal("avatar2", Object.FindObjectOfType<AvatarSelectionPanel>().avatarImage.sprite.name);
+            Tap("avatarSelectionPanel/confirmButton");
             Assert.Contains("This bell has opened every school year for two hundred years.", Program.Show());
             Tap("continueButton");
             Assert.Contains("This is going to be an interesting year.", Program.Show());
