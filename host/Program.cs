@@ -140,18 +140,19 @@ namespace Switchcraft.Host
             var answer = Find<IDragHandler>(name, out var target);
             if (answer != "") return answer;
             var pointer = new PointerEventData(EventSystem.current) { position = points[0] };
+            var dragged = ExecuteEvents.GetEventHandler<IDragHandler>(target);
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.Execute(dragged, pointer, ExecuteEvents.beginDragHandler);
             for (int i = 1; i < points.Length; i++)
             {
                 for (int s = 1; s <= DragFrames; s++)
                 {
                     pointer.position = Vector2.Lerp(points[i - 1], points[i], (float)s / DragFrames);
-                    ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.dragHandler);
+                    ExecuteEvents.Execute(dragged, pointer, ExecuteEvents.dragHandler);
                     Run(FrameLength);
                 }
             }
-            ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.endDragHandler);
+            ExecuteEvents.Execute(dragged, pointer, ExecuteEvents.endDragHandler);
             ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerUpHandler);
             return "";
         }
