@@ -1,9 +1,7 @@
 using UnityEngine;
 
-namespace alsanor.spiritbubbles
-{
-    /// <summary>A scene behaviour bound in a context as a service.</summary>
-    public abstract class BaseEngine : MonoBehaviour
-    {
-    }
+namespace alsanor.spiritbubbles {
+	/// <summary>A scene behaviour bound in a context as a service.</summary>
+	public abstract class BaseEngine : MonoBehaviour {
+	}
 }

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-namespace alsanor.switchcraft.hub.Command
-{
-    public interface IActionPanelRoot
-    {
+namespace alsanor.switchcraft.hub.Command {
+    public interface IActionPanelRoot {
         MonoBehaviour ActionPanel { get; }
     }
 }

@@ -1,7 +1,5 @@
-namespace PuzzleCore
-{
-    public static class LineGemExtensions
-    {
+namespace PuzzleCore {
+    public static class LineGemExtensions {
         public const string OBJECTIVE_TYPE = "LineGem";
     }
 }

@@ -3,33 +3,27 @@ using UnityEngine;
 using Alsanor.Signals;
 using alsanor.switchcraft.application;
 
-namespace alsanor.switchcraft.hub
-{
+namespace alsanor.switchcraft.hub {
     /// <summary>
     /// A speech step: the speaker's portrait and the speech bubble with the step's current line and its options;
     /// options whose step was already visited are shown as tried.
     /// </summary>
-    public class CharacterAndSpeechPanel : MonoBehaviour
-    {
+    public class CharacterAndSpeechPanel : MonoBehaviour {
         public CharacterPortraitPanel characterPortraitPanel;
         public CharacterSpeechPanel characterSpeechPanel;
 
         public Signal<DialogueOption> optionPicked = new Signal<DialogueOption>();
 
-        private void Awake()
-        {
+        private void Awake() {
             characterSpeechPanel.optionPicked.AddListener(option => optionPicked.Dispatch(option));
         }
 
-        public void Configure(DialogueStepConfig step, int lineIndex, string playerName, HashSet<int> visitedSteps, CharacterRig characterRig)
-        {
+        public void Configure(DialogueStepConfig step, int lineIndex, string playerName, HashSet<int> visitedSteps, CharacterRig characterRig) {
             characterPortraitPanel.Configure(characterRig, step.character, step.expression, step.isVisible);
 
             var triedOptionIndices = new List<int>();
-            for (int i = 0; i < step.next.Count; i++)
-            {
-                if (visitedSteps.Contains(step.next[i]))
-                {
+            for (int i = 0; i < step.next.Count; i++) {
+                if (visitedSteps.Contains(step.next[i])) {
                     triedOptionIndices.Add(i);
                 }
             }

@@ -2,11 +2,9 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine;
 
-namespace alsanor.switchcraft.hub
-{
+namespace alsanor.switchcraft.hub {
     /// <summary>A short popup over the conversation telling a consequence ("Peggy will remember that").</summary>
-    public class CharacterEmotionPanel : MonoBehaviour
-    {
+    public class CharacterEmotionPanel : MonoBehaviour {
         private const float SHOW_DURATION = 2f;
 
         public TextMeshProUGUI popupLabel;
@@ -14,10 +12,8 @@ namespace alsanor.switchcraft.hub
 
         private Sequence _sequence;
 
-        public void Configure(string popup)
-        {
-            if (_sequence != null)
-            {
+        public void Configure(string popup) {
+            if (_sequence != null) {
                 _sequence.Kill();
             }
 
