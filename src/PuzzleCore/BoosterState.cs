@@ -2,10 +2,10 @@
 /// level editor (selected or not).</summary>
 public enum BoosterState
 {
-    Available,
-    Active,
-    Exhausted,
-    Locked,
-    selected,
-    unselected
+	Available,
+	Active,
+	Exhausted,
+	Locked,
+	selected,
+	unselected
 }

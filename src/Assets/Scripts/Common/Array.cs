@@ -1,7 +1,7 @@
 namespace PuzzleCore
 {
-    public static class Array<T>
-    {
-        public static readonly T[] Empty = new T[0];
-    }
+	public static class Array<T>
+	{
+		public static readonly T[] Empty = new T[0];
+	}
 }

@@ -4,15 +4,15 @@ using System.Reflection;
 
 namespace PuzzleCore
 {
-    public static class ReflectionUtil
-    {
-        /// <summary>The values of the public constants of a type.</summary>
-        public static List<object> GetConstantsValues(Type type)
-        {
-            var values = new List<object>();
-            foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy))
-                if (field.IsLiteral && !field.IsInitOnly) values.Add(field.GetRawConstantValue());
-            return values;
-        }
-    }
+	public static class ReflectionUtil
+	{
+		/// <summary>The values of the public constants of a type.</summary>
+		public static List<object> GetConstantsValues(Type type)
+		{
+			var values = new List<object>();
+			foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy))
+				if (field.IsLiteral && !field.IsInitOnly) values.Add(field.GetRawConstantValue());
+			return values;
+		}
+	}
 }
