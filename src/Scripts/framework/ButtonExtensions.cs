@@ -27,7 +27,9 @@ namespace alsanor.switchcraft
             });
         }
 
-        public static void AddClickListener(this Toggle toggle, Action<bool> action) =>
+        public static void AddClickListener(this Toggle toggle, Action<bool> action)
+        {
             toggle.onValueChanged.AddListener(isOn => action(isOn));
+        }
     }
 }

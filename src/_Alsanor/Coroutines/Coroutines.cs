@@ -31,9 +31,15 @@ namespace Alsanor.Coroutines
 
         /// <summary>Starts the routine at once (up to its first wait); an exception it does not handle is logged
         /// and fails the future.</summary>
-        public static Future Start(this IEnumerator routine) => Run(routine, new Future());
+        public static Future Start(this IEnumerator routine)
+        {
+            return Run(routine, new Future());
+        }
 
-        public static Future<T> Start<T>(this IEnumerator<T> routine) => (Future<T>)Run(routine, new Future<T>());
+        public static Future<T> Start<T>(this IEnumerator<T> routine)
+        {
+            return (Future<T>)Run(routine, new Future<T>());
+        }
 
         static Future Run(IEnumerator routine, Future future)
         {
@@ -72,12 +78,14 @@ namespace Alsanor.Coroutines
             if (failed != null) ExceptionDispatchInfo.Capture(failed.Error).Throw();
         }
 
-        public static IEnumerator Catch(this IEnumerator routine, Action<Exception> handler) =>
-            new Flow(routine, e =>
+        public static IEnumerator Catch(this IEnumerator routine, Action<Exception> handler)
+        {
+            return new Flow(routine, e =>
             {
                 handler(e);
                 return true;
             });
+        }
 
         /// <summary>An exception of the given type ends the routine with the handler's result.</summary>
         public static IEnumerator<T> Catch<T, TException>(this IEnumerator<T> routine, Func<TException, T> handler)
@@ -93,34 +101,48 @@ namespace Alsanor.Coroutines
             return new Routine<T>(flow, () => flow.Failed ? caught : As<T>(flow.Result));
         }
 
-        public static IEnumerator ContinueWith(this IEnumerator routine, Action next) =>
-            Map<object>(routine, _ =>
+        public static IEnumerator ContinueWith(this IEnumerator routine, Action next)
+        {
+            return Map<object>(routine, _ =>
             {
                 next();
                 return null;
             });
+        }
 
-        public static IEnumerator ContinueWith(this IEnumerator routine, Func<IEnumerator> next) =>
-            Bind<object>(routine, _ => next());
+        public static IEnumerator ContinueWith(this IEnumerator routine, Func<IEnumerator> next)
+        {
+            return Bind<object>(routine, _ => next());
+        }
 
-        public static IEnumerator<R> ContinueWith<R>(this IEnumerator routine, Func<IEnumerator<R>> next) =>
-            Bind<R>(routine, _ => next());
+        public static IEnumerator<R> ContinueWith<R>(this IEnumerator routine, Func<IEnumerator<R>> next)
+        {
+            return Bind<R>(routine, _ => next());
+        }
 
-        public static IEnumerator ContinueWith<T>(this IEnumerator<T> routine, Action<T> next) =>
-            Map<object>(routine, result =>
+        public static IEnumerator ContinueWith<T>(this IEnumerator<T> routine, Action<T> next)
+        {
+            return Map<object>(routine, result =>
             {
                 next(As<T>(result));
                 return null;
             });
+        }
 
-        public static IEnumerator ContinueWith<T>(this IEnumerator<T> routine, Func<T, IEnumerator> next) =>
-            Bind<object>(routine, result => next(As<T>(result)));
+        public static IEnumerator ContinueWith<T>(this IEnumerator<T> routine, Func<T, IEnumerator> next)
+        {
+            return Bind<object>(routine, result => next(As<T>(result)));
+        }
 
-        public static IEnumerator<R> ContinueWith<T, R>(this IEnumerator<T> routine, Func<T, R> next) =>
-            Map(routine, result => next(As<T>(result)));
+        public static IEnumerator<R> ContinueWith<T, R>(this IEnumerator<T> routine, Func<T, R> next)
+        {
+            return Map(routine, result => next(As<T>(result)));
+        }
 
-        public static IEnumerator<R> ContinueWith<T, R>(this IEnumerator<T> routine, Func<T, IEnumerator<R>> next) =>
-            Bind<R>(routine, result => next(As<T>(result)));
+        public static IEnumerator<R> ContinueWith<T, R>(this IEnumerator<T> routine, Func<T, IEnumerator<R>> next)
+        {
+            return Bind<R>(routine, result => next(As<T>(result)));
+        }
 
         /// <summary>Calls done once the routine is over. A routine of this library takes the action itself (and
         /// is returned); another is wrapped.</summary>
@@ -145,7 +167,10 @@ namespace Alsanor.Coroutines
             return routine;
         }
 
-        static T As<T>(object result) => result is T value ? value : default;
+        static T As<T>(object result)
+        {
+            return result is T value ? value : default;
+        }
 
         /// <summary>Runs the routine, then maps its result.</summary>
         static IEnumerator<R> Map<R>(IEnumerator routine, Func<object, R> map)

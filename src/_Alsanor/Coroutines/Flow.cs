@@ -77,6 +77,9 @@ namespace Alsanor.Coroutines
             return false;
         }
 
-        public void Reset() => throw new NotSupportedException();
+        public void Reset()
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -18,7 +18,10 @@ namespace Alsanor.Coroutines
             return future;
         }
 
-        internal virtual void Complete(object result) => IsCompleted = true;
+        internal virtual void Complete(object result)
+        {
+            IsCompleted = true;
+        }
 
         internal void Fail(Exception error)
         {
@@ -32,8 +35,11 @@ namespace Alsanor.Coroutines
             if (Error != null) ExceptionDispatchInfo.Capture(Error).Throw();
         }
 
-        object IEnumerator.Current => null;
-        bool IEnumerator.MoveNext() => !IsCompleted;
+        object IEnumerator.Current { get { return null; } }
+        bool IEnumerator.MoveNext()
+        {
+            return !IsCompleted;
+        }
         void IEnumerator.Reset() { }
     }
 
@@ -48,6 +54,9 @@ namespace Alsanor.Coroutines
         }
 
         /// <summary>Waits for the routine and has its result, or throws its exception.</summary>
-        public IEnumerator<T> Await() => new Routine<T>(Wait(), () => Result);
+        public IEnumerator<T> Await()
+        {
+            return new Routine<T>(Wait(), () => Result);
+        }
     }
 }

@@ -4,9 +4,12 @@ namespace Alsanor.Coroutines
 {
     public struct OptionalResult
     {
-        public static OptionalResult None => default;
+        public static OptionalResult None { get { return default; } }
 
-        public static OptionalResult<T> Create<T>(T value) => new OptionalResult<T>(value);
+        public static OptionalResult<T> Create<T>(T value)
+        {
+            return new OptionalResult<T>(value);
+        }
     }
 
     public struct OptionalResult<T>
@@ -19,13 +22,19 @@ namespace Alsanor.Coroutines
             HasValue = true;
         }
 
-        public static OptionalResult<T> None => default;
+        public static OptionalResult<T> None { get { return default; } }
 
         public bool HasValue { get; }
-        public T Value => HasValue ? _value : throw new InvalidOperationException("OptionalResult<" + typeof(T).Name + "> has no value");
-        public T ValueOrDefault => _value;
+        public T Value { get { return HasValue ? _value : throw new InvalidOperationException("OptionalResult<" + typeof(T).Name + "> has no value"); } }
+        public T ValueOrDefault { get { return _value; } }
 
-        public static implicit operator OptionalResult<T>(T value) => new OptionalResult<T>(value);
-        public static implicit operator OptionalResult<T>(OptionalResult none) => default;
+        public static implicit operator OptionalResult<T>(T value)
+        {
+            return new OptionalResult<T>(value);
+        }
+        public static implicit operator OptionalResult<T>(OptionalResult none)
+        {
+            return default;
+        }
     }
 }

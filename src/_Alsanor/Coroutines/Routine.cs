@@ -19,9 +19,9 @@ namespace Alsanor.Coroutines
             _result = result;
         }
 
-        public T Current => _result();
-        object IEnumerator.Current => _body.Current;
-        object IRoutine.Result => _result();
+        public T Current { get { return _result(); } }
+        object IEnumerator.Current { get { return _body.Current; } }
+        object IRoutine.Result { get { return _result(); } }
 
         public bool MoveNext()
         {
@@ -40,7 +40,10 @@ namespace Alsanor.Coroutines
             else _whenDone += action;
         }
 
-        public void Reset() => throw new NotSupportedException();
+        public void Reset()
+        {
+            throw new NotSupportedException();
+        }
         public void Dispose() { }
     }
 }

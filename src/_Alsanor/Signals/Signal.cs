@@ -14,7 +14,10 @@ namespace Alsanor.Signals
             if (!_listeners.Contains(listener)) _listeners.Add(listener);
         }
 
-        public void RemoveListener(TListener listener) => _listeners.Remove(listener);
+        public void RemoveListener(TListener listener)
+        {
+            _listeners.Remove(listener);
+        }
 
         protected void Dispatch(Action<TListener> call)
         {
@@ -25,16 +28,25 @@ namespace Alsanor.Signals
 
     public class Signal : SignalBase<Action>
     {
-        public void Dispatch() => Dispatch(l => l());
+        public void Dispatch()
+        {
+            Dispatch(l => l());
+        }
     }
 
     public class Signal<T> : SignalBase<Action<T>>
     {
-        public void Dispatch(T value) => Dispatch(l => l(value));
+        public void Dispatch(T value)
+        {
+            Dispatch(l => l(value));
+        }
     }
 
     public class Signal<T1, T2> : SignalBase<Action<T1, T2>>
     {
-        public void Dispatch(T1 value1, T2 value2) => Dispatch(l => l(value1, value2));
+        public void Dispatch(T1 value1, T2 value2)
+        {
+            Dispatch(l => l(value1, value2));
+        }
     }
 }

@@ -5,6 +5,9 @@ namespace PuzzleCore
 {
     public static class CoroutineExtensions
     {
-        public static IPromise RunCoroutine(this IEnumerator routine) => routine.Start();
+        public static IPromise RunCoroutine(this IEnumerator routine)
+        {
+            return routine.Start();
+        }
     }
 }

@@ -24,8 +24,10 @@ namespace alsanor.spiritbubbles.foundation
             }
         }
 
-        public static void PopBackButtonHandler(IBackButtonHandler handler) =>
+        public static void PopBackButtonHandler(IBackButtonHandler handler)
+        {
             Instance._handlers.RemoveAll(h => ReferenceEquals(h, handler));
+        }
 
         public void HandleBackButtonPressed()
         {

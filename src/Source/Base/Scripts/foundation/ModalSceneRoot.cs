@@ -19,7 +19,7 @@ namespace alsanor.spiritbubbles.foundation
         bool _isDismissed;
         TUserAction _userActionOnResume;
 
-        public virtual bool RequiresDarkBackground => true;
+        public virtual bool RequiresDarkBackground { get { return true; } }
 
         public bool ShouldDismissOnResume { get; private set; }
 
@@ -48,9 +48,15 @@ namespace alsanor.spiritbubbles.foundation
         }
 
         /// <summary>Ends a suspended dialog with the action DismissOnResume gave, instead of resuming it.</summary>
-        public void ResumeAndDismiss() => Dismiss(_userActionOnResume);
+        public void ResumeAndDismiss()
+        {
+            Dismiss(_userActionOnResume);
+        }
 
-        public Coroutine WaitForInput() => StartCoroutine(WaitUntilDismissed());
+        public Coroutine WaitForInput()
+        {
+            return StartCoroutine(WaitUntilDismissed());
+        }
 
         public void Dismiss(TUserAction action)
         {
@@ -67,7 +73,10 @@ namespace alsanor.spiritbubbles.foundation
             ShouldDismissOnResume = true;
         }
 
-        public bool IsDismissed() => _isDismissed;
+        public bool IsDismissed()
+        {
+            return _isDismissed;
+        }
 
         /// <summary>Orders the dialog among the open ones (0 is the lowest). A dialog over the dark background
         /// draws its cameras above it; one without it keeps the camera depth its scene gives it.</summary>
@@ -98,9 +107,15 @@ namespace alsanor.spiritbubbles.foundation
         }
 
         /// <summary>The back button while the dialog is on top; true if it handled it.</summary>
-        protected virtual bool HandleBackButton() => false;
+        protected virtual bool HandleBackButton()
+        {
+            return false;
+        }
 
-        void IBackButtonHandler.OnBackButton() => HandleBackButton();
+        void IBackButtonHandler.OnBackButton()
+        {
+            HandleBackButton();
+        }
 
         IEnumerator WaitUntilDismissed()
         {

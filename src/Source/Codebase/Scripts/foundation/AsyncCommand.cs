@@ -5,7 +5,10 @@ namespace alsanor.spiritbubbles.foundation
 {
     public abstract class AsyncCommand : BaseAsyncCommand
     {
-        public Coroutine ExecuteAsync() => StartCoroutine(Run());
+        public Coroutine ExecuteAsync()
+        {
+            return StartCoroutine(Run());
+        }
 
         protected abstract IEnumerator Run();
     }

@@ -9,6 +9,9 @@ namespace alsanor.spiritbubbles.foundation
         [Inject]
         protected ICoroutineRunner _coroutineRunner;
 
-        protected Coroutine StartCoroutine(IEnumerator routine) => _coroutineRunner.StartRoutine(routine);
+        protected Coroutine StartCoroutine(IEnumerator routine)
+        {
+            return _coroutineRunner.StartRoutine(routine);
+        }
     }
 }

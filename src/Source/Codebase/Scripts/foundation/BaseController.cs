@@ -7,9 +7,15 @@ namespace alsanor.spiritbubbles.foundation
         {
         }
 
-        internal void PostConstruct() => OnPostConstruct();
+        internal void PostConstruct()
+        {
+            OnPostConstruct();
+        }
 
-        internal void Deconstruct() => OnDeconstruct();
+        internal void Deconstruct()
+        {
+            OnDeconstruct();
+        }
 
         protected virtual void OnPostConstruct()
         {

@@ -8,7 +8,10 @@ namespace alsanor.spiritbubbles
     {
         readonly List<BlockInputToken> _tokens = new List<BlockInputToken>();
 
-        public static bool IsAnyBlockInputEngineLocked() => FindObjectsOfType<BlockInputEngine>().Any(engine => engine._tokens.Count > 0);
+        public static bool IsAnyBlockInputEngineLocked()
+        {
+            return FindObjectsOfType<BlockInputEngine>().Any(engine => engine._tokens.Count > 0);
+        }
 
         public BlockInputToken LockInput(string reason)
         {
@@ -17,6 +20,9 @@ namespace alsanor.spiritbubbles
             return token;
         }
 
-        public void UnlockInput(BlockInputToken token) => _tokens.Remove(token);
+        public void UnlockInput(BlockInputToken token)
+        {
+            _tokens.Remove(token);
+        }
     }
 }

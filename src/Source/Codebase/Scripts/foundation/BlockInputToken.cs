@@ -9,6 +9,9 @@ namespace alsanor.spiritbubbles
             this.reason = reason;
         }
 
-        public override string ToString() => reason;
+        public override string ToString()
+        {
+            return reason;
+        }
     }
 }

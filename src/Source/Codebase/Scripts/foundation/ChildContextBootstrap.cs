@@ -10,6 +10,9 @@ namespace alsanor.spiritbubbles.foundation
 
         public abstract void ReleaseContext();
 
-        public void RegisterContext(ApplicationContext app, string name) => app.RegisterSceneContext(name, this);
+        public void RegisterContext(ApplicationContext app, string name)
+        {
+            app.RegisterSceneContext(name, this);
+        }
     }
 }

@@ -14,8 +14,14 @@ namespace alsanor.spiritbubbles.foundation
         }
 
         /// <summary>Injects the values bound so far.</summary>
-        public virtual void Start() => injector.InjectBindings();
+        public virtual void Start()
+        {
+            injector.InjectBindings();
+        }
 
-        public virtual void Release() => injector.Release();
+        public virtual void Release()
+        {
+            injector.Release();
+        }
     }
 }

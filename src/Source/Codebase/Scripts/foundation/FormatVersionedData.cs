@@ -19,8 +19,14 @@ namespace alsanor.spiritbubbles.foundation
         public string Data { get; }
         public int FormatVersion { get; }
 
-        public static string Serialize(IFormatVersionedData data) => FormatVersionedDataJsonSerialization.Serialize(data);
+        public static string Serialize(IFormatVersionedData data)
+        {
+            return FormatVersionedDataJsonSerialization.Serialize(data);
+        }
 
-        public static IFormatVersionedData Deserialize(string serialized) => FormatVersionedDataJsonSerialization.Deserialize(serialized);
+        public static IFormatVersionedData Deserialize(string serialized)
+        {
+            return FormatVersionedDataJsonSerialization.Deserialize(serialized);
+        }
     }
 }

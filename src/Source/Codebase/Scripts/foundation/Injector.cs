@@ -25,13 +25,25 @@ namespace alsanor
             Bind(this);
         }
 
-        public static T Get<T>() => global::PuzzleCore.Injector.Get<T>();
+        public static T Get<T>()
+        {
+            return global::PuzzleCore.Injector.Get<T>();
+        }
 
-        public void Bind<T>(T instance) => Bind(typeof(T), instance);
+        public void Bind<T>(T instance)
+        {
+            Bind(typeof(T), instance);
+        }
 
-        internal void Bind(Type type, object instance) => _bindings[type] = instance;
+        internal void Bind(Type type, object instance)
+        {
+            _bindings[type] = instance;
+        }
 
-        public T GetInstance<T>() => Resolve(typeof(T)) is T value ? value : default;
+        public T GetInstance<T>()
+        {
+            return Resolve(typeof(T)) is T value ? value : default;
+        }
 
         public void Inject(object target)
         {
@@ -62,13 +74,16 @@ namespace alsanor
             if (value != null && _injected.Add(value)) Inject(value);
         }
 
-        static FieldInfo[] InjectFields(Type type) => injectFields.GetOrAdd(type, t =>
+        static FieldInfo[] InjectFields(Type type)
         {
-            var fields = new List<FieldInfo>();
-            for (var c = t; c != null && c != typeof(object); c = c.BaseType)
-                fields.AddRange(c.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(f => f.IsDefined(typeof(spiritbubbles.Inject), false)));
-            return fields.ToArray();
-        });
+            return injectFields.GetOrAdd(type, t =>
+            {
+                var fields = new List<FieldInfo>();
+                for (var c = t; c != null && c != typeof(object); c = c.BaseType)
+                    fields.AddRange(c.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(f => f.IsDefined(typeof(spiritbubbles.Inject), false)));
+                return fields.ToArray();
+            });
+        }
     }
 }

@@ -37,6 +37,9 @@ namespace alsanor.spiritbubbles
             return false;
         }
 
-        static string WithDetails(string message, string details) => string.IsNullOrEmpty(details) ? message : message + "\n" + details;
+        static string WithDetails(string message, string details)
+        {
+            return string.IsNullOrEmpty(details) ? message : message + "\n" + details;
+        }
     }
 }

@@ -16,10 +16,15 @@ namespace alsanor.spiritbubbles.foundation
 
         static readonly Dictionary<Type, SceneRoot> registry = new Dictionary<Type, SceneRoot>();
 
-        public static T GetInstance<T>() where T : SceneRoot =>
-            registry.TryGetValue(typeof(T), out var root) ? (T)root : registry.Values.OfType<T>().FirstOrDefault();
+        public static T GetInstance<T>() where T : SceneRoot
+        {
+            return registry.TryGetValue(typeof(T), out var root) ? (T)root : registry.Values.OfType<T>().FirstOrDefault();
+        }
 
-        public static void ClearRegistry() => registry.Clear();
+        public static void ClearRegistry()
+        {
+            registry.Clear();
+        }
 
         void Awake()
         {

@@ -7,8 +7,14 @@ namespace alsanor.spiritbubbles
     {
         readonly Stack<T> _items = new Stack<T>();
 
-        public T Spawn() => _items.Count > 0 ? _items.Pop() : new T();
+        public T Spawn()
+        {
+            return _items.Count > 0 ? _items.Pop() : new T();
+        }
 
-        public void Despawn(T item) => _items.Push(item);
+        public void Despawn(T item)
+        {
+            _items.Push(item);
+        }
     }
 }

@@ -35,9 +35,15 @@ namespace alsanor.switchcraft
             _sounds = audio.AddComponent<AudioSource>();
         }
 
-        public static void PlaySound(string sound) => _instance?.Play(sound);
+        public static void PlaySound(string sound)
+        {
+            _instance?.Play(sound);
+        }
 
-        public static void PlayButtonSound(GameObject button) => PlaySound(BUTTON_SOUND);
+        public static void PlayButtonSound(GameObject button)
+        {
+            PlaySound(BUTTON_SOUND);
+        }
 
         public void StartMusic(string music)
         {
@@ -46,7 +52,10 @@ namespace alsanor.switchcraft
             if (IsMusicOn) _music.Play();
         }
 
-        public void StartMusic() => StartMusic(DEFAULT_MUSIC);
+        public void StartMusic()
+        {
+            StartMusic(DEFAULT_MUSIC);
+        }
 
         public void Play(string sound)
         {
@@ -59,7 +68,7 @@ namespace alsanor.switchcraft
             _sounds.PlayOneShot(Resources.Load<AudioClip>(CLIPS_PATH + sound));
         }
 
-        public bool IsMusicOn => PlayerPrefs.GetInt(MUSIC_ON_KEY, 1) == 1;
+        public bool IsMusicOn { get { return PlayerPrefs.GetInt(MUSIC_ON_KEY, 1) == 1; } }
 
         public void ToggleMusic(bool isOn)
         {
@@ -79,13 +88,22 @@ namespace alsanor.switchcraft
             }
         }
 
-        public bool IsSoundOn => PlayerPrefs.GetInt(SOUND_ON_KEY, 1) == 1;
+        public bool IsSoundOn { get { return PlayerPrefs.GetInt(SOUND_ON_KEY, 1) == 1; } }
 
-        public void ToggleSound(bool isOn) => SetInt(SOUND_ON_KEY, isOn ? 1 : 0);
+        public void ToggleSound(bool isOn)
+        {
+            SetInt(SOUND_ON_KEY, isOn ? 1 : 0);
+        }
 
-        public void MuteSound(string soundName, int playCount = 0) => _playsBeforeMute[soundName] = playCount;
+        public void MuteSound(string soundName, int playCount = 0)
+        {
+            _playsBeforeMute[soundName] = playCount;
+        }
 
-        public void UnMuteAllSounds() => _playsBeforeMute.Clear();
+        public void UnMuteAllSounds()
+        {
+            _playsBeforeMute.Clear();
+        }
 
         private static void SetInt(string key, int value)
         {
