@@ -3,15 +3,18 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>P3: board elements in the app's round: a chain, ice and a static blocker (level 4).</summary>
+    /// <summary>P3: board elements in the app's round: a chain, ice and a static blocker (level 4); a swap that matches
+    /// nothing swaps back and costs no move.</summary>
     public class BoardElementTests : RoundPlayer
     {
         [Fact]
-        public void AChainedGemStaysAndAMatchBreaksTheIceInItAndTheBlockerBesideIt()
+        public void ASwapWithoutAMatchAndAChainedGemStayAndAMatchBreaksTheIceInItAndTheBlockerBesideIt()
         {
             PlayLevel(4);
             CloseTutorial();
 
+            Swap(0, 0, 1, 0);
+            Assert.Equal("o3", Cell(0, 0));
             Swap(0, 1, 1, 1);
             Assert.Equal("c:o2", Cell(0, 1));
             Assert.Contains("board, moves left 15:", Program.Show());

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>G1 and G2: a round as the app plays it, from the hub's Play to its end.</summary>
+    /// <summary>P1, G1 and G2: a round as the app plays it, from the hub's Play to its end.</summary>
     public class RoundTests : RoundPlayer
     {
         [Fact]
@@ -23,6 +23,8 @@ namespace Switchcraft.Tests
             Assert.DoesNotContain("MovesView", screen);
             Assert.Contains("board, moves left 20:", screen);
             Assert.Contains("objective Gem Red: 0/12", screen);
+            var grid = PuzzleCore.Injector.Get<PuzzleCore.Grid>();
+            Assert.All(Enumerable.Range(0, 49), i => Assert.Null(PuzzleCore.Injector.Get<PuzzleCore.FindMatches>().FindMatchAtPosition(new PuzzleCore.IntVector2(i % 7, i / 7), grid.items)));
             Assert.True(Saved().lives.isAtRiskOfLosingLife);
             Assert.Contains(Tracked("round_start"), e => e.Contains("level=1,"));
 
@@ -32,6 +34,7 @@ namespace Switchcraft.Tests
             Assert.Contains("LevelLabelView/textLabel: Level / 1", screen);
             SwapAnyMove();
             Assert.Contains("MovesView/movesValue: 19", Program.Show());
+            Assert.All(Enumerable.Range(0, 49), i => Assert.DoesNotMatch("^(o|\\.)$", Cell(i % 7, i / 7)));
             Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
         }
 
