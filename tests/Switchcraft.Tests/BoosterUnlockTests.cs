@@ -25,6 +25,9 @@ namespace Switchcraft.Tests
             Assert.Equal((false, 0), (boosters[2].unlocked, boosters[2].amount));
             Tap("startLevelButton/button");
             Assert.Contains("boosterButtonPrefab(Clone)/amountBadgeLabel: 2", Program.Show());
+            Run(2f);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<alsanor.switchcraft.hub.PreGameBoosterBadgesContainer>(),
+                b => b.badgeSelectedCanvasGroup.alpha == 1f && b.badgeAmountLabel.color == UnityEngine.Color.clear && b.transform.localScale == UnityEngine.Vector3.one);
         }
     }
 }

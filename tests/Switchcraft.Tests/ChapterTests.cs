@@ -32,6 +32,8 @@ namespace Switchcraft.Tests
             Assert.True(story.GetChapterProgress(2).sawAnnouncement);
             Assert.True(story.IsQuestComleted("02_00_NewTerm"));
             Assert.DoesNotContain("startChapterButton", Program.Show());
+            var button = Object.FindObjectOfType<alsanor.switchcraft.hub.HubStartLevelButton>();
+            Assert.Same(button.hardLevelSprite, button.image.sprite);
             Tap("startLevelButton/button");
             Assert.Contains("HubStartLevelDialogRoot/levelLabel: Level 3", Program.Show());
             Assert.True(Object.FindObjectOfType<alsanor.switchcraft.hub.HubStartLevelDialogRoot>().hardLebelIndicator.activeSelf);

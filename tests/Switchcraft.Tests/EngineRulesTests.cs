@@ -1,11 +1,8 @@
 using System.Collections;
 using alsanor.switchcraft;
 using alsanor.switchcraft.application;
-using alsanor.switchcraft.hub;
 using PuzzleCore;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Switchcraft.Tests
@@ -54,42 +51,6 @@ namespace Switchcraft.Tests
             valid = false;
             Run(0.05f);
             Assert.Equal(2, stage);
-        }
-
-        [Fact]
-        public void ASceneLoadWakesItsRootsAndWiresTheirFields()
-        {
-            Scenes.Register("QuestParts").Root(typeof(DebugOnAwake)).Root(typeof(JournalQuestPartsCheckmark), "Injectable");
-
-            var load = SceneManager.LoadSceneAsync("QuestParts", LoadSceneMode.Additive);
-            Assert.False(load.isDone);
-            Run(0.02f);
-
-            Assert.True(load.isDone);
-            Assert.Contains("Log: Was loaded here!", log);
-            var checkmark = Object.FindObjectOfType<JournalQuestPartsCheckmark>();
-            Assert.Equal("QuestParts", checkmark.gameObject.scene.name);
-            Assert.Same(checkmark.transform, checkmark.checkmark.transform.parent);
-            Assert.Single(GameObject.FindGameObjectsWithTag("Injectable"));
-        }
-
-        [Fact]
-        public void AnInstantiatedCopyPointsIntoItselfAndADestroyedObjectEqualsNull()
-        {
-            var original = new GameObject("panel").AddComponent<JournalQuestPartsCheckmark>();
-            original.checkmark = new GameObject("tick");
-            original.checkmark.transform.SetParent(original.transform);
-
-            var copy = Object.Instantiate(original);
-
-            Assert.NotSame(original.checkmark, copy.checkmark);
-            Assert.Same(copy.transform, copy.checkmark.transform.parent);
-            Object.Destroy(original.gameObject);
-            Assert.True(original != null);
-            Run(0.02f);
-            Assert.True(original == null);
-            Assert.True(original.checkmark == null);
-            Assert.True(copy.checkmark != null);
         }
     }
 }

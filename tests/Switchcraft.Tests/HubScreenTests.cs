@@ -18,6 +18,7 @@ namespace Switchcraft.Tests
             Assert.Contains("storyProgressCurrencyPanel/amountLabel: 1", screen);
             Assert.Contains("startLevelButton/levelLabel: 2", screen);
             Assert.Contains("[startLevelButton/button]", screen);
+            Assert.Equal(1f, Object.FindObjectOfType<alsanor.switchcraft.hub.HubStartLevelButton>().canvasGroup.alpha);
             Assert.DoesNotContain("DecorationSlot/button", screen);
             var journal = Object.FindObjectOfType<HubJournalButton>();
             Assert.True(journal.somethingNewBadge.activeSelf);
