@@ -29,28 +29,40 @@ namespace Switchcraft.Tests
         }
 
         [Fact]
-        public void FourInALineMakeALineGemThatAMatchSetsOffAlongItsLineInTheLevelEditorsPlayTest()
+        public void FourInALineMakeALineGemAndAMatchedLineGemClearsItsRowInTheLevelEditorsPlayTest()
         {
+            void Paint(params int[] strokes)
+            {
+                Tap("BrushGroupPanel/next");
+                for (int i = 0; i < strokes.Length; i += 4)
+                {
+                    Assert.Equal("", Program.Swap(strokes[i..(i + 4)]));
+                    Run(0.1f);
+                }
+            }
+            // The bottom row painted as below, with o3 o3 o1 above its left end and o1 above its o3: the o1 dropped onto
+            // the o2 lines up four; the o1 dropped onto the o3 lines up two with the line gem H1.
             Program.Start("LevelEditor");
-            Tap("Gem BrushGroup Button/button", "BrushGroupPanel/next");
-            Program.Swap(0, 0, 1, 0);
-            Program.Swap(3, 0, 3, 1);
-            Program.Swap(2, 1, 2, 1);
-            Program.Swap(5, 0, 5, 0);
-            Tap("BrushGroupPanel/next");
-            Program.Swap(2, 0, 2, 0);
-            Tap("BrushGroupPanel/next");
-            Program.Swap(4, 0, 4, 0);
-            Run(0.1f);
+            Tap("Gem BrushGroup Button/button");
+            Paint(0, 0, 1, 0, 3, 0, 3, 0, 2, 1, 2, 1, 5, 0, 5, 0, 6, 1, 6, 1);
+            Paint(2, 0, 2, 0);
+            Paint(0, 1, 1, 1, 6, 0, 6, 0);
+            Paint(4, 0, 4, 0);
+            Tap("LineGem BrushGroup Button/button", "BrushGroupPanel/next");
+            Paint(7, 0, 7, 0);
             Tap("LevelEditorActions/playButton");
-            Assert.Contains("   0 |   o1   o1   o2   o1   o3   o1", Program.Show());
+            const string painted = "   0 |   o1   o1   o2   o1   o4   o1   o3   H1";
+            Assert.Contains(painted, Program.Show());
 
-            Swap(2, 1, 2, 0);
+            Program.Swap(2, 1, 2, 0);
+            Run(0.2f);
             Assert.Equal("V1", Cell(2, 0));
-            Assert.Equal("o1", Cell(3, 0));
-            var above = PuzzleCore.Injector.Get<PuzzleCore.Grid>().GetItem(2, 1);
-            Swap(4, 0, 5, 0);
-            Assert.DoesNotContain(above, PuzzleCore.Injector.Get<PuzzleCore.Grid>().items.Cast<PuzzleCore.Entity>());
+            Run(3f);
+            Tap("LevelEditorActions/editButton", "LevelEditorActions/playButton");
+            Assert.Contains(painted, Program.Show());
+            var row = Enumerable.Range(0, 5).Select(x => PuzzleCore.Injector.Get<PuzzleCore.Grid>().GetItem(x, 0)).ToList();
+            Swap(6, 1, 6, 0);
+            Assert.All(row, e => Assert.DoesNotContain(e, PuzzleCore.Injector.Get<PuzzleCore.Grid>().items.Cast<PuzzleCore.Entity>()));
         }
     }
 }
