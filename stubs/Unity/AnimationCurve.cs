@@ -12,21 +12,12 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-
-        public Keyframe(float time, float value) : this(time, value, 0, 0) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
     }
 
     [Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
-
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public float Evaluate(float time)
         {

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Component and UnityEngine.Behaviour: a part attached to a GameObject, and one that
 // can be enabled or disabled (OnEnable/OnDisable follow the enabled flag while the object is active).
-using System;
 
 namespace UnityEngine
 {
@@ -21,25 +20,14 @@ namespace UnityEngine
             set { if (_gameObject != null) _gameObject.name = value; else base.name = value; }
         }
 
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
-        }
-
         public bool CompareTag(string t) => _gameObject.CompareTag(t);
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type) => _gameObject.GetComponentInChildren(type);
-        public Component GetComponentInChildren(Type type, bool includeInactive) => _gameObject.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => _gameObject.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => _gameObject.GetComponentsInParent<T>(includeInactive);
 

@@ -29,8 +29,6 @@ namespace UnityEngine
             StandIn.PlayerLoop.coroutines.Add(this);
         }
 
-        internal bool Runs(IEnumerator routine) => stack.Count > 0 && stack.ToArray()[stack.Count - 1] == routine;
-
         /// <summary>Whether the wait it yielded is over, in the given phase of the frame.</summary>
         internal bool Ready(bool endOfFrame)
         {
@@ -151,17 +149,9 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
         public event Action<AsyncOperation> completed;
 
         internal void Complete()

@@ -9,7 +9,6 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 
@@ -19,7 +18,6 @@ namespace UnityEngine
         public static TextWriter logWriter = Console.Error;
 
         public static void Log(object message) => Send(LogType.Log, message);
-        public static void Log(object message, Object context) => Send(LogType.Log, message);
         public static void LogFormat(string format, params object[] args) => Send(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Send(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Send(LogType.Warning, message);

@@ -18,14 +18,7 @@ namespace UnityEngine
 
         static int constructing;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, SceneManager.GetActiveScene().data) { }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var type in components) AddComponent(type);
-        }
 
         internal GameObject(string name, SceneManager.SceneData scene)
         {
@@ -111,19 +104,11 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 
         public Component GetComponentInChildren(Type type, bool includeInactive) =>
             (Component)GetComponentsInChildren(type, includeInactive).FirstOrDefault();
@@ -131,8 +116,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
 
         public void GetComponentsInChildren<T>(List<T> results)
         {
@@ -174,8 +157,6 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Live().Where(g => g.activeInHierarchy && g._tag == tag).ToArray();
 
-
-        public static GameObject Find(string name) => Live().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
 
         /// <summary>Every object of the loaded scenes (DontDestroyOnLoad included), depth first.</summary>
         internal static IEnumerable<GameObject> Live()

@@ -6,9 +6,7 @@ namespace UnityEngine
 {
     public class GUIContent
     {
-        public string text;
-
-        public GUIContent(string text) { this.text = text; }
+        public GUIContent(string text) { }
     }
 
     public static class GUIUtility

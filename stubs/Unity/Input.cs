@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.Input, KeyCode, Touch and TouchPhase: the keys, mouse and touches of the frame, fed by a
-// host or a test through UnityEngine.StandIn.Inputs. A press or release seen between two frames is the next
-// frame's GetKeyDown/GetKeyUp, for that frame only; touches set for the next frame last that frame.
+// Stand-in for UnityEngine.Input, KeyCode, Touch and TouchPhase: the keys and mouse of the frame, fed by a host or a
+// test through UnityEngine.StandIn.Inputs; no finger touches the screen. A press or release seen between two frames
+// is the next frame's GetKeyDown/GetKeyUp, for that frame only.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -30,8 +30,7 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pressed = new HashSet<KeyCode>(), released = new HashSet<KeyCode>();
         static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        internal static Touch[] nextTouches = new Touch[0];
-        static Touch[] frameTouches = new Touch[0];
+        static readonly Touch[] frameTouches = new Touch[0];
 
         public static bool GetKey(KeyCode key) => held.Contains(key) || down.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
@@ -49,17 +48,14 @@ namespace UnityEngine
 
         public static int touchCount => frameTouches.Length;
         public static Touch GetTouch(int index) => frameTouches[index];
-        public static Touch[] touches => (Touch[])frameTouches.Clone();
 
-        /// <summary>At the start of a frame: what was pressed and released since the last one, and its touches.</summary>
+        /// <summary>At the start of a frame: what was pressed and released since the last one.</summary>
         internal static void NextFrame()
         {
             down = new HashSet<KeyCode>(pressed);
             up = new HashSet<KeyCode>(released);
             pressed.Clear();
             released.Clear();
-            frameTouches = nextTouches;
-            nextTouches = new Touch[0];
         }
 
         internal static void Reset()
@@ -76,8 +72,8 @@ namespace UnityEngine
 
 namespace UnityEngine.StandIn
 {
-    /// <summary>The devices of the player: a host or a test presses keys, moves and presses the mouse and puts
-    /// fingers on the screen between frames; the game reads them through Input in the next frame.</summary>
+    /// <summary>The devices of the player: a host or a test presses keys and moves and presses the mouse between
+    /// frames; the game reads them through Input in the next frame.</summary>
     public static class Inputs
     {
         public static void PressKey(KeyCode key)
@@ -103,8 +99,5 @@ namespace UnityEngine.StandIn
         }
 
         public static void ReleaseMouse(int button = 0) => ReleaseKey(KeyCode.Mouse0 + button);
-
-        /// <summary>The touches of the next frame (a finger held down is set again each frame, Moved or Stationary).</summary>
-        public static void SetTouches(params Touch[] touches) => Input.nextTouches = (Touch[])touches.Clone();
     }
 }

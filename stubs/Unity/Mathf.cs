@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Mathf and UnityEngine.Random (seedable, with Unity's ranges: the int Range leaves out
-// its maximum, the float Range includes it).
+// Stand-in for UnityEngine.Mathf and UnityEngine.Random (with Unity's ranges: the int Range leaves out its maximum,
+// the float Range includes it).
 using System;
 
 namespace UnityEngine
@@ -24,7 +24,6 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Max(params float[] values) => values.Length == 0 ? 0 : System.Linq.Enumerable.Max(values);
-        public static int Max(params int[] values) => values.Length == 0 ? 0 : System.Linq.Enumerable.Max(values);
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
@@ -52,11 +51,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new System.Random();
-
-        public static void InitState(int seed) => random = new System.Random(seed);
-
-        public static float value => (float)random.NextDouble();
+        static readonly System.Random random = new System.Random();
 
         public static int Range(int min, int max) => min >= max ? min : random.Next(min, max);
 

@@ -74,22 +74,11 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine == null) return;
             routine.Stop();
             coroutines.Remove(routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in coroutines.Where(c => c.Runs(routine)).ToList()) StopCoroutine(co);
         }
 
         public void StopAllCoroutines()

@@ -115,9 +115,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
             Clone(original, null, position, rotation, true);
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Clone(original, parent, position, rotation, true);
-
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
@@ -127,9 +124,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Instantiate((Object)original, position, rotation);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation, parent);
 
         static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldSpace)
         {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.ParticleSystem and its emission module: nothing is simulated; a system keeps whether it
-// plays and whether it emits, and Play reaches the systems below it as Unity's does.
+// emits and its start colour.
 
 namespace UnityEngine
 {
@@ -8,20 +8,13 @@ namespace UnityEngine
         [SerializeField] bool m_EmissionEnabled = true;
         [SerializeField] Color m_StartColor = Color.white;
 
-        public bool isPlaying { get; private set; }
-
         /// <summary>A view of the system's emission settings: writing to it changes the system.</summary>
         public EmissionModule emission => new EmissionModule(this);
 
         /// <summary>A view of the system's main settings: writing to it changes the system.</summary>
         public MainModule main => new MainModule(this);
 
-        public void Play(bool withChildren = true)
-        {
-            foreach (var ps in Systems(withChildren)) ps.isPlaying = true;
-        }
-
-        ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+        public void Play(bool withChildren = true) { }
 
         public struct MainModule
         {

@@ -33,7 +33,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) =>
             Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 
-        public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) =>
             Values.TryGetValue(key, out var v) && v is long l ? (int)l : defaultValue;
 

@@ -1,9 +1,9 @@
 // Stand-in for Unity's renderers and meshes (Renderer, SpriteRenderer, LineRenderer, TrailRenderer, MeshRenderer,
 // MeshFilter, Mesh, MaterialPropertyBlock), Graphics, ScreenCapture and Gizmos. Nothing is drawn: renderers and
-// meshes keep their values (Instantiate copies them); Graphics.Blit fills a render texture with the material's
-// colour; a screenshot is a blank image of the screen's size; gizmos draw nothing and keep nothing.
+// meshes keep their values (Instantiate copies them), property blocks keep nothing; Graphics.Blit fills a render
+// texture with the material's colour; a screenshot is a blank image of the screen's size; gizmos draw nothing and
+// keep nothing.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -19,7 +19,6 @@ namespace UnityEngine
         [SerializeField] string m_SortingLayerName = "Default";
         [SerializeField] int m_SortingOrder;
         [NonSerialized] bool instanced;
-        internal readonly Dictionary<string, object> propertyBlock = new Dictionary<string, object>();
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
@@ -55,11 +54,7 @@ namespace UnityEngine
             instanced = true;
         }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            propertyBlock.Clear();
-            if (properties != null) foreach (var p in properties.values) propertyBlock[p.Key] = p.Value;
-        }
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { }
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -160,12 +155,10 @@ namespace UnityEngine
 
     public sealed class MaterialPropertyBlock
     {
-        internal readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
-        public void SetFloat(string name, float value) => values[name] = value;
-        public void SetFloatArray(string name, float[] values) => this.values[name] = (float[])values.Clone();
-        public void SetVectorArray(string name, Vector4[] values) => this.values[name] = (Vector4[])values.Clone();
-        public void SetTexture(string name, Texture value) => values[name] = value;
+        public void SetFloat(string name, float value) { }
+        public void SetFloatArray(string name, float[] values) { }
+        public void SetVectorArray(string name, Vector4[] values) { }
+        public void SetTexture(string name, Texture value) { }
     }
 
     public static class Graphics

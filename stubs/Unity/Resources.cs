@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public static T Load<T>(string assetPath) where T : Object => Load(assetPath, typeof(T)) as T;
 
-        public static Object Load(string assetPath) => Load(assetPath, typeof(Object));
-
         public static Object Load(string assetPath, Type type)
         {
             if (typeof(GameObject) == type || typeof(Component).IsAssignableFrom(type))
@@ -41,8 +39,6 @@ namespace UnityEngine
             placeholder.name = Path.GetFileName(assetPath);
             return placeholder;
         }
-
-        public static ResourceRequest LoadAsync<T>(string assetPath) where T : Object => LoadAsync(assetPath, typeof(T));
 
         public static ResourceRequest LoadAsync(string assetPath, Type type)
         {
@@ -82,11 +78,9 @@ namespace UnityEngine
     {
         readonly byte[] data;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
+        public TextAsset() : this(new byte[0]) { }
         internal TextAsset(byte[] bytes) { data = bytes; }
 
         public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-        public byte[] bytes => data;
     }
 }

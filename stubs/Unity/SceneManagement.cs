@@ -16,13 +16,10 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneManager.SceneData data) { this.data = data; }
 
         public string name => data?.name;
-        public string path => data == null ? null : "Assets/Scenes/" + data.name + ".unity";
         public bool isLoaded => data != null && data.loaded;
         public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects() => data?.roots.Where(g => g).ToArray() ?? new GameObject[0];
 
-        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
         public override bool Equals(object o) => o is Scene s && s.data == data;
         public override int GetHashCode() => data?.GetHashCode() ?? 0;
     }

@@ -44,12 +44,10 @@ namespace UnityEngine
 
         public static RenderTexture active { get; set; }
 
-        internal RenderTexture() : this(256, 256) { }
-
-        public RenderTexture(int width, int height)
+        internal RenderTexture()
         {
-            this.width = width;
-            this.height = height;
+            width = 256;
+            height = 256;
             pixels = new Color[width * height];
         }
 

@@ -27,7 +27,7 @@ namespace Switchcraft.Tests
             Assert.Contains("boosterButtonPrefab(Clone)/amountBadgeLabel: 2", Program.Show());
             Run(2f);
             Assert.Single(UnityEngine.Object.FindObjectsOfType<alsanor.switchcraft.hub.PreGameBoosterBadgesContainer>(),
-                b => b.badgeSelectedCanvasGroup.alpha == 1f && b.badgeAmountLabel.color == UnityEngine.Color.clear && b.transform.localScale == UnityEngine.Vector3.one);
+                b => b.badgeSelectedCanvasGroup.alpha == 1f && b.badgeAmountLabel.color == UnityEngine.Color.clear && b.transform.localScale.Equals(UnityEngine.Vector3.one));
         }
     }
 }

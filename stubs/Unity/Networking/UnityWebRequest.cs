@@ -1,13 +1,11 @@
 // Stand-in for UnityEngine.Networking.UnityWebRequest and its download handler: there is no network here, so a
 // request that is sent ends on the next frame as a network error, as it would on a device that is offline.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         AsyncOperation operation;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest();
@@ -20,7 +18,7 @@ namespace UnityEngine.Networking
         public bool isHttpError => false;
         public string error { get; private set; }
 
-        public void SetRequestHeader(string name, string value) => headers[name] = value;
+        public void SetRequestHeader(string name, string value) { }
 
         public AsyncOperation Send() => SendWebRequest();
 

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.UI's graphics: Graphic, MaskableGraphic, VertexHelper, Image and Text. Nothing is
 // drawn; colours, sprites, fills and texts are kept, and a graphic made dirty rebuilds its mesh (OnPopulateMesh
-// into a VertexHelper that keeps the vertices) after LateUpdate, where Unity rebuilds canvases before rendering.
+// into a VertexHelper, which keeps nothing) after LateUpdate, where Unity rebuilds canvases before rendering.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,32 +83,11 @@ namespace UnityEngine.UI
 
     public class VertexHelper
     {
-        internal readonly List<Vector3> positions = new List<Vector3>();
-        internal readonly List<Color32> colors = new List<Color32>();
-        internal readonly List<Vector2> uv0s = new List<Vector2>();
-        internal readonly List<int> indices = new List<int>();
+        public void Clear() { }
 
-        public void Clear()
-        {
-            positions.Clear();
-            colors.Clear();
-            uv0s.Clear();
-            indices.Clear();
-        }
+        public void AddVert(Vector3 position, Color32 color, Vector2 uv0) { }
 
-        public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
-        {
-            positions.Add(position);
-            colors.Add(color);
-            uv0s.Add(uv0);
-        }
-
-        public void AddTriangle(int idx0, int idx1, int idx2)
-        {
-            indices.Add(idx0);
-            indices.Add(idx1);
-            indices.Add(idx2);
-        }
+        public void AddTriangle(int idx0, int idx1, int idx2) { }
     }
 
     public class Image : MaskableGraphic
