@@ -10,7 +10,6 @@ namespace Alsanor.Services.ErrorAnalytics.Internal
 {
     public class ParsedException
     {
-        public string severity;
         public string errorClass;
         public string errorMessage;
         public string stackTrace;
@@ -73,7 +72,7 @@ namespace Alsanor.Services.ErrorAnalytics
             try
             {
                 int colon = condition.IndexOf(": ", StringComparison.Ordinal);
-                var report = Report("exception", colon < 0 ? condition : condition.Substring(0, colon),
+                var report = Report(colon < 0 ? condition : condition.Substring(0, colon),
                     colon < 0 ? string.Empty : condition.Substring(colon + 2), stackTrace);
                 exceptionCallback?.Invoke(report);
             }
@@ -83,11 +82,11 @@ namespace Alsanor.Services.ErrorAnalytics
             }
         }
 
-        internal static ParsedException Report(string severity, string errorClass, string errorMessage, string stackTrace)
+        internal static ParsedException Report(string errorClass, string errorMessage, string stackTrace)
         {
             var report = new ParsedException
             {
-                severity = severity, errorClass = errorClass, errorMessage = errorMessage ?? string.Empty,
+                errorClass = errorClass, errorMessage = errorMessage ?? string.Empty,
                 stackTrace = stackTrace ?? string.Empty, breadcrumbs = new List<string>(breadcrumbs),
                 meta = new Dictionary<string, object> { { "environment", environmentId }, { "device_id", deviceId }, { "sbs_user_id", sbsUserId } },
             };
@@ -106,11 +105,11 @@ namespace Alsanor.Services.ErrorAnalytics
 
     public static class Log
     {
-        public static void Warning(string errorType, string message) => ErrorAnalytics.Report("warning", errorType, message, Environment.StackTrace);
+        public static void Warning(string errorType, string message) => ErrorAnalytics.Report(errorType, message, Environment.StackTrace);
 
-        public static void Error(string errorType, string message) => ErrorAnalytics.Report("error", errorType, message, Environment.StackTrace);
+        public static void Error(string errorType, string message) => ErrorAnalytics.Report(errorType, message, Environment.StackTrace);
 
         public static void Error(Exception exception, string message) =>
-            ErrorAnalytics.Report("error", exception.GetType().Name, message + ": " + exception.Message, exception.StackTrace);
+            ErrorAnalytics.Report(exception.GetType().Name, message + ": " + exception.Message, exception.StackTrace);
     }
 }

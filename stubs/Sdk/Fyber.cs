@@ -3,7 +3,6 @@
 // ad, which plays to its end when started.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using Alsanor.Coroutines;
 
 namespace FyberPlugin
@@ -19,26 +18,13 @@ namespace FyberPlugin
 
         internal static Settings settings;
 
-        readonly string appId;
-        string userId, securityToken;
+        public static Fyber With(string appId) => new Fyber();
 
-        Fyber(string appId) { this.appId = appId; }
+        public Fyber WithUserId(string userId) => this;
 
-        public static Fyber With(string appId) => new Fyber(appId);
+        public Fyber WithSecurityToken(string securityToken) => this;
 
-        public Fyber WithUserId(string userId)
-        {
-            this.userId = userId;
-            return this;
-        }
-
-        public Fyber WithSecurityToken(string securityToken)
-        {
-            this.securityToken = securityToken;
-            return this;
-        }
-
-        public Settings Start() => settings = new Settings(appId, userId, securityToken);
+        public Settings Start() => settings = new Settings();
 
         /// <summary>Runs the action on a later frame, as the SDK's answers come from the native side.</summary>
         internal static void Later(Action action) => Coroutines.Start(NextFrame(action));
@@ -52,27 +38,11 @@ namespace FyberPlugin
 
     public class Settings
     {
-        public readonly string appId, userId, securityToken;
-        public bool notifyUserOnReward = true, notifyUserOnCompletion = true;
+        internal Settings() { }
 
-        internal Settings(string appId, string userId, string securityToken)
-        {
-            this.appId = appId;
-            this.userId = userId;
-            this.securityToken = securityToken;
-        }
+        public Settings NotifyUserOnReward(bool shouldNotifyUserOnReward) => this;
 
-        public Settings NotifyUserOnReward(bool shouldNotifyUserOnReward)
-        {
-            notifyUserOnReward = shouldNotifyUserOnReward;
-            return this;
-        }
-
-        public Settings NotifyUserOnCompletion(bool shouldNotifyUserOnCompletion)
-        {
-            notifyUserOnCompletion = shouldNotifyUserOnCompletion;
-            return this;
-        }
+        public Settings NotifyUserOnCompletion(bool shouldNotifyUserOnCompletion) => this;
     }
 
     public static class FyberCallback
@@ -134,42 +104,20 @@ namespace FyberPlugin
 
     public class VirtualCurrencyRequester
     {
-        public bool notifyUserOnReward = true;
-
         public static VirtualCurrencyRequester Create() => new VirtualCurrencyRequester();
 
-        public VirtualCurrencyRequester NotifyUserOnReward(bool shouldNotifyUserOnReward)
-        {
-            notifyUserOnReward = shouldNotifyUserOnReward;
-            return this;
-        }
+        public VirtualCurrencyRequester NotifyUserOnReward(bool shouldNotifyUserOnReward) => this;
     }
 
     public class RewardedVideoRequester
     {
-        public readonly Dictionary<string, string> parameters = new Dictionary<string, string>();
-        public bool notifyUserOnCompletion = true;
-        public VirtualCurrencyRequester virtualCurrencyRequester;
-
         public static RewardedVideoRequester Create() => new RewardedVideoRequester();
 
-        public RewardedVideoRequester NotifyUserOnCompletion(bool shouldNotifyUserOnCompletion)
-        {
-            notifyUserOnCompletion = shouldNotifyUserOnCompletion;
-            return this;
-        }
+        public RewardedVideoRequester NotifyUserOnCompletion(bool shouldNotifyUserOnCompletion) => this;
 
-        public RewardedVideoRequester WithVirtualCurrencyRequester(VirtualCurrencyRequester requester)
-        {
-            virtualCurrencyRequester = requester;
-            return this;
-        }
+        public RewardedVideoRequester WithVirtualCurrencyRequester(VirtualCurrencyRequester requester) => this;
 
-        public RewardedVideoRequester AddParameter(string key, string value)
-        {
-            parameters[key] = value;
-            return this;
-        }
+        public RewardedVideoRequester AddParameter(string key, string value) => this;
 
         public void Request()
         {

@@ -1,9 +1,7 @@
 // Stand-in for the maker's local notifications plugin (Alsanor.Notifications): the device's notification centre.
-// Scheduled notifications are kept in NotificationService.notifications (those not yet due: Scheduled; those
-// due, shown on the device: Delivered), for the host or a test to read.
+// Scheduled notifications are kept in NotificationService.notifications, for the host or a test to read.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Alsanor.Notifications
 {
@@ -43,9 +41,6 @@ namespace Alsanor.Notifications
     public static class NotificationService
     {
         public static readonly List<NotificationSettings> notifications = new List<NotificationSettings>();
-
-        public static List<NotificationSettings> Scheduled => notifications.Where(n => n.FireDate > DateTime.Now).ToList();
-        public static List<NotificationSettings> Delivered => notifications.Where(n => n.FireDate <= DateTime.Now).ToList();
 
         /// <summary>Schedules the notification; one with the same id is replaced.</summary>
         public static void Schedule(NotificationSettings settings)

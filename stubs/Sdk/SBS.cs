@@ -108,10 +108,7 @@ namespace Alsanor.Services.KeyValueStore
         public SbsStoredData Data;
     }
 
-    public sealed class SbsWriteResult
-    {
-        public SbsStoredData Data;
-    }
+    public sealed class SbsWriteResult { }
 
     public sealed class SbsStoredData : ISbsData
     {
@@ -157,7 +154,7 @@ namespace Alsanor.Services.KeyValueStore
                 while (!request.isDone) yield return null;
                 var failure = Services.SBS.SbsNetworking.Failure(request);
                 if (failure != null) throw failure;
-                yield return new SbsWriteResult { Data = stored };
+                yield return new SbsWriteResult();
             }
         }
     }

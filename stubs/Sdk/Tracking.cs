@@ -38,7 +38,6 @@ namespace Alsanor.Services.Tracking
         public static Parameters.Environment Environment;
         public static string abTestGroups;
         public static string sbsUserId;
-        public static string targetURL;
         public static int sessionNumber;
         public static IParameterProvider baseParameters;
         public static readonly RoundTracker.RoundTracker roundTracker = new RoundTracker.RoundTracker();
@@ -50,7 +49,6 @@ namespace Alsanor.Services.Tracking
 
         public static void Init(string globalTargetURL, IParameterProvider gameParameters)
         {
-            targetURL = globalTargetURL;
             baseParameters = new BaseParameters();
             if (gameParameters != null) AddParameterProvider(gameParameters);
             StartSession();

@@ -21,7 +21,7 @@ namespace Switchcraft.Tests
 
             PlayerLoop.Pause(true);
 
-            var scheduled = NotificationService.Scheduled.OrderBy(n => n.FireDate).ToList();
+            var scheduled = NotificationService.notifications.OrderBy(n => n.FireDate).ToList();
             Assert.Equal(4, scheduled.Count);
             Assert.Equal("Lives refilled! Time for class.", scheduled[0].Body);
             Assert.InRange((scheduled[0].FireDate.ToUniversalTime() - refilled).TotalSeconds, -5, 5);
@@ -31,7 +31,7 @@ namespace Switchcraft.Tests
             PlayerLoop.Pause(false);
             Program.Run(6);
 
-            Assert.Empty(NotificationService.Scheduled);
+            Assert.Empty(NotificationService.notifications);
         }
 
         [Fact]
@@ -41,14 +41,14 @@ namespace Switchcraft.Tests
             Program.Run(1);
 
             PlayerLoop.Pause(true);
-            Assert.Equal(3, NotificationService.Scheduled.Count);
-            Assert.DoesNotContain(NotificationService.Scheduled, n => n.Body.StartsWith("Lives"));
+            Assert.Equal(3, NotificationService.notifications.Count);
+            Assert.DoesNotContain(NotificationService.notifications, n => n.Body.StartsWith("Lives"));
 
             PlayerLoop.Pause(false);
             Program.Run(2);
             PlayerLoop.Pause(true);
 
-            Assert.Equal(3, NotificationService.Scheduled.Count);
+            Assert.Equal(3, NotificationService.notifications.Count);
         }
     }
 }
