@@ -40,7 +40,7 @@ namespace alsanor.switchcraft.hub
 
 			if (EventSystem.current == null)
 			{
-				new GameObject("SpiritBubblesEventSystem", typeof(SpiritBubblesEventSystem)).transform.SetParent(transform);
+				new GameObject("SpiritBubblesEventSystem").AddComponent<SpiritBubblesEventSystem>().transform.SetParent(transform);
 			}
 
 			injector.Inject(hubRoot);
