@@ -40,19 +40,20 @@ namespace Switchcraft.Tests
                     Run(0.1f);
                 }
             }
-            // The bottom row painted as below, with o3 o3 o1 above its left end and o1 above its o3: the o1 dropped onto
-            // the o2 lines up four; the o1 dropped onto the o3 lines up two with the line gem H1.
+            // The bottom row painted as below, with o3 o3 o1 o2 o3 o4 o1 above it (no cell left for a random spawn to
+            // match): the o1 dropped onto the o2 lines up four; the o1 dropped onto the o3 lines up two with the line gem H1.
             Program.Start("LevelEditor");
             Tap("Gem BrushGroup Button/button");
             Paint(0, 0, 1, 0, 3, 0, 3, 0, 2, 1, 2, 1, 5, 0, 5, 0, 6, 1, 6, 1);
-            Paint(2, 0, 2, 0);
-            Paint(0, 1, 1, 1, 6, 0, 6, 0);
-            Paint(4, 0, 4, 0);
+            Paint(2, 0, 2, 0, 3, 1, 3, 1);
+            Paint(0, 1, 1, 1, 6, 0, 6, 0, 4, 1, 4, 1);
+            Paint(4, 0, 4, 0, 5, 1, 5, 1);
             Tap("LineGem BrushGroup Button/button", "BrushGroupPanel/next");
             Paint(7, 0, 7, 0);
             Tap("LevelEditorActions/playButton");
             const string painted = "   0 |   o1   o1   o2   o1   o4   o1   o3   H1";
             Assert.Contains(painted, Program.Show());
+            Assert.Contains("   1 |   o3   o3   o1   o2   o3   o4   o1", Program.Show());
 
             Program.Swap(2, 1, 2, 0);
             Run(0.2f);
