@@ -213,7 +213,7 @@ namespace Switchcraft.Host
         /// <summary>An object's name with its parent's, which tells apart the many objects named "button".</summary>
         static string Path(GameObject go) => go.transform.parent == null ? go.name : go.transform.parent.name + "/" + go.name;
 
-        static string TextOf(GameObject go) => go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text;
+        static string TextOf(GameObject go) => go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text ?? go.GetComponent<TMP_InputField>()?.text;
 
         /// <summary>Whether Show lists the object: it shows a text or is a control that can be tapped.</summary>
         static bool Listed(GameObject go) => !string.IsNullOrWhiteSpace(TextOf(go)) || (go.GetComponent<Selectable>()?.IsInteractable() ?? false);

@@ -51,7 +51,7 @@ namespace Switchcraft.Host
                 .Root(typeof(SwitchCraftLastHurrahView), Injectable)
                 .Root(typeof(ShareEventStreamButton));
             Scenes.Register("ForceUpdate").Root(typeof(ForceUpdateRoot)).Root(typeof(UnityEngine.EventSystems.EventSystem));
-            Scenes.Register("ErrorOverlay").Root(typeof(ErrorOverlay)).Setup(ErrorOverlayLayout);
+            Scenes.Register("ErrorOverlay").Root(typeof(ErrorOverlay)).Setup(ErrorOverlayLayout).Root(typeof(UnityEngine.EventSystems.EventSystem));
             Scenes.Register("AvatarSelection").Root(typeof(AvatarSelectionRoot)).Setup(Avatars);
             Scenes.Register("Empty");
             Scenes.Register("LevelEditor")

@@ -37,6 +37,7 @@ namespace alsanor.switchcraft
         {
             var instance = Instance;
             var text = ex.errorClass + "\n\n" + ex.errorMessage + "\n\n" + ex.stackTrace;
+            CI_PushExceptionText(text);
             
             if (!instance && !_isLoading)
             {
@@ -75,6 +76,7 @@ namespace alsanor.switchcraft
                 buildInfoPanel.LoadAndShowVersionAndUserID();
                 _updateUserInfoOnUpdate = false;
             }
+            CI_UpdateExceptionText();
         }
 
         [Conditional("CI")]
@@ -88,6 +90,7 @@ namespace alsanor.switchcraft
             if (_displayedText != _lastExceptionText)
             {
                 ci_exceptionTextInputField.text = _lastExceptionText;
+                ci_exceptionPanel.gameObject.SetActive(true);
                 _displayedText = _lastExceptionText;
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using alsanor.switchcraft.application;
+using alsanor.spiritbubbles.foundation;
 using Alsanor.Core.Exceptions.Network;
 using Alsanor.Services.ErrorAnalytics;
 using Switchcraft.Host;
@@ -14,21 +15,20 @@ namespace Switchcraft.Tests
     public class ErrorsTests : Player
     {
         [Fact]
-        public void AnUnexpectedExceptionShowsTheErrorOverlayWhoseRestartBringsTheHubBack()
+        public void AnUnexpectedExceptionAtLaunchShowsTheErrorOverlayWhoseRestartBringsTheHubBack()
         {
             ErrorAnalytics.reports.Clear();
-            Launch(Alice());
-
-            Debug.LogException(new InvalidOperationException("broken"));
-            Program.Run(1);
+            Save(Alice());
+            new SbsLocalStorage(false).Save("user_progress", new FormatVersionedData("{\"coins\": \"lots\"}", 1));
+            Program.Start(SceneTable.Launcher);
 
             Assert.Contains("[ErrorOverlay/restartButton]", Program.Show());
             Assert.DoesNotContain("ci_continueButton", Program.Show());
             var report = ErrorAnalytics.reports.Single();
             Assert.Equal(0, report.meta["whitelisted"]);
-            Assert.Contains("Loading hub", report.breadcrumbs);
-            Assert.Equal(3500, report.meta["hac"]);
+            Assert.Contains("Loading Application", report.breadcrumbs);
 
+            Save(Alice());
             Tap("restartButton");
             Program.Run(5);
 
@@ -37,6 +37,23 @@ namespace Switchcraft.Tests
             Assert.Contains("[journalButton/button]", screen);
             Assert.Single(UnityEngine.Object.FindObjectsOfType<ApplicationContextBootstrap>());
         }
+
+#if CI
+        [Fact, Trait("Build", "CI")]
+        public void TheTestersBuildShowsTheExceptionOnTheOverlayWhoseContinueGoesBackToTheGame()
+        {
+            Launch(Alice());
+
+            Debug.LogException(new InvalidOperationException("broken"));
+            Program.Run(1);
+
+            Assert.Contains("ci_exceptionPanel/ci_exceptionTextInputField: InvalidOperationException /  / broken", Program.Show());
+            Tap("ci_continueButton");
+            Assert.DoesNotContain("ci_exceptionPanel", Program.Show());
+            Assert.DoesNotContain("ErrorOverlay", Program.Show());
+            Tap("journalButton/button");
+        }
+#endif
 
         [Fact]
         public void AWhitelistedExceptionIsReportedWithoutTheOverlay()
