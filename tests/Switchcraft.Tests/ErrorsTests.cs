@@ -42,11 +42,15 @@ namespace Switchcraft.Tests
         [Fact, Trait("Build", "CI")]
         public void TheTestersBuildShowsTheExceptionOnTheOverlayWhoseContinueGoesBackToTheGame()
         {
+            ErrorAnalytics.reports.Clear();
             Launch(Alice());
 
             Debug.LogException(new InvalidOperationException("broken"));
             Program.Run(1);
 
+            var report = ErrorAnalytics.reports.Single();
+            Assert.Contains("Loading hub", report.breadcrumbs);
+            Assert.Equal(3500, report.meta["hac"]);
             Assert.Contains("ci_exceptionPanel/ci_exceptionTextInputField: InvalidOperationException /  / broken", Program.Show());
             Tap("ci_continueButton");
             Assert.DoesNotContain("ci_exceptionPanel", Program.Show());
