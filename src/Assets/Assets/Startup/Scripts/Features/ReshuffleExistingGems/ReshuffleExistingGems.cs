@@ -285,6 +285,7 @@ namespace PuzzleCore
                     var position = move.position + pattern.size / 2;
                     if (spawningDistances.infos[position.x, position.y].crudeDistance <= spawningSet.minMoveCreationDistance)
                     {
+                        badMoves[i].Add(move);
                         spawningSetMove.potentialMoves.RemoveAt(j);
                     }
                 }
