@@ -269,7 +269,7 @@ namespace PuzzleCore
 				GetOrCreateLevelPowerUpConfig().enabled = true;
 				levelEditor.InitAdditionalConfigViews();
 			}
-			else if(!enable)
+			else if(!enable && levelPowerUpConfig != null)
 			{
 				levelPowerUpConfig.enabled = false;
 				//only remove config if theres no level specific config to keep
