@@ -50,6 +50,8 @@ namespace PuzzleCore
                 if (!groups.Any(g => g.Contains(e)))
                 {
                     var group = new Group();
+                    group.tiles.Add(e);
+                    e.multiTileBlocker.group = group;
                     FillFrom(e, group);
                     groups.Add(group);
                 }
