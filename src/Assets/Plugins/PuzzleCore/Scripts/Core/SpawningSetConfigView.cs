@@ -68,7 +68,7 @@ namespace PuzzleCore
                         {
                             levels.CurrentLevel.spawnerVisuals = new();
                         }
-                        var spawnerVisual = levels.CurrentLevel.spawnerVisuals.First(sv => sv.spawningId == set.id);
+                        var spawnerVisual = levels.CurrentLevel.spawnerVisuals.FirstOrDefault(sv => sv.spawningId == set.id);
                         if (spawnerVisual != null)
                         {
                             spawnerVisual.spawnerVisualIndex = value;
@@ -123,7 +123,7 @@ namespace PuzzleCore
                     {
                         levels.CurrentLevel.spawnerVisuals = new();
                     }
-                    var spawnerVisual = levels.CurrentLevel.spawnerVisuals.First(sv => sv.spawningId == set.id);
+                    var spawnerVisual = levels.CurrentLevel.spawnerVisuals.FirstOrDefault(sv => sv.spawningId == set.id);
                     if (spawnerVisual != null)
                     {
                         spawnerVisual.spawnerEffectIndex = value;
