@@ -23,6 +23,7 @@ namespace PuzzleCore
 
 		public static Vector3 WorldToCanvasWorldSpace(this Canvas canvas, Vector3 worldPos, Camera camera)
 		{
+			if(camera == null) camera = Camera.main;
 			var viewportPosition = GetViewportPosition(camera, worldPos);
 			var canvasRect = canvas.GetComponent<RectTransform>();
 			var worldCorners = new Vector3[4];
