@@ -105,7 +105,7 @@ namespace PuzzleCore
             ToggleCommentView(false);
             ToggleCommentEditView(true);
 
-            var currentComment = GetCurrentLevelComment();
+            var currentComment = _currentLevelComment = GetCurrentLevelComment();
 
             if (currentComment != null)
             {
