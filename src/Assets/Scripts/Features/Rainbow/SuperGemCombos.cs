@@ -272,7 +272,10 @@ namespace PuzzleCore
 
         private void HandleXBombBombCombo(Entity triggered, Entity swapped, HitContext context)
         {
-            triggered.xBombGem.addLinesToEachSide = true;
+            var xBomb = triggered.IsXBombGem() ? triggered : swapped;
+            var xBombComponent = xBomb.xBombGem;
+            xBombComponent.addLinesToEachSide = true;
+            triggered.xBombGem = xBombComponent;
             xBombGemFeature.Execute(triggered, context);
 
             hitEntity.FulfillObjectiveIfNecessary(triggered, 2, true);
