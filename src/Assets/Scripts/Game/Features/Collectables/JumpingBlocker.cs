@@ -77,7 +77,7 @@ namespace PuzzleCore
 			Vector3 moveToPos = target;
 			Vector3 overallDistance = moveToPos - (Vector3)entity.gridPosition;
 			float animationTime = overallDistance.magnitude * AnimationConfig.durationPerUnit;
-			animationTime = Mathf.Max(1.5f, animationTime);
+			animationTime = Mathf.Min(AnimationConfig.maxDuration, animationTime);
 			if (entity.view)
 			{
 				entity.view.MoveToFlyingLayer();
