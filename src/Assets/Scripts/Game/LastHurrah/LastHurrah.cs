@@ -88,6 +88,10 @@ namespace PuzzleCore
 			{
 				items.Clear();
 				items.AddRange(grid.items.Flatten().Where(i => i != null && i.type == "Gem" && hitEntity.CanHitReach(i)));
+				if (items.Count == 0 && !superGemsEnumerable.Any())
+				{
+					break;
+				}
 				if(tapped && runs < movesPerTurn.Length && config.firstTurnAmount == movesPerTurn[0])
 				{
 					var maxTurns = Mathf.CeilToInt((config.maxTurns - runs) / config.createFactorWhenTapped);
