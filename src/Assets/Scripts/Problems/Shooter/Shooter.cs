@@ -131,7 +131,7 @@ namespace PuzzleCore
                     if (subject.hitpoints == 0)
                     {
                         ActivateShooter(subject, context.match);
-                        subject.hitpoints = originalHitpoints;
+                        subject.hitpoints = subject.ParseConfiguration(1);
                         subject.spriteIndex = subject.hitpoints;
                         subject.view.GetComponent<SpriteRenderer>().sprite = subject.view.GetComponent<HitpointsView>().sprites[subject.hitpoints];
                     }
@@ -224,6 +224,10 @@ namespace PuzzleCore
                         }
                     });
                 }
+            }
+            else
+            {
+                subject.hitable = true;
             }
         }
 
