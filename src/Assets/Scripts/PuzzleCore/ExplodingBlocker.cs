@@ -110,7 +110,7 @@ namespace PuzzleCore
                 {
                     hitEntity.HitPosition(item, 1);
                 }
-                else
+                else if (item == null || item.type != "ExplodingBlocker")
                 {
                     var bottom = grid.GetHighestEntityIfValid(pos + grid.allDirections[i]);
                     if (bottom != null && bottom.hittableByNeighbors)
