@@ -94,6 +94,7 @@ namespace PuzzleCore
                     {
                         RemoveSpawningConstraints(e, objective);
                         CollectDropItem(e, t);
+                        break;
                     }
                 }
             }
@@ -106,7 +107,7 @@ namespace PuzzleCore
                     if (item.type == "DropItem")
                     {
                         RemoveSpawningConstraints(item, objective);
-                        CollectDropItem(e, item);
+                        CollectDropItem(item, e);
                     }
                 }
             }
