@@ -25,6 +25,7 @@ namespace PuzzleCore
         private int touchId = -1;
         private Vector3 touchStartPos;
         private float touchTime;
+        private Entity lastTapEntity;
         private int validSwaps;
 
         private List<Entity> validSwappedEntities = new List<Entity>();
@@ -67,7 +68,7 @@ namespace PuzzleCore
 
                             if (entity.triggerByDoubleTapping && !entity.triggered)
                             {
-                                if (Engine.time < touchTime + doubleTapInterval)
+                                if (Engine.time < touchTime + doubleTapInterval && entity == lastTapEntity)
                                 {
                                     round.movesMade++;
                                     round.turn++;
@@ -82,6 +83,7 @@ namespace PuzzleCore
                                 else
                                 {
                                     touchTime = Engine.time;
+                                    lastTapEntity = entity;
                                 }
                             }
 
