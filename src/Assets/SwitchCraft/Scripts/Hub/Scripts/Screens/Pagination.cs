@@ -222,7 +222,7 @@ public class Pagination : MonoBehaviour
 
     Vector2 CalculateTargetPosition(int targetPage)
     {
-        float activeX = Mathf.Clamp01(targetPage / (float)(_numPages - 1));
+        float activeX = _numPages > 1 ? Mathf.Clamp01(targetPage / (float)(_numPages - 1)) : 0f;
 
         return new Vector2(activeX, 0);
     }
