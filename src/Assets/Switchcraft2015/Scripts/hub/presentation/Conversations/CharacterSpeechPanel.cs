@@ -124,7 +124,7 @@ namespace alsanor.switchcraft.hub {
                     optionPanel.transform.SetParent(optionsContainer, false);
                     optionPanel.optionButtonPressed.AddListener((panel) => { optionPicked.Dispatch(panel.Option); });
 
-                    if (triedOptionIndices.Contains(i)) {
+                    if (triedOptionIndices != null && triedOptionIndices.Contains(i)) {
                         optionPanel.button.interactable = false;
                     }
 
