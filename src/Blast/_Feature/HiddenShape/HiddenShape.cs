@@ -109,7 +109,7 @@ namespace PuzzleCore {
             foreach (HiddenShapeModel hiddenShape in hiddenShapes.Values) {
                 if (hiddenShape.randomPositionInGameplay) {
                     IntVector2 originalBottomLeft = hiddenShape.BottomLeft;
-                    IEnumerable<IntVector2> normalizedPositions = hiddenShape.hiddenPositions.Select(p => p - originalBottomLeft);
+                    IEnumerable<IntVector2> normalizedPositions = hiddenShape.hiddenPositions.Select(p => p - originalBottomLeft).ToList();
 
                     IntVector2 newBottomLeft = FindRandomPositionBottomLeft(normalizedPositions);
                     if (newBottomLeft.x >= 0) {
