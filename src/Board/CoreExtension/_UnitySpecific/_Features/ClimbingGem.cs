@@ -429,6 +429,11 @@ namespace PuzzleCore
                             }
                             checkPosition.y++; 
                         }
+
+                        if (swapWithClimbingGem)
+                        {
+                            break;
+                        }
                     }
                 }
             }
