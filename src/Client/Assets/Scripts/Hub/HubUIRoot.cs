@@ -85,6 +85,7 @@ namespace alsanor.switchcraft.hub
 		protected override void HandleDestroy()
 		{
 			_hubSignals.updateHub.RemoveListener(HandleUpdateUI);
+			_hubSignals.autoUpdateCoins.RemoveListener(HandleAutoUpdateCoins);
 			_videoAdsService.VideoAdsStatusUpdatedSignal.RemoveListener(HandleVideoAdsStatusUpdated);
 		}
 
