@@ -298,7 +298,7 @@ namespace PuzzleCore
 					// if we have zero moves and want at least one move, check if there is 
 					// a supergem move (supergem combination or make existing colored 
 					// into supergem)
-					return findSupergemMoves.Find(items).Count == 0;
+					return findSupergemMoves.Find(items).Count > 0;
 				}
 			}
 			return true;
