@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace PuzzleCore {
@@ -35,14 +36,16 @@ namespace PuzzleCore {
         }
 
         void Fuse(EntityList previousFragments, Entity currentFragment) {
+            List<Entity> fused = new List<Entity>();
             foreach (Entity e in previousFragments) {
+                fused.Add(e);
                 pool.DestroyEntity(e);
                 e.view.transform.SetParent(currentFragment.view.transform);
                 e.view.MoveView(Vector2.zero, moveDuration);
             }
 
             delayedAction.After(moveDuration, () => {
-                foreach (Entity e in previousFragments) {
+                foreach (Entity e in fused) {
                     e.view.DestroyView();
                 }
 
