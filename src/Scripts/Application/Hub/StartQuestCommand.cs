@@ -41,6 +41,9 @@ namespace alsanor.switchcraft.hub
             });
             if (conversation == null)
             {
+                storyProgress.currency += quest.price;
+                storyProgress.currencySpent -= quest.price;
+                _commandFactory.Get<SaveUserDataCommand>().Execute();
                 yield break;
             }
             yield return conversation;
