@@ -370,7 +370,7 @@ namespace PuzzleCore
 				float curDist = dir.magnitude;
 				float maxDist = dir.magnitude + context.match.activeEntity.bomb.radius;
 				IntVector2 selectedPos = new IntVector2();
-				float maxValue = 0;
+				float maxValue = float.NegativeInfinity;
 				for (int i = 0; i < grid.size.x; i++)
 				{
 					for (int j = 0; j < grid.size.y; j++)
