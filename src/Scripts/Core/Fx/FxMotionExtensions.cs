@@ -11,7 +11,11 @@ namespace PuzzleCore
             {
                 return null;
             }
-            var motion = fx.GetComponent<FxMotion>() ?? fx.AddComponent<FxMotion>();
+            var motion = fx.GetComponent<FxMotion>();
+            if (motion == null)
+            {
+                motion = fx.AddComponent<FxMotion>();
+            }
             motion.MoveTo(to, delay);
             return motion;
         }
