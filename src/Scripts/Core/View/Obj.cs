@@ -112,7 +112,7 @@ namespace PuzzleCore
             }
             else
             {
-                prefabOfInstance.Remove(go);
+                if (go != null) prefabOfInstance.Remove(go);
                 Object.Destroy(go != null ? go : obj, delay);
             }
         }
