@@ -39,6 +39,8 @@ namespace alsanor.switchcraft.hub {
         protected override void ConfigureInternal(DialogueStepConfig step) {
             CreateDropDown(soundDropdown, StoryConstants.sounds, (keyIndex) => { step.audio.soundReference = keyIndex > 0 ? StoryConstants.sounds[keyIndex] : null; } );
             CreateDropDown(musicDropdown, StoryConstants.musics, (keyIndex) => { step.audio.musicReference = keyIndex > 0 ? StoryConstants.musics[keyIndex] : null; } );
+            soundDropdown.value = string.IsNullOrEmpty(step.audio.soundReference) ? 0 : StoryConstants.sounds.IndexOf(step.audio.soundReference);
+            musicDropdown.value = string.IsNullOrEmpty(step.audio.musicReference) ? 0 : StoryConstants.musics.IndexOf(step.audio.musicReference);
             delayInputField.text = step.audio.delay.ToString();
         }
 
@@ -235,6 +237,7 @@ namespace alsanor.switchcraft.hub {
                 stepTypeDropdown.gameObject.SetActive(true);
                 var stepTypes = EnumUtils.GetValues<DialogueStepType>().FindAll(type => !UNCHANGEABLE_TYPES.Contains(type)).ConvertAll(enm => enm.ToString());
                 stepTypeDropdown.options = stepTypes.Select(c => new TMP_Dropdown.OptionData { text = c }).ToList();
+                stepTypeDropdown.onValueChanged.RemoveAllListeners();
                 stepTypeDropdown.value = stepTypes.IndexOf(stepType.ToString());
 
                 stepTypeDropdown.onValueChanged.AddListener((val) => {
