@@ -139,8 +139,13 @@ namespace PuzzleCore {
             if (Path.GetExtension (assetPath) != ".json") {
                 return false;
             }
-            level = UnityEngine.JsonUtility.FromJson<Level> (File.ReadAllText (assetPath));
-            return level.id != null;
+            try {
+                level = UnityEngine.JsonUtility.FromJson<Level> (File.ReadAllText (assetPath));
+            } catch (Exception) {
+                level = null;
+                return false;
+            }
+            return level != null && level.id != null;
         }
 
         public static bool IsValidLevelList (string assetPath) => IsValidLevelList (assetPath, out LevelList levelList);
@@ -366,8 +371,12 @@ namespace PuzzleCore {
                     return alertView.ShowAndWait (string.Format (
                         "Could not save levels at Path {0} (Error: {1}). Please select a valid save location.",
                         SaveDir, e.Message)).ContinueWith (() => {
-                            saveDir = null;
-                            return Save (levelId);
+                            var dirs = StandaloneFileBrowser.OpenFolderPanel ("Save Levels", SaveDir, false);
+                            if (dirs != null && dirs.Length == 1 && !string.IsNullOrEmpty (dirs [0])) {
+                                saveDir = dirs [0];
+                                return Save (levelId);
+                            }
+                            return Coroutines.Yield (false);
                         }
                     );
                 }
