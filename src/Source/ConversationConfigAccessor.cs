@@ -42,7 +42,14 @@ namespace alsanor.switchcraft.hub {
                     prevStep.next.RemoveAt(indexOfStepToRemove);
                     prevStep.next.Insert(indexOfStepToRemove, stepToConnectWithPrevSteps.id);
                 } else {
+                    int indexOfStepToRemove = prevStep.next.IndexOf(stepToRemove.id);
                     prevStep.next.Remove(stepToRemove.id);
+                    if (prevStep.options != null) {
+                        prevStep.options.RemoveAt(indexOfStepToRemove);
+                        if (prevStep.options.Count <= 1) {
+                            prevStep.options = null;
+                        }
+                    }
                 }
             }
 
@@ -203,12 +210,16 @@ namespace alsanor.switchcraft.hub {
             if (origin == target) {
                 return true;
             }
+            var visitedStepIds = new HashSet<int>();
             var stepNextStepIds = new List<int>(origin.next);
             while (stepNextStepIds.Count > 0) {
                 var newStepNextStepIds = new List<int>();
                 foreach (var nextStepId in stepNextStepIds) {
                     if (nextStepId == target.id) {
                         return true;
+                    }
+                    if (!visitedStepIds.Add(nextStepId)) {
+                        continue;
                     }
                     var nextStep = GetStep(nextStepId);
                     newStepNextStepIds.AddRange(nextStep.next);
