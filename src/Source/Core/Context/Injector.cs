@@ -151,6 +151,11 @@ namespace PuzzleCore
                 var objs = Resources.FindObjectsOfTypeAll(behavioursWithInjectFields[i]);
                 for (int oi=0; oi<objs.Length; ++oi)
                 {
+                    var behaviour = objs[oi] as Behaviour;
+                    if (behaviour != null && !behaviour.gameObject.scene.IsValid())
+                    {
+                        continue;
+                    }
                     Injector.Inject(objs[oi]);
                 }
             }
@@ -553,7 +558,10 @@ namespace PuzzleCore
                     }
                 }
 
-                InjectWithFields(currentObj, validFields);
+                if (currentObj != null)
+                {
+                    InjectWithFields(currentObj, validFields);
+                }
                 yield return null;
             }
             isInjecting = false;
