@@ -56,7 +56,8 @@ namespace PuzzleCore
             eventStreamAction = enginePrefs.recordMode ? EventStreamAction.Record : EventStreamAction.Playback;
             if (enginePrefs.recordMode) writer = new BinaryWriter(recording = new MemoryStream());
             if (GetComponent<EventSystem>() == null) gameObject.AddComponent<EventSystem>();
-            inputModule = GetComponent<EventStreamInputModule>() ?? gameObject.AddComponent<EventStreamInputModule>();
+            inputModule = GetComponent<EventStreamInputModule>();
+            if (inputModule == null) inputModule = gameObject.AddComponent<EventStreamInputModule>();
             startEpochTime = epochTime = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
         }
 
