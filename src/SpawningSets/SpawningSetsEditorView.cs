@@ -293,7 +293,7 @@ namespace PuzzleCore{
 			}
 
 			dropdown.options.Remove(CurrentSpawningData);
-			ChangeDropdown(Mathf.Clamp(dropdown.value, 0, dropdown.options.Count - 1));
+			ChangeDropdown(Mathf.Clamp(dropdown.value, 0, Mathf.Max(0, dropdown.options.Count - 1)));
 		}
 		
 		void DuplicateSpawningSet(){
