@@ -42,6 +42,7 @@ namespace PuzzleCore
                 if (string.IsNullOrEmpty(json))
                 {
                     Log.Info("File read returned empty content for path " + path);
+                    return new User.State();
                 }
             
                 return Deserialize(json);
