@@ -158,7 +158,7 @@ namespace PuzzleCore {
 			} else if (Engine.isPlayback || levels.SerializeCurrentLevel()) {
 				Engine.instance.StartCoroutine(StartGameplay());
 			} else {
-				inEditMode = true;
+				this.inEditMode = inEditMode = true;
 			}
 
 			levelEditorActions.UpdateVisibility(inEditMode);
