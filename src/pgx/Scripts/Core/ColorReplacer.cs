@@ -275,6 +275,7 @@ namespace PuzzleCore
 
         EntityColor GetDominantColor(EntityColor replaceColor)
         {
+            colorCounts.Clear();
             foreach (var c in round.currentLevel.colors)
             {
                 colorCounts[c] = 0;
