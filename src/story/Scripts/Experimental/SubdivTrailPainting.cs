@@ -49,8 +49,8 @@ namespace alsanor.switchcraft.experimental
             {
                 for (var x = 0; x < countX; x++)
                 {
-                    var pos = new Vector3(x * _cellSize.x + 0.5f * _cellSize.x - w2,
-                        y * _cellSize.y + 0.5f * _cellSize.y - h2, 0f);
+                    var pos = new Vector3(min.x + x * _cellSize.x + 0.5f * _cellSize.x,
+                        min.y + y * _cellSize.y + 0.5f * _cellSize.y, 0f);
                     var screenCell = new ScreenCell() {bounds = new Bounds(pos, _cellSize)};
                     _screenCells.Add(screenCell);
                 }
