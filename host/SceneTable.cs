@@ -92,13 +92,14 @@ namespace Switchcraft.Host
                 "LevelEditor/FreeMoveGem", "LevelEditor/SpawnerVisual" })
                 Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteView), typeof(SpriteRenderer), typeof(UnityEngine.Animation)).Setup(HintClips);
             foreach (var path in new[] { "Entities/GemGrowerGem1", "Entities/GemGrowerGem2", "Entities/GemGrowerGem3", "Entities/GemGrowerGem4",
-                "Entities/GemGrowerGem5", "Entities/GemGrowerGem6", "LevelEditor/BackgroundField", "LevelEditor/Dirt", "LevelEditor/StaticBlocker", "LevelEditor/StrongStaticBlocker" })
+                "Entities/GemGrowerGem5", "Entities/GemGrowerGem6", "LevelEditor/BackgroundField", "LevelEditor/Dirt", "LevelEditor/StaticBlocker", "LevelEditor/StrongStaticBlocker",
+                "Entities/MultiTileBlocker" })
                 Prefabs.Register(path).Root(null, typeof(EntityView), typeof(HitpointsView), typeof(SpriteRenderer), typeof(UnityEngine.Animation)).Setup(HintClips);
             Prefabs.Register("LevelEditor/BoosterSelected").Root(typeof(BoosterView));
             Prefabs.Register("LevelEditor/BoosterUnselected").Root(typeof(BoosterView));
             foreach (var path in new[] { "Entities/SpreadingField", "Entities/BombGem", "Entities/SwappableObjectiveRemover", "Entities/Gold",
                 "Entities/Box", "Entities/GoldBox", "Entities/TransparentBox", "Entities/Granite", "Entities/Dirt", "Entities/Chain",
-                "Entities/DirtWithItem", "Entities/SwappableTricklingBlocker", "Entities/MultiTileBlocker", "Entities/DropItemRadiusTarget",
+                "Entities/DirtWithItem", "Entities/SwappableTricklingBlocker", "Entities/DropItemRadiusTarget",
                 "Entities/DropItemRadiusMovingTarget", "LevelEditor/Spawner", "LevelEditor/FluidSpawnerReceiver", "LevelEditor/EmptyField" })
                 Prefabs.Register(path).Root(null, typeof(EntityView), typeof(SpriteRenderer), typeof(UnityEngine.Animation)).Setup(HintClips);
         }
