@@ -32,6 +32,13 @@ namespace Switchcraft.Tests
 
         string Saved(string id) => File.ReadAllText(Path.Combine(folder, id + ".json"));
 
+        void Edit(string id, System.Action<Level> change)
+        {
+            var level = JsonUtility.FromJson<Level>(Saved(id));
+            change(level);
+            File.WriteAllText(Path.Combine(folder, id + ".json"), JsonUtility.ToJson(level, true));
+        }
+
         void Click(string name)
         {
             Assert.Equal("", Program.Click(name));
@@ -173,10 +180,42 @@ namespace Switchcraft.Tests
         }
 
         [Fact]
-        public void LoadingListsTheFolderLevelsTheListLacksAndDropsTheOnesWithoutAFile()
+        public void APlayTestPlacesAHiddenShapeMarkedForARandomSpot()
+        {
+            OpenEditor("level1", () => Edit("level1", l => l.fields[2] = " R1b0 | R1b0 |    |    |    |    |    "));
+            Click("playButton");
+            Run(1f);
+
+            Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+            Assert.Equal(2, PuzzleCore.Injector.Get<HiddenShape>().hiddenShapes[1].hiddenPositions.Count);
+        }
+
+        [Fact]
+        public void AMultiTileBlockerOfOneTileBreaksWhenItsNeighbourMatches()
+        {
+            OpenEditor("level1", () => Edit("level1", l =>
+            {
+                l.covers = System.Linq.Enumerable.Repeat("    |    |    |    |    |    |    ", 8).ToArray();
+                l.covers[6] = "    | m1 |    |    |    |    |    ";
+                l.items[6] = "  o |    |  o |  o |  o |  o |  o ";
+                l.items[7] = " o1 | o1 | o2 | o1 | o3 | o4 | o5 ";
+            }));
+            Assert.Contains("m:.", Program.Show());
+            Click("playButton");
+            Run(1f);
+            Program.Swap(2, 0, 3, 0);
+            Run(5f);
+
+            Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+            Assert.DoesNotContain("m:", Program.Show());
+        }
+
+        [Fact]
+        public void LoadingListsTheFolderLevelsTheListLacksSkipsWhatIsNoLevelAndDropsTheOnesWithoutAFile()
         {
             OpenEditor("level1", () =>
             {
+                File.WriteAllText(Path.Combine(folder, "notes.json"), "{ not json");
                 File.Delete(Path.Combine(folder, "level2.json"));
                 File.WriteAllText(Path.Combine(folder, "bonus.json"), Saved("level1").Replace("\"level1\"", "\"bonus\""));
             });

@@ -1,5 +1,9 @@
 #if CI
+using System.Collections.Generic;
 using System.IO;
+using alsanor.switchcraft;
+using alsanor.switchcraft.application;
+using alsanor.switchcraft.hub;
 using Switchcraft.Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -63,6 +67,26 @@ namespace Switchcraft.Tests
             Assert.True(Saved().storyProgress.IsQuestComleted("01_01_FindYourPlanner"));
             Assert.Empty(Saved().storyProgress.decorationPreferences);
             Assert.DoesNotContain("plant_lavender", File.ReadAllText(ModifiedChapterOne));
+        }
+
+        [Fact]
+        public void TheBranchEditorDropsADeletedBranchsOptionAndStopsAtABranchThatLoopsBack()
+        {
+            var start = new DialogueStepConfig();
+            DialogueStepUtils.SetupForType(start, DialogueStepType.Speech);
+            var accessor = new ConversationConfigAccessor(new ConversationConfig { dialogueSteps = { start } });
+            for (int i = 0; i < 3; i++) accessor.BranchFromStep(0);
+            for (int i = 0; i < 3; i++) start.options[i].line = "ABC".Substring(i, 1);
+            accessor.DeleteStep(1);
+            Assert.Equal(new[] { "B", "C" }, start.options.ConvertAll(o => o.line));
+            accessor.DeleteStep(2);
+            Assert.Null(start.options);
+
+            accessor.BranchFromStep(0);
+            accessor.DuplicateStep(3);
+            var setNext = System.Threading.Tasks.Task.Run(() => accessor.SetNext(5, 3));
+            Assert.True(setNext.Wait(5000));
+            Assert.Equal(new List<int> { 3, 4 }, start.next);
         }
     }
 }
