@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>P3: board elements in the app's round: a chain, ice and a static blocker (level 4); a swap that matches
+    /// <summary>Board elements in the app's round: a chain, ice and a static blocker (level 4); a swap that matches
     /// nothing swaps back and costs no move.</summary>
     public class BoardElementTests : RoundPlayer
     {

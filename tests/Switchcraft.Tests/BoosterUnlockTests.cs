@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H8: the boosters unlock at their tutorial level, each with its free amount and a dialog.</summary>
+    /// <summary>The boosters unlock at their tutorial level, each with its free amount and a dialog.</summary>
     public class BoosterUnlockTests : Player
     {
         [Fact]

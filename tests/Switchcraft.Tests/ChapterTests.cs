@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H7: a chapter completes when its quests are done; the next one is announced and starts; after the last
+    /// <summary>A chapter completes when its quests are done; the next one is announced and starts; after the last
     /// one the hub asks for feedback.</summary>
     public class ChapterTests : Player
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>A1: the program starts from the launcher scene, as the host starts it, and reaches the hub.</summary>
+    /// <summary>The program starts from the launcher scene, as the host starts it, and reaches the hub.</summary>
     public class ColdStartTests : Player
     {
         [Fact]

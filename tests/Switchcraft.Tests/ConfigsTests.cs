@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>A3: the configs (bundled, or the ones last fetched with their A/B groups) and the force-update screen.</summary>
+    /// <summary>The configs (bundled, or the ones last fetched with their A/B groups) and the force-update screen.</summary>
     public class ConfigsTests : Player
     {
         static string CacheFile => Path.Combine(Application.persistentDataPath, "configs", SbsEnvironment.ID_PRODUCTION + "_1.0.0.json");

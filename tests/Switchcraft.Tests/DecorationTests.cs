@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H6: the hub's decoration slot, where the player chooses among the decorations the story unlocked.</summary>
+    /// <summary>The hub's decoration slot, where the player chooses among the decorations the story unlocked.</summary>
     public class DecorationTests : Player
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H5: the draw-symbol minigame of the homeroom quest: the player traces the banishing symbol (an X).</summary>
+    /// <summary>The draw-symbol minigame of the homeroom quest: the player traces the banishing symbol (an X).</summary>
     public class DrawSymbolTests : Player
     {
         int tracked;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>X1: the drawing test scene, started on its own, paints where the finger drags with the technique
+    /// <summary>The drawing test scene, started on its own, paints where the finger drags with the technique
     /// chosen in its dropdown.</summary>
     public class DrawingTestSceneTests : Player
     {

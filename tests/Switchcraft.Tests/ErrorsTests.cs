@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>A8: exceptions go to the error service; those not whitelisted show the error overlay, whose button
+    /// <summary>Exceptions go to the error service; those not whitelisted show the error overlay, whose button
     /// restarts the application.</summary>
     public class ErrorsTests : Player
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H1: the hub shows the player's coins, lives, stars, level and journal badges.</summary>
+    /// <summary>The hub shows the player's coins, lives, stars, level and journal badges.</summary>
     public class HubScreenTests : Player
     {
         [Fact]

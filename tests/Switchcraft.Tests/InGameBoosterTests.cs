@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>G3: an in-game booster bought in the shop during a round and used on a tapped tile.</summary>
+    /// <summary>An in-game booster bought in the shop during a round and used on a tapped tile.</summary>
     public class InGameBoosterTests : RoundPlayer
     {
         [Fact]

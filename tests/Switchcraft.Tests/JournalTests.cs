@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H3: the journal sells the next quests for stars.</summary>
+    /// <summary>The journal sells the next quests for stars.</summary>
     public class JournalTests : Player
     {
         [Fact]

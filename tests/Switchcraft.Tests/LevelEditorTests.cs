@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>E1-E4: the level editor, started from its own scene on a copy of the game's levels folder (the
+    /// <summary>The level editor, started from its own scene on a copy of the game's levels folder (the
     /// folder of the last edited level, as the editor keeps it in PlayerPrefs).</summary>
     public class LevelEditorTests : Player
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>A4: a level puts a life at risk; lives refill over time or in the lives shop, which sends a player
+    /// <summary>A level puts a life at risk; lives refill over time or in the lives shop, which sends a player
     /// short of coins to the coin shop.</summary>
     public class LivesTests : Player
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>A6: local notifications are scheduled when the player leaves the app and cancelled when they come back.</summary>
+    /// <summary>Local notifications are scheduled when the player leaves the app and cancelled when they come back.</summary>
     public class NotificationsTests : Player
     {
         public NotificationsTests() => NotificationService.notifications.Clear();

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>P5: a pre-game booster chosen in the start dialog is placed on the board as the round starts.</summary>
+    /// <summary>A pre-game booster chosen in the start dialog is placed on the board as the round starts.</summary>
     public class PreGameBoosterTests : RoundPlayer
     {
         [Fact]

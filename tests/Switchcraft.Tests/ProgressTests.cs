@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>A2: progress loads (local store, PlayerPrefs backup, new player), saves and syncs with the backend.</summary>
+    /// <summary>Progress loads (local store, PlayerPrefs backup, new player), saves and syncs with the backend.</summary>
     public class ProgressTests : Player
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H4: a quest's conversation plays its steps, saves its results and is tracked.</summary>
+    /// <summary>A quest's conversation plays its steps, saves its results and is tracked.</summary>
     public class QuestConversationTests : Player
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H9: the rate-me dialog, in the hub after a round once the player is past the configured level.</summary>
+    /// <summary>The rate-me dialog, in the hub after a round once the player is past the configured level.</summary>
     public class RateMeTests : RoundPlayer
     {
         [Fact]

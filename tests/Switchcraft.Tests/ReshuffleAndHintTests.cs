@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>P4: a hint after the board has rested a while, and a reshuffle when it offers no move.</summary>
+    /// <summary>A hint after the board has rested a while, and a reshuffle when it offers no move.</summary>
     public class ReshuffleAndHintTests : RoundPlayer
     {
         static EntityView[] Hinted() =>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>P1, G1 and G2: a round as the app plays it, from the hub's Play to its end.</summary>
+    /// <summary>A round as the app plays it, from the hub's Play to its end.</summary>
     public class RoundTests : RoundPlayer
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>A9: the settings dialog switches sound, music and the battery-friendly mode and renames the player;
+    /// <summary>The settings dialog switches sound, music and the battery-friendly mode and renames the player;
     /// the next start keeps them.</summary>
     public class SettingsTests : RoundPlayer
     {

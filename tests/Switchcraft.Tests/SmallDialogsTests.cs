@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H9: the hub's small dialogs: the age/gender survey, beta info, copyright, feedback and quit.</summary>
+    /// <summary>The hub's small dialogs: the age/gender survey, beta info, copyright, feedback and quit.</summary>
     public class SmallDialogsTests : Player
     {
         [Fact]

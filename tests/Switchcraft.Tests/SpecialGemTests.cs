@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>P2: special gems made by a match and set off by a swap, inside the app's round or the level editor's
+    /// <summary>Special gems made by a match and set off by a swap, inside the app's round or the level editor's
     /// play-test of a painted board.</summary>
     public class SpecialGemTests : RoundPlayer
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H2: the start-level dialog from the hub, its pre-game boosters, and Play.</summary>
+    /// <summary>The start-level dialog from the hub, its pre-game boosters, and Play.</summary>
     public class StartLevelTests : Player
     {
         [Fact]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>H10: the story tools of the testers' build (configuration CI, in the CI environment): debug options, the
+    /// <summary>The story tools of the testers' build (configuration CI, in the CI environment): debug options, the
     /// conversation's step and branch editors, and the chapter editor of the modified chapters.</summary>
     [Trait("Build", "CI")]
     public class StoryToolsTests : Player

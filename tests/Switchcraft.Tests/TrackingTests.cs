@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>A7: the start tracks the funnel once per install and starts Adjust and Facebook; sessions end and start
+    /// <summary>The start tracks the funnel once per install and starts Adjust and Facebook; sessions end and start
     /// as the player leaves and comes back, with the game's parameters.</summary>
     public class TrackingTests : Player
     {

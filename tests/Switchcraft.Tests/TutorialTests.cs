@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>G4: a level's tutorial pages, read before its round starts.</summary>
+    /// <summary>A level's tutorial pages, read before its round starts.</summary>
     public class TutorialTests : RoundPlayer
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Switchcraft.Tests
 {
-    /// <summary>A5: rewarded video ads in the journal: who may watch, the daily cap and its reset, the ad, its coins
+    /// <summary>Rewarded video ads in the journal: who may watch, the daily cap and its reset, the ad, its coins
     /// and the reward dialog.</summary>
     public class VideoAdsTests : Player
     {
