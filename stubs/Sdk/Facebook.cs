@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): FB start-up and app activation, the settings asset,
-// and the types the SDK fragments in src/crypto/Facebook use. Nothing reaches Facebook: the app id the game starts
+// and the types the SDK fragments in src/Facebook use. Nothing reaches Facebook: the app id the game starts
 // with and the app activations are kept here.
 using System.Collections.Generic;
 using UnityEngine;
