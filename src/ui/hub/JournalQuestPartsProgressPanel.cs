@@ -26,11 +26,11 @@ namespace alsanor.switchcraft.hub
 
             for (int i = 0; i < total; i++)
             {
-                var questPartsCheckmarks = Instantiate(questPartsCheckmarkPrefab);
-                questPartsCheckmarks.transform.SetParent(questPartsCheckmarksContainer, false);
+                var questPartsCheckmark = Instantiate(questPartsCheckmarkPrefab);
+                questPartsCheckmark.transform.SetParent(questPartsCheckmarksContainer, false);
 
                 bool isPartCompleted = i < completed;
-                questPartsCheckmarks.Configure(isPartCompleted);
+                questPartsCheckmark.Configure(isPartCompleted);
             }
             
             questPartsCheckmarkPrefab.gameObject.SetActive(false);

@@ -13,10 +13,10 @@ namespace alsanor.switchcraft.application {
 
 			var currentCappedLevel = _commandFactory.Get<GetCurrentLevelCappedCommand>().Execute();
 			bool isLevelRequirementSatisfied = currentCappedLevel >= videoAdConfig.unlockLevel;
-			bool isDailyCapReached = _userDataModel.progress.videoAdsInventory.journalVideoAdsToday < videoAdConfig.dailyCap;
+			bool isBelowDailyCap = _userDataModel.progress.videoAdsInventory.journalVideoAdsToday < videoAdConfig.dailyCap;
 			bool isVideoAdAvailable = _videoAdsService.GetState() == VideoAdsService.State.OffersAvailable;
 
-			return isLevelRequirementSatisfied && isDailyCapReached && isVideoAdAvailable;
+			return isLevelRequirementSatisfied && isBelowDailyCap && isVideoAdAvailable;
 		}
 	}
 }

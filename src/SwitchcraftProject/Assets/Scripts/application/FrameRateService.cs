@@ -40,7 +40,7 @@ namespace alsanor.switchcraft.application
         private const int LOW_FPS = 30;
 
         //MS threshold for 60 FPS is 16.666ms per frame, for 30 FPS is 33.333ms per frame.
-        private const float SLOW_FRAME_MS_THRESHOLD = 0.05f;
+        private const float SLOW_FRAME_SECONDS_THRESHOLD = 0.05f;
         //Up to 30% of slow frames won't disqualify for a high FPS (we don't want a hiccup at startup to affect all future sessions).
         private const float SLOW_FRAMES_FRACTION_THRESHOLD = 0.30f;
 
@@ -98,8 +98,8 @@ namespace alsanor.switchcraft.application
             _isDetectingPerformance = false;
             if (_totalFrames > MIN_FRAMES_FOR_PERFORMANCE_MEASUREMENT)
             {
-                var fractionSquaring = (float) _framesAboveThreshold/_totalFrames >= SLOW_FRAMES_FRACTION_THRESHOLD;
-                SetIsLowPerformanceDevice(fractionSquaring);
+                var isLowPerformance = (float) _framesAboveThreshold/_totalFrames >= SLOW_FRAMES_FRACTION_THRESHOLD;
+                SetIsLowPerformanceDevice(isLowPerformance);
             }
         }
 
@@ -122,7 +122,7 @@ namespace alsanor.switchcraft.application
             if (_isDetectingPerformance && !_isPaused)
             {
                 var frametime = Time.unscaledDeltaTime;
-                if (frametime > SLOW_FRAME_MS_THRESHOLD)
+                if (frametime > SLOW_FRAME_SECONDS_THRESHOLD)
                 {
                     _framesAboveThreshold++;
                 }

@@ -11,7 +11,7 @@ namespace PuzzleCore
 		private static readonly Regex BRUSHGROUP_REGEX = new Regex("(?i)(.*)(Brushgroup)(.*)");
 
 		public
-		BrushGroupClearBrush(BrushGroup brushGroup) : base("Clear " + GetBrushGroupNameWithBrushGroup(brushGroup.name), brushGroup.sprite)
+		BrushGroupClearBrush(BrushGroup brushGroup) : base("Clear " + GetBrushGroupNameWithoutBrushGroup(brushGroup.name), brushGroup.sprite)
 		{
 			isClearBrush = true;
 			this.brushGroup = brushGroup;
@@ -19,7 +19,7 @@ namespace PuzzleCore
 		}
 
 		private static
-		string	GetBrushGroupNameWithBrushGroup(string brushGroupName)
+		string	GetBrushGroupNameWithoutBrushGroup(string brushGroupName)
 		{
 			var match = BRUSHGROUP_REGEX.Match(brushGroupName);
 
@@ -40,12 +40,12 @@ namespace PuzzleCore
 				if(brushComponent != null) {
 					var filterBrushes = new List<string>();
 					this.brushGroup.brushes.ForEach(b => filterBrushes.Add(b.name.Trim()));
-					var brushGroupName = GetBrushGroupNameWithBrushGroup(this.brushGroup.name).Trim();
+					var brushGroupName = GetBrushGroupNameWithoutBrushGroup(this.brushGroup.name).Trim();
 					filterBrushes.Add(brushGroupName);
 
-					var brushComponent2 = new FilterBrushComponent(FilterRule.Create(brushComponent.layer, null, FilterRule.Type.NotAllowed, filterBrushes.ToArray()));
-					brushComponent2.layerIdForFadeSortingLayers = brushComponent.layerIdForFadeSortingLayers;
-					this.brushComponents.Add(brushComponent2);
+					var clearComponent = new FilterBrushComponent(FilterRule.Create(brushComponent.layer, null, FilterRule.Type.NotAllowed, filterBrushes.ToArray()));
+					clearComponent.layerIdForFadeSortingLayers = brushComponent.layerIdForFadeSortingLayers;
+					this.brushComponents.Add(clearComponent);
 				}
 			}
 		}

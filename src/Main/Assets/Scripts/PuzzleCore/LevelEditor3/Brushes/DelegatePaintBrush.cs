@@ -11,14 +11,14 @@ namespace PuzzleCore {
 
 		public class DelegatePaintBrushComponent : ABrushComponent {
 
-			private Func<IntVector2, bool> paintedAtPosition;
+			private Func<IntVector2, bool> paintFunc;
 
 			public DelegatePaintBrushComponent(Layer layer, Func<IntVector2, bool> paintFunc) : base(layer) {
-				this.paintedAtPosition = paintFunc;
+				this.paintFunc = paintFunc;
 			}
 
 			public override bool Paint(IntVector2 gridPosition) {
-				return paintedAtPosition(gridPosition);
+				return paintFunc(gridPosition);
 			}
 		}
 	}

@@ -43,20 +43,20 @@ namespace alsanor.switchcraft.hub
 
 		public static bool HasModifiedChapters()
 		{
-			var dummy = Directory.GetFiles(GetModifiedChaptersPath())
+			var visibleFiles = Directory.GetFiles(GetModifiedChaptersPath())
 				.Where((f) =>
 				{
 					var info = new FileInfo(f);
 					return (info.Attributes & FileAttributes.Hidden) == 0;
 				});
 
-			return dummy.Any();
+			return visibleFiles.Any();
 		}
 
 		public static void DeleteAllModifiedChapters()
 		{
-			var dummy = Directory.GetFiles(GetModifiedChaptersPath());
-			foreach (var file in dummy)
+			var files = Directory.GetFiles(GetModifiedChaptersPath());
+			foreach (var file in files)
 			{
 				File.Delete(file);
 			}

@@ -36,9 +36,9 @@ namespace alsanor.switchcraft.hub
 
 			StoryConstants.Character character;
 			EnumUtils.TryParseEnum<StoryConstants.Character>(step.character, out character);
-			var expressionNames2 = StoryConstants.EXPRESSIONS[character];
-			expressionDropdown.options = expressionNames2.Select(c => new TMP_Dropdown.OptionData { text = c }).ToList();
-			expressionDropdown.value = string.IsNullOrEmpty(step.expression) ? 0 : expressionNames2.IndexOf(step.expression);
+			var stepExpressionNames = StoryConstants.EXPRESSIONS[character];
+			expressionDropdown.options = stepExpressionNames.Select(c => new TMP_Dropdown.OptionData { text = c }).ToList();
+			expressionDropdown.value = string.IsNullOrEmpty(step.expression) ? 0 : stepExpressionNames.IndexOf(step.expression);
 			expressionDropdown.gameObject.SetActive(step.isVisible);
 
 			isVisibleToggle.isOn = step.isVisible;
