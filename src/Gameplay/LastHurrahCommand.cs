@@ -31,7 +31,7 @@ namespace alsanor.switchcraft.gameplay
 
         void HandleHitSupergem()
         {
-            this._userDataModel.progress.coins++;
+            this._userDataModel.progress.coins += COINS_REWARD_PER_LAST_HURRAH_HIT;
         }
     }
 }

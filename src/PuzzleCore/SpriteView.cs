@@ -76,7 +76,7 @@ namespace PuzzleCore
 		public void OnUpdate()
 		{
 			Vector3 position = cachedTransform.position;
-			spriteRenderer.sortingOrder = (int)((0f - position.y) * 1000f) + (int)position.x * 1000 + sortingOrderOffset;
+			spriteRenderer.sortingOrder = (int)((0f - position.y) * PositionFactor) + (int)position.x * PositionFactor + sortingOrderOffset;
 		}
 	}
 }

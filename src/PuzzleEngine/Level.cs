@@ -41,7 +41,7 @@ namespace PuzzleCore
 		public ColorReplacerConfig colorReplacer;
 		public PowerUpConfig		powerUpConfig;
 
-		private bool[] colorFlags = new bool[8];
+		private bool[] colorFlags = new bool[EntityColors.EntityColorCount];
 
 		public Features features;
 		public ClimbingGemConfig climbingGemConfig = new ClimbingGemConfig();

@@ -93,7 +93,7 @@ namespace alsanor.switchcraft.application
                     mockService = gameObject.AddComponent<MockVideoAdsService>();
                 }
 
-                mockService.availableVideoCount = 5;
+                mockService.availableVideoCount = MockVideoAdsService.DEFAULT_AVAILABLE_VIDEOS;
                 injector.Bind<IVideoAdsService>(mockService);
             }
             else
