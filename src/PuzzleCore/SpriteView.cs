@@ -52,8 +52,7 @@ namespace PuzzleCore
 
 		public virtual void SetSprite(int index)
 		{
-			Sprite sprite = GetSprite(index);
-			spriteRenderer.sprite = sprite;
+			spriteRenderer.sprite = GetSprite(index);
 		}
 
 		public int GetCurrentSpriteIndex()

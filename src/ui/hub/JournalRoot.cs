@@ -161,9 +161,7 @@ namespace alsanor.switchcraft.hub
 
         private void ConfigureProgressBar()
         {
-            float progress = CalculateChapterProgerss(); 
-            
-            chapterProgressBar.Configure(progress);
+            chapterProgressBar.Configure(CalculateChapterProgerss());
         }
         
         private float CalculateChapterProgerss()
@@ -179,8 +177,7 @@ namespace alsanor.switchcraft.hub
                 }
             }
             
-            float progress =  (float)numberOfCompletedQuests / (float) quests.Count;
-            return progress;
+            return (float)numberOfCompletedQuests / (float) quests.Count;
         }
 
         private void ConfigureVideoAdsPanel()

@@ -105,8 +105,7 @@ namespace alsanor.switchcraft.hub
         
         private void ShowObjectives(int level)
         {
-            var objectivesList = _commandFactory.Get<GetLevelObjectivesCommand>().Execute(level);
-            objectives.Configure(objectivesList);
+            objectives.Configure(_commandFactory.Get<GetLevelObjectivesCommand>().Execute(level));
         }
 
         public void CustomizeForCurrentClass(int level)

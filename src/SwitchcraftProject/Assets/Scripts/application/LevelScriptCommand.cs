@@ -11,8 +11,7 @@ namespace alsanor.switchcraft.application
 		public int Execute(int level)
 		{
 			int max = _levelModel.levels.Count;
-			int cappedLevel = UnityEngine.Mathf.Min(level, max);
-			return cappedLevel;
+			return UnityEngine.Mathf.Min(level, max);
 		}
 	}
 
@@ -72,8 +71,7 @@ namespace alsanor.switchcraft.application
 		public int Execute()
 		{
 			int level = _userDataModel.progress.storyProgress.GetCurrentLevel();
-			int cappedLevel = _commandFactory.Get<CapLevelCommand>().Execute(level);
-			return cappedLevel;
+			return _commandFactory.Get<CapLevelCommand>().Execute(level);
 		}
 	}
 }

@@ -69,12 +69,10 @@ namespace alsanor.switchcraft.hub
 
 			ChapterConfigSanitizer.Process(chapterConfig);
 
-			var json = JsonConvert.SerializeObject(chapterConfig, Formatting.Indented, new JsonSerializerSettings
+			return JsonConvert.SerializeObject(chapterConfig, Formatting.Indented, new JsonSerializerSettings
 			{
 				NullValueHandling = NullValueHandling.Ignore,
 			});
-
-			return json;
 		}
 
 		private static string GetModifiedChaptersPath()

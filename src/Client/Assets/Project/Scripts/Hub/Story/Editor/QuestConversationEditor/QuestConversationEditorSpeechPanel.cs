@@ -69,8 +69,7 @@ namespace alsanor.switchcraft.hub
 			if (step.expression == "neutral")
 				step.expression = string.Empty;
 
-			var lines = new List<string>( linesInputField.text.Split(new string[]{LINES_SEPARATOR}, System.StringSplitOptions.RemoveEmptyEntries) );
-			step.lines = lines;
+			step.lines = new List<string>( linesInputField.text.Split(new string[]{LINES_SEPARATOR}, System.StringSplitOptions.RemoveEmptyEntries) );
 
 			step.isVisible = isVisibleToggle.isOn;
 			if (!step.isVisible)
