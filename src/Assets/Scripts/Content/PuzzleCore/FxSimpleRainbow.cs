@@ -25,12 +25,12 @@ namespace PuzzleCore
 				if (!(entity.view == null))
 				{
 					GameObject view = Obj.CreateGameObject(rainbowParticlesPrefab, entity.view.gameObject, e.position - entity.position);
-					view.transform.DOLocalMove(Vector3.zero, 0.3f).SetDelay(num);
-					entity.After(num + 1.2f, delegate
+					view.transform.DOLocalMove(Vector3.zero, MOVE_PARTICLES_TO_GEM_DURATION).SetDelay(num);
+					entity.After(num + DELAY_FOR_REMOVING_PARTICLES_AFTER_EXPLOSION_TRIGGERED, delegate
 					{
 						Obj.Destroy(view);
 					});
-					num += 0.15f;
+					num += DELAY_PER_COLOR;
 				}
 			}
 			return num;

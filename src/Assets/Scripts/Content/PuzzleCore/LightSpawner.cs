@@ -20,9 +20,9 @@ namespace PuzzleCore
 
 		private MaterialPropertyBlock propertyBlock;
 
-		private float[] scaleValues = new float[64];
+		private float[] scaleValues = new float[BAKE_ARRAY_LENGTH];
 
-		private Vector4[] colorValues = new Vector4[64];
+		private Vector4[] colorValues = new Vector4[BAKE_ARRAY_LENGTH];
 
 		protected override void Start()
 		{
@@ -36,9 +36,9 @@ namespace PuzzleCore
 			{
 				propertyBlock = new MaterialPropertyBlock();
 			}
-			for (int i = 0; i < 64; i++)
+			for (int i = 0; i < BAKE_ARRAY_LENGTH; i++)
 			{
-				float num = (float)i / 64f;
+				float num = (float)i / BAKE_ARRAY_LENGTH;
 				scaleValues[i] = scaleAnimation.Evaluate(num);
 				colorValues[i] = colorAnimation.Evaluate(num);
 			}

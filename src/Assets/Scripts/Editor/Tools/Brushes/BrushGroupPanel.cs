@@ -372,19 +372,19 @@ namespace PuzzleCore
 
         int TryGetSelectedIndex()
         {
-            for (var i = 48; i <= 57; ++i)
+            for (var i = (int)KeyCode.Alpha0; i <= (int)KeyCode.Alpha9; ++i)
             {
                 if (Input.GetKeyUp((KeyCode)i))
                 {
-                    return i - 48;
+                    return i - (int)KeyCode.Alpha0;
                 }
             }
 
-            for (var i = 256; i <= 265; ++i)
+            for (var i = (int)KeyCode.Keypad0; i <= (int)KeyCode.Keypad9; ++i)
             {
                 if (Input.GetKeyUp((KeyCode)i))
                 {
-                    return i - 256;
+                    return i - (int)KeyCode.Keypad0;
                 }
             }
 
@@ -410,16 +410,16 @@ namespace PuzzleCore
         {
             switch (layerId)
             {
-                case 0:
-                    return 400;
-                case 1:
-                    return 500;
-                case 2:
-                    return 600;
-                case 3:
-                    return 800;
+                case (int)Layer.Field:
+                    return SortingLayerConstants.PuzzleCore_Fields;
+                case (int)Layer.Item:
+                    return SortingLayerConstants.PuzzleCore_Items;
+                case (int)Layer.Cover:
+                    return SortingLayerConstants.PuzzleCore_Covers;
+                case (int)Layer.Flying:
+                    return SortingLayerConstants.PuzzleCore_Flying;
                 default:
-                    return 300;
+                    return SortingLayerConstants.PuzzleCore_BehindFields;
             }
         }
 

@@ -82,11 +82,11 @@ namespace PuzzleCore
 
         string TryGetLetter()
         {
-            for (var i = 97; i <= 122; ++i)
+            for (var i = (int)KeyCode.A; i <= (int)KeyCode.Z; ++i)
             {
                 if (Input.GetKeyUp((KeyCode)i))
                 {
-                    return new string((char)(97 + i - 97), 1);
+                    return new string((char)i, 1);
                 }
             }
 
