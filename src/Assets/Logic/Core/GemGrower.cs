@@ -71,9 +71,9 @@ namespace PuzzleCore
         {
             if (e.definition == "Gg")
             {
-                var cS = e.SplitConfiguration();
-                e.color = e.ParseColorFromSplitConfig(cS);
-                e.hitpoints = e.ParseHitPointsFromSplitConfig(cS);
+                var splitConfig = e.SplitConfiguration();
+                e.color = e.ParseColorFromSplitConfig(splitConfig);
+                e.hitpoints = e.ParseHitPointsFromSplitConfig(splitConfig);
                 
                 e.type = FormatEntityType((int) e.color);
                 e.blocking = true;

@@ -67,18 +67,18 @@ public class BoosterListView : MonoBehaviour, IBoosterListView
 			{
 				state = BoosterState.Available;
 			}
-			BoosterView boosterView = boosterPrefabs.First((BoosterView prefab) => prefab.state == state);
-			BoosterView boosterView2 = Obj.Create(boosterView, BoostersContainer);
-			boosterView2.Init(booster);
-			boosterViews.Add(boosterView2);
+			BoosterView boosterPrefab = boosterPrefabs.First((BoosterView prefab) => prefab.state == state);
+			BoosterView boosterView = Obj.Create(boosterPrefab, BoostersContainer);
+			boosterView.Init(booster);
+			boosterViews.Add(boosterView);
 		}
 	}
 
 	public void SelectBooster(Booster booster)
 	{
-		foreach (Booster booster2 in round.boosters)
+		foreach (Booster roundBooster in round.boosters)
 		{
-			booster2.selected = false;
+			roundBooster.selected = false;
 		}
 		booster.selected = true;
 		Refresh();

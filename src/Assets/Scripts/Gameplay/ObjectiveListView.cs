@@ -35,9 +35,9 @@ public class ObjectiveListView : View, IObjectiveListView
 		objectivePrefab.gameObject.SetActive(true);
 		foreach (Objective objective in objectives)
 		{
-			ObjectiveView objectiveView2 = Obj.Create(objectivePrefab, ObjectivesContainer);
-			objectiveView2.Init(objective);
-			objectiveViews.Add(objectiveView2);
+			ObjectiveView objectiveView = Obj.Create(objectivePrefab, ObjectivesContainer);
+			objectiveView.Init(objective);
+			objectiveViews.Add(objectiveView);
 		}
 		objectivePrefab.gameObject.SetActive(false);
 	}

@@ -18,8 +18,8 @@ namespace alsanor.switchcraft.application
             else
             {
                 Level levelData = _commandFactory.Get<GetPuzzleCoreLevelCommand>().Execute(level);
-                string loneDifficulty = config.core.levelDifficulty[0];
-                result = levelData.difficulty == loneDifficulty;
+                string hardDifficulty = config.core.levelDifficulty[0];
+                result = levelData.difficulty == hardDifficulty;
             }
 
             return result;

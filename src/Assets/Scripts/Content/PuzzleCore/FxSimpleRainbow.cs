@@ -18,22 +18,22 @@ namespace PuzzleCore
 
 		public float AnimateRainbow(Entity e, Entity[] targets, Color color)
 		{
-			float num = 0f;
+			float delay = 0f;
 			Entity[] array = targets;
 			foreach (Entity entity in array)
 			{
 				if (!(entity.view == null))
 				{
 					GameObject view = Obj.CreateGameObject(rainbowParticlesPrefab, entity.view.gameObject, e.position - entity.position);
-					view.transform.DOLocalMove(Vector3.zero, MOVE_PARTICLES_TO_GEM_DURATION).SetDelay(num);
-					entity.After(num + DELAY_FOR_REMOVING_PARTICLES_AFTER_EXPLOSION_TRIGGERED, delegate
+					view.transform.DOLocalMove(Vector3.zero, MOVE_PARTICLES_TO_GEM_DURATION).SetDelay(delay);
+					entity.After(delay + DELAY_FOR_REMOVING_PARTICLES_AFTER_EXPLOSION_TRIGGERED, delegate
 					{
 						Obj.Destroy(view);
 					});
-					num += DELAY_PER_COLOR;
+					delay += DELAY_PER_COLOR;
 				}
 			}
-			return num;
+			return delay;
 		}
 	}
 }

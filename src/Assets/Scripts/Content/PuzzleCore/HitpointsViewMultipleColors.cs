@@ -27,8 +27,8 @@ namespace PuzzleCore
 
 		private int AdjustIndex(int index)
 		{
-			int num = configuration.core.colors.Length;
-			return index + ((int)color - 1) * (sprites.Length / num);
+			int colorCount = configuration.core.colors.Length;
+			return index + ((int)color - 1) * (sprites.Length / colorCount);
 		}
 	}
 }

@@ -38,9 +38,9 @@ namespace PuzzleCore
 			}
 			for (int i = 0; i < BAKE_ARRAY_LENGTH; i++)
 			{
-				float num = (float)i / BAKE_ARRAY_LENGTH;
-				scaleValues[i] = scaleAnimation.Evaluate(num);
-				colorValues[i] = colorAnimation.Evaluate(num);
+				float t = (float)i / BAKE_ARRAY_LENGTH;
+				scaleValues[i] = scaleAnimation.Evaluate(t);
+				colorValues[i] = colorAnimation.Evaluate(t);
 			}
 			propertyBlock.SetFloat("_Duration", duration);
 			propertyBlock.SetFloatArray("_ScaleAnimation", scaleValues);

@@ -162,10 +162,10 @@ namespace alsanor.switchcraft.application
             ScheduleNotification(RandomNotificationBody(areEmojiSupported ? RETENTION_TEXT_WITH_EMOJI : RETENTION_TEXT_NO_EMOJI), deadline);
         }
 
-        private string RandomNotificationBody(string[] keys)
+        private string RandomNotificationBody(string[] bodies)
         {
-            int randomKeyIndex = UnityEngine.Random.Range(0, keys.Length);
-            return keys[randomKeyIndex];
+            int randomIndex = UnityEngine.Random.Range(0, bodies.Length);
+            return bodies[randomIndex];
         }
 
         [Conditional("CI")]

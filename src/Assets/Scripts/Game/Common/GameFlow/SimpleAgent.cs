@@ -62,7 +62,7 @@ namespace PuzzleCore
 					ScoreEntity(move, field);
 				}
 
-				foreach (var idx in grid.allDirections)
+				foreach (var direction in grid.allDirections)
 				{
 					var neighbor = grid.GetLowestEntityIfValid(pos);
 					if (neighbor != null && neighbor.hittableByNeighbors)

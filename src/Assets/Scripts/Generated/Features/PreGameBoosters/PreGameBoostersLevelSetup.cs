@@ -62,12 +62,12 @@ namespace PuzzleCore
       PreGameBoostersLevelConfiguration conf = round.currentLevel.preGameBoosters;
       if (conf != null && conf.invalidPositions != null) {
         invalidBoosterPositions = new bool[grid.size.x, grid.size.y];
-        for (int layerIndex = 0; layerIndex < grid.size.y && layerIndex < conf.invalidPositions.Length; layerIndex++) {
-          string row = conf.invalidPositions [layerIndex];
+        for (int rowIndex = 0; rowIndex < grid.size.y && rowIndex < conf.invalidPositions.Length; rowIndex++) {
+          string row = conf.invalidPositions [rowIndex];
           string[] chars = row.Split ('|');
           for (int x = 0; x < chars.Length; x++) {
             string c = chars [x].Trim ();
-            invalidBoosterPositions [x, grid.size.y - layerIndex - 1] = c == InvalidPosition;
+            invalidBoosterPositions [x, grid.size.y - rowIndex - 1] = c == InvalidPosition;
           }
         }
 

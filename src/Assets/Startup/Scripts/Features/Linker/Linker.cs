@@ -47,11 +47,11 @@ namespace PuzzleCore
 
             foreach (var touch in TouchInput.touches)
             {
-                var pos = boardView.boardCamera.ScreenToWorldPoint(touch.position);
-                var pos2 = boardView.transform.InverseTransformPoint(pos);
-                var pos3 = pos2.RoundToIntVector2();
+                var worldPos = boardView.boardCamera.ScreenToWorldPoint(touch.position);
+                var localPos = boardView.transform.InverseTransformPoint(worldPos);
+                var gridPos = localPos.RoundToIntVector2();
 
-                var entity = grid.GetItemIfValid(pos3);
+                var entity = grid.GetItemIfValid(gridPos);
 
                 if (touch.phase == TouchPhase.Began)
                 {
@@ -65,7 +65,7 @@ namespace PuzzleCore
                 }
                 if (touch.phase == TouchPhase.Moved)
                 {
-                    if (Vector2.Distance(pos3, pos2) < activeRadius)
+                    if (Vector2.Distance(gridPos, localPos) < activeRadius)
                     {
                         if (chain.Count > 0 && entity != null && entity.canMatch && !chain.Contains(entity))
                         {
@@ -73,8 +73,8 @@ namespace PuzzleCore
                             var prev_position = chain[chain.Count - 1].gridPosition;
 
                             if (entity.color == prev.color &&
-                                pos3.x >= prev_position.x - 1 && pos3.x <= prev_position.x + 1 &&
-                                pos3.y >= prev_position.y - 1 && pos3.y <= prev_position.y + 1)
+                                gridPos.x >= prev_position.x - 1 && gridPos.x <= prev_position.x + 1 &&
+                                gridPos.y >= prev_position.y - 1 && gridPos.y <= prev_position.y + 1)
                             {
                                 sounds.PlayConnectSound(chain.Count);
                                 chain.Add(entity);

@@ -45,13 +45,13 @@ namespace PuzzleCore
             
             foreach (var touch in TouchInput.touches)
             {
-                var pos = boardView.boardCamera.ScreenToWorldPoint(touch.position);
-                var pos2 = boardView.transform.InverseTransformPoint(pos);
+                var worldPos = boardView.boardCamera.ScreenToWorldPoint(touch.position);
+                var localPos = boardView.transform.InverseTransformPoint(worldPos);
 
                 if (touch.phase == TouchPhase.Began)
                 {
                     IntVector2 intPos = IntVector2.zero;
-                    if (grid.IsValidPosition(pos2, ref intPos))
+                    if (grid.IsValidPosition(localPos, ref intPos))
                     {
                         events.Touch(intPos);
                         var entity = grid.GetItem(intPos);
@@ -63,7 +63,7 @@ namespace PuzzleCore
                             if (entity.swappable)
                             {
                                 touchId = touch.id;
-                                touchStartPos = pos2;
+                                touchStartPos = localPos;
                             }
 
                             if (entity.triggerByDoubleTapping && !entity.triggered)
@@ -96,7 +96,7 @@ namespace PuzzleCore
                 }
                 else if (touch.phase == TouchPhase.Moved && touchId == touch.id)
                 {
-                    var delta = pos2 - touchStartPos;
+                    var delta = localPos - touchStartPos;
                     var dX = Mathf.Abs(delta.x);
                     var dY = Mathf.Abs(delta.y);
 

@@ -157,9 +157,9 @@ namespace PuzzleCore
 
             if (moveColor > 0)
             {
-                var touchedPosition = pattern.positions.All(offset => !touchedPositions[potentialMove.position + offset]);
+                var canCreateMove = pattern.positions.All(offset => !touchedPositions[potentialMove.position + offset]);
                 var list = entitiesPerSpawningSetAndColor[spawningSetIndex, (int)moveColor - 1];
-                if (touchedPosition && preventMatches)
+                if (canCreateMove && preventMatches)
                 {
                     preventMatchesBackup.Clear();
                     var j = 0;
@@ -184,7 +184,7 @@ namespace PuzzleCore
                         var new_list_match = findMatches.FindMatchAtPosition(entity.gridPosition, items, true, true);
                         if (new_item_match != null || new_list_match != null)
                         {
-                            touchedPosition = false;
+                            canCreateMove = false;
                             break;
                         }
                     }
@@ -203,7 +203,7 @@ namespace PuzzleCore
 
                 }
 
-                if (touchedPosition)
+                if (canCreateMove)
                 {
                     foreach (var relativeMovePosition in pattern.positions)
                     {

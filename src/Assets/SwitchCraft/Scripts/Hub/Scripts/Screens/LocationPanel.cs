@@ -60,13 +60,13 @@ namespace alsanor.switchcraft.hub
 					AudioService.PlaySound (locationSound.soundValue);
 			}
 
-			StoryConstants.Action step = dialogueStep.GetAction();
+			StoryConstants.Action action = dialogueStep.GetAction();
 			bool shouldBeBlurred = dialogueStep.isVisible || 
-				step == StoryConstants.Action.SelectAvatar ||
-				step == StoryConstants.Action.FindObject   ||
-				step == StoryConstants.Action.DrawSymbol   ||
-				step == StoryConstants.Action.ShowItem     ||
-				step == StoryConstants.Action.UnlockDecoration;
+				action == StoryConstants.Action.SelectAvatar ||
+				action == StoryConstants.Action.FindObject   ||
+				action == StoryConstants.Action.DrawSymbol   ||
+				action == StoryConstants.Action.ShowItem     ||
+				action == StoryConstants.Action.UnlockDecoration;
 
 			if (this._isBlurred != shouldBeBlurred)
 			{
