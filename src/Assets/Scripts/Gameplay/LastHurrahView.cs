@@ -46,10 +46,9 @@ public class LastHurrahView : View
 		to = canvasView.canvas.WorldToCanvasWorldSpace(to, boardView.boardCamera);
 		Transform fx = Obj.CreateGameObject(spawnFx, canvasView.canvas.gameObject).transform;
 		fx.gameObject.SetLayerRecursively(LayerMask.NameToLayer("UIParticles"));
-		Renderer[] componentsInChildren = fx.GetComponentsInChildren<Renderer>();
-		foreach (Renderer layer in componentsInChildren)
+		foreach (Renderer fxRenderer in fx.GetComponentsInChildren<Renderer>())
 		{
-			SortingLayerConstants.MoveToFlyingLayer(layer);
+			SortingLayerConstants.MoveToFlyingLayer(fxRenderer);
 		}
 		fx.position = from;
 		Vector3 center = (to + from) / 2f;

@@ -19,8 +19,7 @@ namespace PuzzleCore
 		public float AnimateRainbow(Entity e, Entity[] targets, Color color)
 		{
 			float delay = 0f;
-			Entity[] array = targets;
-			foreach (Entity entity in array)
+			foreach (Entity entity in targets)
 			{
 				if (!(entity.view == null))
 				{

@@ -30,8 +30,7 @@ namespace PuzzleCore
 
 		private void OnEnable()
 		{
-			ParticleSystem[] array = particleSystems;
-			foreach (ParticleSystem particleSystem in array)
+			foreach (ParticleSystem particleSystem in particleSystems)
 			{
 				ParticleSystem.EmissionModule emission = particleSystem.emission;
 				emission.enabled = true;

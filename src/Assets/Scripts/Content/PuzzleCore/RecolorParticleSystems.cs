@@ -10,8 +10,7 @@ namespace PuzzleCore
 
 		public void Recolor(Color color)
 		{
-			ParticleSystemRenderer[] array = renderers;
-			foreach (ParticleSystemRenderer particleSystemRenderer in array)
+			foreach (ParticleSystemRenderer particleSystemRenderer in renderers)
 			{
 				for (int j = 0; j < particleSystemRenderer.materials.Length; j++)
 				{

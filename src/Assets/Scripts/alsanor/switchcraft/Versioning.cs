@@ -149,8 +149,7 @@ namespace Versioning
 		public static Version LoadConfigVersion()
 		{
 			Version fullVersion = Load();
-			Version version = new Version(fullVersion.major, fullVersion.minor, 0);
-			return version;
+			return new Version(fullVersion.major, fullVersion.minor, 0);
 		}
 
 		public static void Save(Version version)

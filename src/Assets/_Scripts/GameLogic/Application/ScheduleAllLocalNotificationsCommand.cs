@@ -174,8 +174,7 @@ namespace alsanor.switchcraft.application
             isInstant = DebugOptions.Instance.isSpeedingUpNotifications;
             if (isInstant)
             {
-                TimeSpan ci_timeSpan = new TimeSpan(0,0,timeSpan.Days,1 + (10*timeSpan.Hours) + timeSpan.Minutes);
-                timeSpan = ci_timeSpan;
+                timeSpan = new TimeSpan(0,0,timeSpan.Days,1 + (10*timeSpan.Hours) + timeSpan.Minutes);
             }
         }
 
