@@ -110,9 +110,7 @@ namespace Versioning
 		public static int GetVersionAsNumber(int major, int minor, int build)
 		{
 			// e.g. 1.15.123 -> 100000 + 15000 + 123 -> 115123
-			return (((int)(major * ShiftBy((BUILD_DIGITS + MINOR_DIGITS))))
-			        + ((int)(minor * ShiftBy((BUILD_DIGITS))))
-			        + ((int)(build * ShiftBy(0))));
+			return major * ShiftBy(BUILD_DIGITS + MINOR_DIGITS) + minor * ShiftBy(BUILD_DIGITS) + build * ShiftBy(0);
 		}
 
 
