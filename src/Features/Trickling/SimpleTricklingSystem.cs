@@ -253,13 +253,13 @@ namespace PuzzleCore {
             var dirty = false;
             for (var column = 0; column < grid.size.x; column++) {
                 for (var row = 0; row < grid.size.y; row++) {
-                    var entity = grid.GetField(column, row);
-                    if (entity.IsSpawning()) {
+                    var spawner = grid.GetField(column, row);
+                    if (spawner.IsSpawning()) {
                         bool isEmptyForCreation = false;
                         if (row > 0 && items[column, row - 1] == null) {
                             var field = grid.GetField(column, row - 1);
                             if (!field.IsBlocking()) {
-								isEmptyForCreation = entity.spawning.canSpawn;
+								isEmptyForCreation = spawner.spawning.canSpawn;
                             }
                         }
 
@@ -267,22 +267,22 @@ namespace PuzzleCore {
                             Entity newEntity;
                             int previewIndex;
                             bool mustAddPreviewEntity = false;
-                            if (!spawnerQueuePredictionIndexes.TryGetValue(entity.id, out previewIndex)) {
-                                spawnerQueuePredictionIndexes[entity.id] = 0;
+                            if (!spawnerQueuePredictionIndexes.TryGetValue(spawner.id, out previewIndex)) {
+                                spawnerQueuePredictionIndexes[spawner.id] = 0;
                             }
-                            if (previewIndex < entity.spawning.queue.Count) {
+                            if (previewIndex < spawner.spawning.queue.Count) {
                                 if (actuallyMoveEntity) {
-                                    newEntity = entity.spawning.queue.PopFirst();
+                                    newEntity = spawner.spawning.queue.PopFirst();
                                 } else {
-                                    newEntity = entity.spawning.queue[previewIndex];
+                                    newEntity = spawner.spawning.queue[previewIndex];
                                     if (makePrediction) {
                                         ResetEntityForReassignment(newEntity);
                                     }
-                                    spawnerQueuePredictionIndexes[entity.id] = previewIndex + 1;
+                                    spawnerQueuePredictionIndexes[spawner.id] = previewIndex + 1;
                                 }
                             } else {
                                 newEntity = pool.CreateEntity();
-                                TricklingSystem.PrepareItem(newEntity, new IntVector2(column, row), entity.spawning.id);
+                                TricklingSystem.PrepareItem(newEntity, new IntVector2(column, row), spawner.spawning.id);
                                 makePrediction = true;
                                 mustAddPreviewEntity = true;
                             }
@@ -291,8 +291,8 @@ namespace PuzzleCore {
                                 entitiesThatNeedViews.Add(newEntity);
                                 newEntity.Move(new IntVector2(column, row - 1), -1);
                             } else if (mustAddPreviewEntity) {
-                                entity.spawning.queue.Add(newEntity);
-                                spawnerQueuePredictionIndexes[entity.id]++;
+                                spawner.spawning.queue.Add(newEntity);
+                                spawnerQueuePredictionIndexes[spawner.id]++;
                             }
                             if (items == grid.items) {
                                 items = grid.items.Copy();

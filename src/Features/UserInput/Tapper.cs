@@ -38,8 +38,8 @@ namespace PuzzleCore
 							group.Clear();
 							CollectItemsOfColor(entity.gridPosition, entity.color, group);
 							if (group.Count >= 3) {
-								foreach(var go in group) {
-									hitEntity.HitPositionAndNeighbors(go);
+								foreach(var member in group) {
+									hitEntity.HitPositionAndNeighbors(member);
 								}
 								sounds.PlayTapSound(tapCount++);
 							}

@@ -35,8 +35,8 @@ namespace PuzzleCore
 
 		private void Init()
 		{
-			EntityView component = GetComponent<EntityView>();
-			Entity entity = component.entity;
+			EntityView entityView = GetComponent<EntityView>();
+			Entity entity = entityView.entity;
 			int effectIndex = entity.effectIndex;
 			if (effectIndex >= 0 && effectIndex < effects.Length && (bool)effects[effectIndex])
 			{

@@ -32,8 +32,8 @@ public class MovesView : View, IMovesView
 
 	public Vector3 GetBoardPosition()
 	{
-		Vector2 vector = RectTransformUtility.WorldToScreenPoint(movesValue.canvas.worldCamera, movesValue.transform.position);
-		return boardView.boardCamera.ScreenToWorldPoint(vector);
+		Vector2 screenPoint = RectTransformUtility.WorldToScreenPoint(movesValue.canvas.worldCamera, movesValue.transform.position);
+		return boardView.boardCamera.ScreenToWorldPoint(screenPoint);
 	}
 
 	public RectTransform GetRectTransform()

@@ -44,10 +44,10 @@ namespace PuzzleCore
                 }
                 e.view = levelEditorViewConfig.fluidSpawnerReceiverPrefab.Create<EntityView>(boardView, e.position);
 
-                TextMeshPro field = e.view.GetComponentInChildren<TextMeshPro>();
-                if (field)
+                TextMeshPro label = e.view.GetComponentInChildren<TextMeshPro>();
+                if (label)
                 {
-                    field.text = e.spawning.id.ToString();
+                    label.text = e.spawning.id.ToString();
                 }
 
                 e.view.entity = e;

@@ -60,14 +60,14 @@ namespace PuzzleCore
                     if (item.move.useAcceleration)
                     {
                         item.move.speed += AnimationConfig.accel * Engine.deltaTime;
-                        var speed = item.move.speed * Engine.deltaTime * speedUpFactor;
-                        item.position += speed * item.move.dir;
+                        var step = item.move.speed * Engine.deltaTime * speedUpFactor;
+                        item.position += step * item.move.dir;
                     }
                     else
                     {
                         float t = item.move.time / item.move.duration;
-                        var speed = t * speedUpFactor;
-                        item.position = Vector2.Lerp(item.move.origin, item.move.target, speed);
+                        var progress = t * speedUpFactor;
+                        item.position = Vector2.Lerp(item.move.origin, item.move.target, progress);
                     }
                 }
                 else

@@ -176,18 +176,18 @@ namespace PuzzleCore
         [Priority(-10)]
         public bool OnTrigger(Entity triggeredEntity, TriggerType type, ref HitContext context)
         {
-            var colorReplacer = triggeredEntity.swap.originator ? triggeredEntity : triggeredEntity.swap.partner;
-            var target = ReferenceEquals(triggeredEntity, colorReplacer) ? triggeredEntity.swap.partner : triggeredEntity;
+            var originator = triggeredEntity.swap.originator ? triggeredEntity : triggeredEntity.swap.partner;
+            var target = ReferenceEquals(triggeredEntity, originator) ? triggeredEntity.swap.partner : triggeredEntity;
 
-            bool isColorReplacer = colorReplacer.IsColorReplacer() || target.IsColorReplacer();
-            bool isBothColorReplacer = colorReplacer.IsColorReplacer() && target.IsColorReplacer();
-            if (!isColorReplacer || (isBothColorReplacer && !ReferenceEquals(colorReplacer, triggeredEntity)))
+            bool isColorReplacer = originator.IsColorReplacer() || target.IsColorReplacer();
+            bool isBothColorReplacer = originator.IsColorReplacer() && target.IsColorReplacer();
+            if (!isColorReplacer || (isBothColorReplacer && !ReferenceEquals(originator, triggeredEntity)))
             {
                 return false;
             }
 
-            var replacer = colorReplacer.IsColorReplacer() ? colorReplacer : target;
-            var otherGem = ReferenceEquals(replacer, colorReplacer) ? target : colorReplacer;
+            var replacer = originator.IsColorReplacer() ? originator : target;
+            var otherGem = ReferenceEquals(replacer, originator) ? target : originator;
             if (otherGem.IsRainbowGem())
             {
                 otherGem.hitable = true;
@@ -327,8 +327,8 @@ namespace PuzzleCore
                 {
                     FxMotion motion = null;
                     int colorIndex = (int)colorReplacer.color;
-                    GameObject fxPrefab = viewFactory.ShowFxAtEntity(colorReplacerFxs[colorIndex], colorReplacer, false);
-                    motion = fxPrefab.LoadOrCreateMotion(target.view.transform.localPosition, time);
+                    GameObject fx = viewFactory.ShowFxAtEntity(colorReplacerFxs[colorIndex], colorReplacer, false);
+                    motion = fx.LoadOrCreateMotion(target.view.transform.localPosition, time);
                     if (motion != null)
                     {
                         motionDuration = motion.Duration;
@@ -409,8 +409,8 @@ namespace PuzzleCore
         {
             if (e.HasView())
             {
-                var fxPrefab = viewFactory.ShowFxAtEntity(colorReplacerFxs[(int)color], e, true);
-                var motion = fxPrefab.GetComponent<FxMotion>();
+                var fx = viewFactory.ShowFxAtEntity(colorReplacerFxs[(int)color], e, true);
+                var motion = fx.GetComponent<FxMotion>();
                 if (motion != null)
                 {
                     motion.ShowInPlace(0.0f, 0.0f);
@@ -491,18 +491,18 @@ namespace PuzzleCore
 
         public void OnLevelEditorInitBrushes(List<BrushGroup> brushGroups)
         {
-            var addConfig = new List<ABrush>();
+            var brushes = new List<ABrush>();
 
             var prefab = AssetLoader.Load<GameObject>("Entities/ColorReplacer");
             var sprites = prefab.GetComponent<SpriteView>().sprites;
 
             for (int i = 0; i < sprites.Length; i++)
             {
-                addConfig.Add(Gem.CreateBrush("ColorReplacer", "c", i, sprites[i], i > 0));
+                brushes.Add(Gem.CreateBrush("ColorReplacer", "c", i, sprites[i], i > 0));
             }
 
-            var spriteAssetReferences = new BrushGroup(typeof(ColorReplacer).Name + " BrushGroup", sprites.First(), addConfig);
-            brushGroups.Add(spriteAssetReferences);
+            var brushGroup = new BrushGroup(typeof(ColorReplacer).Name + " BrushGroup", sprites.First(), brushes);
+            brushGroups.Add(brushGroup);
         }
 
         public void OnLevelEditorInitPossibleObjectives(List<Objective> possibleObjectives)
@@ -517,13 +517,13 @@ namespace PuzzleCore
         [Priority(-1)]
         public void OnLevelEditorInitAdditionalConfigViews(LevelEditorAdditionalConfigView configView)
         {
-            var scrollView = configView.CreateVerticalGroup(null, this.GetType().Name);
+            var group = configView.CreateVerticalGroup(null, this.GetType().Name);
             var additionalColorsQuery = round.currentLevel.spawningSets
                 .SelectMany((s) => s.entries)
                 .Where((e) => e.definition == "o")
                 .Select((e) => ((EntityColor)int.Parse(e.configuration)).ToString())
                 .OrderBy((s) => s);
-            var dropdown = configView.CreateDropdown(scrollView.gameObject, new[] { "None" }.Concat(additionalColorsQuery));
+            var dropdown = configView.CreateDropdown(group.gameObject, new[] { "None" }.Concat(additionalColorsQuery));
             dropdown.value = dropdown.options.FindIndex((g) => g.text == this.config.color.ToString());
             dropdown.onValueChanged.AddListener((int value) =>
             {

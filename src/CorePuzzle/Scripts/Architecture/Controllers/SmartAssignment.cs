@@ -578,7 +578,7 @@ namespace PuzzleCore
 										other.matchable = true;
 									}
 									// if a match is found at either position the swap is not used
-									var allow 
+									var createsMatch 
 										= findMatches.FindMatchAtPosition(p, items, false, true) != null
 										|| findMatches.FindMatchAtPosition(otherPosition, items, false, true) != null;
 									items[otherPosition] = other;
@@ -588,7 +588,7 @@ namespace PuzzleCore
 										other.color = otherColor;
 										other.matchable = otherMatchable;
 									}
-									if(allow)
+									if(createsMatch)
 									{
 										other = null;
 									}
@@ -822,8 +822,8 @@ namespace PuzzleCore
 			{
 				return true;
 			}
-			var positions = openPositions[index];
-			var e = items[positions.x, positions.y];
+			var position = openPositions[index];
+			var e = items[position.x, position.y];
 			var candidates = ListPool<SpawningSet.Entry>.Create();
 			var set = spawningSets[e.spawnedBy];
 			FillWithWeightedEntries(
@@ -851,13 +851,13 @@ namespace PuzzleCore
 			while(candidates.Count > 0 
 				&& backtrackingIterations++ < BacktrackingThreshold)
 			{
-				var pickedEntryLocalVariable = SpawningSet.PickSpawningSetEntry(candidates);
+				var pickedEntry = SpawningSet.PickSpawningSetEntry(candidates);
 				AssignEntity(
 					e,
-					pickedEntryLocalVariable.definition,
-					pickedEntryLocalVariable.configuration,
+					pickedEntry.definition,
+					pickedEntry.configuration,
 					items,
-					positions);
+					position);
 
 				var allow = !enforceRules;
 				if(enforceRules)
@@ -865,7 +865,7 @@ namespace PuzzleCore
 					Match match = null;
 					if(preventMatches)
 					{
-						match = findMatches.FindMatchAtPosition(positions, items, true, true);
+						match = findMatches.FindMatchAtPosition(position, items, true, true);
 					}
 
 					if(match == null)
@@ -878,7 +878,7 @@ namespace PuzzleCore
 					UpdateSpawningStates(
 						1,
 						spawningSetStates[e.spawnedBy],
-						pickedEntryLocalVariable);
+						pickedEntry);
 
 					if(BacktrackingSearch(
 						index + 1,
@@ -891,10 +891,10 @@ namespace PuzzleCore
 					UpdateSpawningStates(
 						-1,
 						spawningSetStates[e.spawnedBy],
-						pickedEntryLocalVariable);
+						pickedEntry);
 				}
 
-				candidates.Remove(pickedEntryLocalVariable);
+				candidates.Remove(pickedEntry);
 
 				// if this round consumed all our candidates then we must check if default spawning set can provide suitable candidates
 				if(!enforceRules && candidates.Count == 0 && e.spawnedBy != 0)

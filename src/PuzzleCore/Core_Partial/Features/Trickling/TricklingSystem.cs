@@ -458,8 +458,8 @@ namespace PuzzleCore
         {
             bool didRefill = false;
 
-            Entity item = grid.GetField(x, y);
-            if (item.IsSpawning())
+            Entity spawner = grid.GetField(x, y);
+            if (spawner.IsSpawning())
             {
                 bool canProduce = false;
                 if (items.InBounds(nextX, nextY) && items[nextX, nextY] == null)
@@ -467,7 +467,7 @@ namespace PuzzleCore
                     Entity next = grid.GetField(nextX, nextY);
                     if (!next.IsBlocking())
                     {
-                        canProduce = CanSpawnerSpawn(item);
+                        canProduce = CanSpawnerSpawn(spawner);
                     }
                 }
 
@@ -478,31 +478,31 @@ namespace PuzzleCore
                     int newEntityPredictionIndex;
                     bool createdNewEntity = false;
 
-                    if (!spawnerQueuePredictionIndexes.TryGetValue(item.id, out newEntityPredictionIndex))
+                    if (!spawnerQueuePredictionIndexes.TryGetValue(spawner.id, out newEntityPredictionIndex))
                     {
-                        spawnerQueuePredictionIndexes[item.id] = 0;
+                        spawnerQueuePredictionIndexes[spawner.id] = 0;
                     }
 
-                    if (newEntityPredictionIndex < item.spawning.queue.Count)
+                    if (newEntityPredictionIndex < spawner.spawning.queue.Count)
                     {
                         if (actuallyMoveEntity)
                         {
-                            newEntity = item.spawning.queue.PopFirst();
+                            newEntity = spawner.spawning.queue.PopFirst();
                         }
                         else
                         {
-                            newEntity = item.spawning.queue[newEntityPredictionIndex];
+                            newEntity = spawner.spawning.queue[newEntityPredictionIndex];
                             if (makePrediction)
                             {
                                 ResetEntityForReassignment(newEntity);
                             }
-                            spawnerQueuePredictionIndexes[item.id] = newEntityPredictionIndex + 1;
+                            spawnerQueuePredictionIndexes[spawner.id] = newEntityPredictionIndex + 1;
                         }
                     }
                     else
                     {
                         newEntity = pool.CreateEntity(false);
-                        PrepareItem(newEntity, new IntVector2(x, y), item.spawning.id);
+                        PrepareItem(newEntity, new IntVector2(x, y), spawner.spawning.id);
                         makePrediction = true;
                         createdNewEntity = true;
                     }
@@ -512,12 +512,12 @@ namespace PuzzleCore
                         pool.Add(newEntity);
                         newEntity.Trickle(new IntVector2(nextX, nextY), AnimationConfig.moveSystem.useAcceleration);
                         entitiesThatNeedViews.Add(newEntity);
-                        events.StartSpawning(item);
+                        events.StartSpawning(spawner);
                     }
                     else if(createdNewEntity)
                     {
-                        item.spawning.queue.Add(newEntity);
-                        spawnerQueuePredictionIndexes[item.id]++;
+                        spawner.spawning.queue.Add(newEntity);
+                        spawnerQueuePredictionIndexes[spawner.id]++;
                     }
 
                     if (items == grid.items)

@@ -60,9 +60,9 @@ namespace PuzzleCore
                 return;
             }
 
-            var hp = e.view.GetComponent<IHitpointsView>();
+            var hitpointsView = e.view.GetComponent<IHitpointsView>();
 
-            if (hp == null || !hp.isDestroying)
+            if (hitpointsView == null || !hitpointsView.isDestroying)
             {
                 e.DestroyViewIfExisting();
             }

@@ -24,8 +24,8 @@ namespace PuzzleCore
         {
             try
             {
-                var userState = Serialize(state);
-                File.WriteAllText(Application.persistentDataPath + FILENAME, userState);
+                var json = Serialize(state);
+                File.WriteAllText(Application.persistentDataPath + FILENAME, json);
             }
             catch (Exception exception)
             {

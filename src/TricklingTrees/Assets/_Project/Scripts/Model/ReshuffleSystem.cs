@@ -92,14 +92,14 @@ namespace PuzzleCore
             {
                 events.Reshuffle(grid.items);
                 round.tracking.reshuffles++;
-                var items2 = grid.items;
-                var items2Length = items2.GetLength(0);
-                var items2Height = items2.GetLength(1);
-                for (int i = 0; i < items2Length; i++)
+                var reshuffledItems = grid.items;
+                var reshuffledWidth = reshuffledItems.GetLength(0);
+                var reshuffledHeight = reshuffledItems.GetLength(1);
+                for (int i = 0; i < reshuffledWidth; i++)
                 {
-                    for (int j = 0; j < items2Height; j++)
+                    for (int j = 0; j < reshuffledHeight; j++)
                     {
-                        var e = items2[i, j];
+                        var e = reshuffledItems[i, j];
                         if (e != null && e.swappable)
                         {
                             var animateView = e.reshuffle.allowed ||

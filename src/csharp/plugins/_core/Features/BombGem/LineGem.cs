@@ -96,8 +96,8 @@ namespace PuzzleCore {
                     if (willHitEntityInHorizontalLine || willHitEntityInVerticalLine) {
                         var hitNumber = (entity.hitByMatch == context.match) ? 1 : 2;
                         if (hitEntity.WillDestroyEntityWhenHitPosition(entity, hitNumber, context.match)) {
-                            float distance = e.gridPosition.CrudeDistance(entity.gridPosition) * AnimationConfig.propagationDuration;
-                            entity.keepUntil = Engine.time + distance + AnimationConfig.hitDuration;
+                            float delay = e.gridPosition.CrudeDistance(entity.gridPosition) * AnimationConfig.propagationDuration;
+                            entity.keepUntil = Engine.time + delay + AnimationConfig.hitDuration;
                         }
                     }
                 }

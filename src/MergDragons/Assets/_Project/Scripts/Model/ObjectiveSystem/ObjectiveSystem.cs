@@ -123,10 +123,10 @@ namespace PuzzleCore
 
             if (flyUpView.asset != null && sprite != null)
             {
-                var go = Obj.Create(flyUpView.asset, boardView.gameObject);
-                go.SetSprite(sprite);
+                var flyUp = Obj.Create(flyUpView.asset, boardView.gameObject);
+                flyUp.SetSprite(sprite);
 
-                flightDuration = FlyObjective(go.gameObject, pos, objective);
+                flightDuration = FlyObjective(flyUp.gameObject, pos, objective);
             }
 
             objective.currentAmount += amount;
