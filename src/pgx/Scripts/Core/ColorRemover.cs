@@ -110,7 +110,7 @@ namespace PuzzleCore
                 for (int y = 0; y < grid.size.y; ++y)
                 {
                     var entity = grid.GetHighestEntityIfValid(new IntVector2(x, y));
-                    if (entity != null && entity.type != "EmptyField")
+                    if (entity != null && entity.type != EntityType.EmptyField)
                     {
                         hitEntity.HitPosition(entity);
                     }

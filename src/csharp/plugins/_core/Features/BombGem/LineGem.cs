@@ -220,7 +220,7 @@ namespace PuzzleCore {
         public void OnLevelEditorInitPossibleObjectives(List<Objective> possibleObjectives) {
             possibleObjectives.Add(new Objective() {
                 color = EntityColor.Random,
-                type = "LineGem",
+                type = LineGemExtensions.OBJECTIVE_TYPE,
             });
         }
     }

@@ -435,7 +435,7 @@ namespace PuzzleCore {
 			if (objective.autoAmount) {
 				if (!events.LevelEditorUpdateAutoAmountObjective(objective)) {
 					objective.targetAmount = 0;
-					for (int layer = 0; layer < 4; layer++) {
+					for (int layer = 0; layer < Grid.layerCount; layer++) {
 						for (int x = 0; x < grid.size.x; x++) {
 							for (int y = 0; y < grid.size.y; y++) {
 								var entity = grid.GetEntity(layer, new IntVector2(x, y));
