@@ -30,8 +30,7 @@ namespace PuzzleCore
 				foreach(var touch in TouchInput.touches) {
 					Vector3 touchPointOnBoardView =
                         boardView.boardCamera.ScreenToWorldPoint(touch.position);
-					Vector3 c = touchPointOnBoardView;
-					Vector3 localPoint = boardView.transform.InverseTransformPoint(c);
+					Vector3 localPoint = boardView.transform.InverseTransformPoint(touchPointOnBoardView);
 					if (touch.phase == TouchPhase.Began) {
 						var entity = grid.GetItem(localPoint);
 						if (entity != null && entity.canInteract && !entity.move.active) {

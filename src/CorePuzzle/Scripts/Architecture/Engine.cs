@@ -24,15 +24,13 @@ namespace PuzzleCore
 		// [min, max) means [0,1)
 		public static float Range(float min, float max)
 		{
-			var result = (float)(Math.Abs(Engine.logicRandom.NextDouble()) * (max - min)) + min;
-			return result;
+			return (float)(Math.Abs(Engine.logicRandom.NextDouble()) * (max - min)) + min;
 		}
 
 		// [min, max) means [0,max[
 		public static int Range(int min, int max)
 		{
-			var result = Engine.logicRandom.Next(min, max);
-			return result;
+			return Engine.logicRandom.Next(min, max);
 		}
 
 		[Conditional("UNITY_EDITOR")]

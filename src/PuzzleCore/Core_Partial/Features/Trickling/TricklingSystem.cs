@@ -241,8 +241,7 @@ namespace PuzzleCore
                 foreach (var area in tricklingAreas.areas)
                 {
                     currentArea = area;
-                    bool res = items.Iterate(area, useSecondaryDirection, reverse, skipFirstLine, func);
-                    didDoSomething |= res;
+                    didDoSomething |= items.Iterate(area, useSecondaryDirection, reverse, skipFirstLine, func);
                 }
             }
 

@@ -59,8 +59,7 @@ namespace PuzzleCore
                 existingMoves += findSupergemMoves.Find(grid.items).Count;
             }
 
-            var shouldReshuffle = existingMoves == 0;
-            return shouldReshuffle;
+            return existingMoves == 0;
         }
 
         public void DoReshuffleWithAnimation()
