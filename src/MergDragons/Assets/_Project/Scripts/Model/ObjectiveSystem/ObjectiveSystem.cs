@@ -158,7 +158,7 @@ namespace PuzzleCore
             }
 
             go.SetLayerRecursively(LayerMask.NameToLayer("UIParticles"));
-            from = canvasView.canvas.WorldToCanvasWorldSpace(new Vector3(from.x, from.y, from.z),
+            from = canvasView.canvas.WorldToCanvasWorldSpace(from,
                 boardView.boardCamera);
             go.transform.position = from;
 
