@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources and UnityEngine.TextAsset: assets loaded by path from the Resources folder
-// beside the program (Application.resourcesPath in the stand-in). A text file loads as a TextAsset; a
+// beside the program (Resources.path in the stand-in). A text file loads as a TextAsset; a
 // ScriptableObject takes its values from a JSON file at its path; a prefab comes from the host's table
 // (UnityEngine.StandIn.Prefabs); art that the project does not ship (sprites, textures, clips) is a blank placeholder.
 using System;
