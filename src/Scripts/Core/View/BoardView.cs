@@ -148,10 +148,10 @@ namespace PuzzleCore
 
         public void UpdateSortingLayerVisibilityToOriginalValues(GameObject root = null)
         {
-            var layers = (root ?? entitiesContainer).GetComponentsInChildren<SpriteRenderer>(true);
-            for (var i = 0; i < layers.Length; i++)
+            var spriteRenderers = (root ?? entitiesContainer).GetComponentsInChildren<SpriteRenderer>(true);
+            for (var i = 0; i < spriteRenderers.Length; i++)
             {
-                ReplaceColor(layers[i], GetOriginalSpriteAlphaValue(layers[i])); 
+                ReplaceColor(spriteRenderers[i], GetOriginalSpriteAlphaValue(spriteRenderers[i])); 
             }
         }
 

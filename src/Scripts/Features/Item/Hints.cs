@@ -103,7 +103,7 @@ namespace PuzzleCore {
 		}
 
 		private Hint? GetNormalMoveHint() {
-			Entity[,] itemsCopy = grid.items;
+			Entity[,] items = grid.items;
 			int maximalEntitiesInMatch = -1;
 			FindMoves.Move? bestMove = null;
 
@@ -115,13 +115,13 @@ namespace PuzzleCore {
 					IntVector2 swipeSourcePosition = move.position + pattern.swipeSource;
 					IntVector2 swipeTargetPosition = move.position + pattern.swipeTarget;
 
-					Entity target = itemsCopy[swipeTargetPosition.x, swipeTargetPosition.y];
-					Entity source = itemsCopy[swipeSourcePosition.x, swipeSourcePosition.y];
-					itemsCopy[swipeSourcePosition.x, swipeSourcePosition.y] = target;
-					itemsCopy[swipeTargetPosition.x, swipeTargetPosition.y] = source;
-					Match match = findMatches.FindMatchAtPosition(swipeTargetPosition, itemsCopy, false, true);
-					itemsCopy[swipeSourcePosition.x, swipeSourcePosition.y] = source;
-					itemsCopy[swipeTargetPosition.x, swipeTargetPosition.y] = target;
+					Entity target = items[swipeTargetPosition.x, swipeTargetPosition.y];
+					Entity source = items[swipeSourcePosition.x, swipeSourcePosition.y];
+					items[swipeSourcePosition.x, swipeSourcePosition.y] = target;
+					items[swipeTargetPosition.x, swipeTargetPosition.y] = source;
+					Match match = findMatches.FindMatchAtPosition(swipeTargetPosition, items, false, true);
+					items[swipeSourcePosition.x, swipeSourcePosition.y] = source;
+					items[swipeTargetPosition.x, swipeTargetPosition.y] = target;
 					if (match != null) {
 						var entitiesInMatch = match.entities.Count;
 						if (entitiesInMatch > maximalEntitiesInMatch) {

@@ -103,10 +103,10 @@ namespace PuzzleCore
         public void CheckForDeterminism(LogColor color, string layer, string text, string description)
         {
             if (layers.ContainsKey(layer)) {
-                var the = layers[layer];
+                var timelineLayer = layers[layer];
                 
-                if (the.playbackLogCount < the.timeObjects.Count) {
-                    var obj = the.timeObjects[the.playbackLogCount];
+                if (timelineLayer.playbackLogCount < timelineLayer.timeObjects.Count) {
+                    var obj = timelineLayer.timeObjects[timelineLayer.playbackLogCount];
                     if (obj.description != description || obj.text != text ||
                         Math.Abs(obj.time - Engine.time) > 0.03f) {
                         nonDeterminismWarnings.Add("Log mismatch" +
@@ -115,7 +115,7 @@ namespace PuzzleCore
                                        "\nstacktrace:\n" + new System.Diagnostics.StackTrace(3) + "\n");
                     }
 
-                    the.playbackLogCount++;
+                    timelineLayer.playbackLogCount++;
                 }
             }
         }

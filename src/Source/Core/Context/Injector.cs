@@ -169,10 +169,10 @@ namespace PuzzleCore
 		public StandardInjector()
         {
             registerAsMonobehaviours = new HashSet<Type>();
-            Type[] nestedTypes = Assembly.GetExecutingAssembly().GetTypes();
-            for (int i = 0; i < nestedTypes.Length; i++)
+            Type[] allTypes = Assembly.GetExecutingAssembly().GetTypes();
+            for (int i = 0; i < allTypes.Length; i++)
             {
-                Type type = nestedTypes[i];
+                Type type = allTypes[i];
                 if (type.IsSubclassOf(typeof(Behaviour)))
                 {
                     RegisterAs reg = Attribute.GetCustomAttribute(type, typeof(RegisterAs), false) as RegisterAs;

@@ -18,13 +18,13 @@ namespace alsanor.spiritbubbles.foundation
 
         public static string Serialize(IFormatVersionedData data)
         {
-            var serializer = new JsonSerializedFormatVersionedDataInternal()
+            var serializable = new JsonSerializedFormatVersionedDataInternal()
             {
                 formatVersion = data.FormatVersion,
                 data = data.Data
             };
 
-            var serialized = JsonConvert.SerializeObject(serializer);
+            var serialized = JsonConvert.SerializeObject(serializable);
             return serialized;
         }
 
@@ -35,19 +35,19 @@ namespace alsanor.spiritbubbles.foundation
                 return null;
             }
 
-            JsonSerializedFormatVersionedDataInternal deserializer = null;
+            JsonSerializedFormatVersionedDataInternal deserialized = null;
             try
             {
-                deserializer = JsonConvert.DeserializeObject<JsonSerializedFormatVersionedDataInternal>(serialized);
+                deserialized = JsonConvert.DeserializeObject<JsonSerializedFormatVersionedDataInternal>(serialized);
             }
             catch (Exception e)
             {
                 SBDebug.LogError(e, "Error in FormatVersionedDataJsonSerialization Deserialize");
             }
 
-            if (deserializer != null)
+            if (deserialized != null)
             {
-                return new FormatVersionedData(deserializer.data, deserializer.formatVersion);
+                return new FormatVersionedData(deserialized.data, deserialized.formatVersion);
             }
 
             return null;

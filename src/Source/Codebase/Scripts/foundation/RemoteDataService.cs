@@ -196,8 +196,8 @@ namespace alsanor.spiritbubbles.foundation
                 var myData = GetLocalData();
                 var newData = MergeLocalDataWithPendingServerData(myData, serverData);
 
-                var iTypedData = DataFromFormatVersionedData(newData);
-                SetLocalData(iTypedData);
+                var typedData = DataFromFormatVersionedData(newData);
+                SetLocalData(typedData);
 
                 SetFetchedPendingData(null);
                 _doesServerHaveUnmergedData = false;

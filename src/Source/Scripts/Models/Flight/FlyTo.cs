@@ -302,9 +302,9 @@ namespace PuzzleCore
         public bool Fly()
         {
             bool newTargetFound = UpdateTarget();
-            Entity target = this.target == null ? null : this.target.entity;
+            Entity targetEntity = this.target == null ? null : this.target.entity;
             bool keepAlive = true;
-            if (target == null)
+            if (targetEntity == null)
             {
                 if (currentDestinationStartTime + timeout < Engine.time)
                 {
@@ -316,12 +316,12 @@ namespace PuzzleCore
                     WaitForTarget();
                 }
             }
-            if (target != null)
+            if (targetEntity != null)
             {
                 bool changedDestination = false;
                 if (!newTargetFound)
                 {
-                    changedDestination = currentTargetPos != target.move.target;
+                    changedDestination = currentTargetPos != targetEntity.move.target;
                     if (changedDestination)
                     {
                         SetStartTimeAndPos();

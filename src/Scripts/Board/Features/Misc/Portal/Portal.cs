@@ -293,12 +293,12 @@ namespace PuzzleCore
 				backgroundColor = color;
 			}
 
-			var colorPortalId = backgroundColor.Value;
-			colorPortalId.r -= portalId / 30f;
-			colorPortalId.g -= portalId / 30f;
-			colorPortalId.b -= portalId / 30f;
+			var portalColor = backgroundColor.Value;
+			portalColor.r -= portalId / 30f;
+			portalColor.g -= portalId / 30f;
+			portalColor.b -= portalId / 30f;
 
-			lineRenderer.startColor = lineRenderer.endColor = colorPortalId;
+			lineRenderer.startColor = lineRenderer.endColor = portalColor;
 		}
 
 		#region LevelEditor

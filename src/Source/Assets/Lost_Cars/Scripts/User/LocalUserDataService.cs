@@ -59,28 +59,28 @@ namespace alsanor.spiritbubbles.application
 
 		public void LoadProgress()
 		{
-			IFormatVersionedData serverDataFormatVersioned = null;
+			IFormatVersionedData localDataFormatVersioned = null;
 
 			try
 			{
-				serverDataFormatVersioned = _localStore.Load("user_progress");
+				localDataFormatVersioned = _localStore.Load("user_progress");
 			}
 			catch (System.Exception exception)
 			{
 				SBDebug.LogError(exception, "Error loading progress from SBSBasePathStorage");
 			}
 
-			if (serverDataFormatVersioned == null || serverDataFormatVersioned.Data == null)
+			if (localDataFormatVersioned == null || localDataFormatVersioned.Data == null)
 			{
 				string playerPrefsProgress = PlayerPrefs.GetString(PLAYER_PREFS_PREFIX + "user_progress", null);
 				if (!string.IsNullOrEmpty(playerPrefsProgress))
 				{
-					serverDataFormatVersioned = FormatVersionedData.Deserialize(playerPrefsProgress);
+					localDataFormatVersioned = FormatVersionedData.Deserialize(playerPrefsProgress);
 					SBDebug.LogWarning("Using PlayerPrefs backup for progress");
 				}
 			}
 
-			if (serverDataFormatVersioned == null || serverDataFormatVersioned.Data == null)
+			if (localDataFormatVersioned == null || localDataFormatVersioned.Data == null)
 			{
 				// fetching failed: start with new user state
 				_commandFactory.Get<CreateNewUserProgressCommand>().Execute();
@@ -88,7 +88,7 @@ namespace alsanor.spiritbubbles.application
 			}
 			else
 			{
-				_userDataModel.progress = UserProgress.FromFormatVersionedData(serverDataFormatVersioned);
+				_userDataModel.progress = UserProgress.FromFormatVersionedData(localDataFormatVersioned);
 			}
 		}
 
