@@ -670,7 +670,7 @@ namespace PuzzleCore {
 
         int GetLengthInDimension (bool horizontal) {
             var totalMax = 0;
-            for (var l = 0; l < 4; l++) {
+            for (var l = 0; l < Grid.layerCount; l++) {
                 totalMax = Math.Max (totalMax, GetLengthInDimension ((Layer) l, horizontal));
             }
             return totalMax;

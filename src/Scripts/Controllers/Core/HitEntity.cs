@@ -80,7 +80,7 @@ namespace PuzzleCore
 			HitContext context = default(HitContext))
 		{
 			IntVector2 position = target.move.target;
-			int layerSize = 4;
+			int layerSize = Grid.layerCount;
 
 			foreach (var offset in neighborOffset)
 			{

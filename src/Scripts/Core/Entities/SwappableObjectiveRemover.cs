@@ -262,7 +262,7 @@ namespace PuzzleCore
 					degrees,
 					animationConfig.tangentLengthFactor,
 					animationConfig.timePerUnit,
-					3,
+					FlyToTargetController.DefaulTimeoutForFindingTarget,
 					animationConfig.initialDelay
 				)
 				.OnTargetFound(OnTargetFound)

@@ -207,7 +207,7 @@ namespace PuzzleCore
 			List<ABrush> group = new List<ABrush>();
 			Sprite firstSprite = null;
 
-			for (int i = 1; i <= 5; i++)
+			for (int i = 1; i <= maxRadius; i++)
 			{
 				GameObject prefab = AssetLoader.Load<GameObject>("Entities/Bomb" + i, ".prefab");
 				SpriteRenderer spriteRenderer = prefab.GetComponent<SpriteRenderer>();
