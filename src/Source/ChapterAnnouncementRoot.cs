@@ -27,8 +27,7 @@ namespace alsanor.switchcraft.hub
             ButtonExtensions.AddClickListener(continueButton, HandleContinueButton);
             int chapterNumber = _userDataModel.progress.storyProgress.currentChapter;
             titleLabel.text = $"Chapter {chapterNumber}";
-            string chapterTitle = _chapterModel.chapterList.GetChapter(chapterNumber).title;
-            subtitleLabel.text = chapterTitle;
+            subtitleLabel.text = _chapterModel.chapterList.GetChapter(chapterNumber).title;
             tapToContinueLabel.alpha = 0;
             tapToContinueLabel.DOFade(1, 0.3f).SetDelay(2.0f);
         }

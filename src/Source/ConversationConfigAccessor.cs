@@ -245,9 +245,7 @@ namespace alsanor.switchcraft.hub {
         /// </summary>
         public List<StepAndLane> BuildStepsAndLanes() {
             List<DialogueStepConfig> topologicalOrder = GetTopologicalOrder();
-            List<StepAndLane> stepsAndLanes = CalculateLanesForSteps(topologicalOrder);
-
-            return stepsAndLanes;
+            return CalculateLanesForSteps(topologicalOrder);
         }
 
         public class StepAndLane {

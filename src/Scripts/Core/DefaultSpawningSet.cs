@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace PuzzleCore {
     public static class DefaultSpawningSet {
         public static SpawningSet Create() {
-            var set = new SpawningSet {
+            return new SpawningSet {
                 entries = new List<SpawningSet.Entry> {
                     new SpawningSet.Entry {
                         definition = "o",
@@ -50,7 +50,6 @@ namespace PuzzleCore {
                 },
                 minMoves = 2
             };
-            return set;
         }
     }
 }

@@ -259,8 +259,7 @@ namespace PuzzleCore {
                 tutorialSteps = oldLevel.tutorialSteps?.Select (t => new TutorialStep { text = t.text }).ToList (),
                 width = oldLevel.width,
             };
-            var level = typeof (Level);
-            var cloneableFields = level.GetFields (BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).Where (f =>
+            var cloneableFields = typeof (Level).GetFields (BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).Where (f =>
                 typeof (ICloneable).IsAssignableFrom (f.FieldType) &&
                 f.GetValue (newLevel) == null &&
                 f.GetValue (oldLevel) != null

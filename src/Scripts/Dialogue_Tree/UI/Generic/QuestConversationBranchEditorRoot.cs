@@ -90,8 +90,7 @@ namespace alsanor.switchcraft.hub {
         }
 
         private void UpdateStepsLanesAndUI() {
-            List<ConversationConfigAccessor.StepAndLane> stepsAndLanes = _workingCopyAccessor.BuildStepsAndLanes();
-            UpdateUI(stepsAndLanes);
+            UpdateUI(_workingCopyAccessor.BuildStepsAndLanes());
         }
         
         private void UpdateUI(List<ConversationConfigAccessor.StepAndLane> stepsAndLanes) {

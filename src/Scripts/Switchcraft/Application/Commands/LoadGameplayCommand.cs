@@ -14,8 +14,7 @@ namespace alsanor.switchcraft.application {
         }
 
         IEnumerator Run(GameplayStartParameters startParameters) {
-            string loadingMessage = string.Format("Loading gameplay, level {0}", startParameters.level);
-            SBDebug.AddBreadcrumb(loadingMessage);
+            SBDebug.AddBreadcrumb(string.Format("Loading gameplay, level {0}", startParameters.level));
             LoadMainContextSceneCommand loading = _commandFactory.Get<LoadMainContextSceneCommand>();
 
             bool fast = _applicationContext.IsContextLoaded("Gameplay");

@@ -12,8 +12,7 @@ namespace alsanor.switchcraft.application {
         }
 
         private IEnumerator Run(bool isApplicationLaunch) {
-            string loadingMessage = "Loading hub";
-            spiritbubbles.SBDebug.AddBreadcrumb(loadingMessage);
+            spiritbubbles.SBDebug.AddBreadcrumb("Loading hub");
             ApplicationController.SetTimeScaleToOne();
             
             bool fast = _applicationContext.IsContextLoaded("Hub");

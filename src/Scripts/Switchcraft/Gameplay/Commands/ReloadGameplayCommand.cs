@@ -16,8 +16,7 @@ namespace alsanor.switchcraft.application {
         }
 
         IEnumerator Run(GameplayStartParameters startParameters) {
-            string loadingMessage = "Reloading gameplay";
-            SBDebug.AddBreadcrumb(loadingMessage);
+            SBDebug.AddBreadcrumb("Reloading gameplay");
 
             ApplicationController.SetTimeScaleToOne();
             

@@ -24,8 +24,7 @@ namespace alsanor.spiritbubbles.foundation
                 data = data.Data
             };
 
-            var serialized = JsonConvert.SerializeObject(serializable);
-            return serialized;
+            return JsonConvert.SerializeObject(serializable);
         }
 
         public static IFormatVersionedData Deserialize(string serialized)

@@ -131,13 +131,10 @@ namespace alsanor.spiritbubbles.foundation
                 // done fetching
                 _isFetchingFromServer = false;
 
-                // received data
-                var result = sbsReadResult;
-
                 // default to true until we parse the data from the server
                 _doesServerHaveUnmergedData = true;
 
-                var convertedData = new FormatVersionedData(result.Data);
+                var convertedData = new FormatVersionedData(sbsReadResult.Data);
 
                 if (convertedData == null || IsDataNewerThanSupported(convertedData) || !CanDeserialize(convertedData))
                 {
@@ -261,9 +258,7 @@ namespace alsanor.spiritbubbles.foundation
 
         private ISbsData SbsDataWriteDataMergeHandler(ISbsData myData, ISbsData serverData)
         {
-            var serializedData = WriteDataMergeHandler(new FormatVersionedData(myData), new FormatVersionedData(serverData));
-            var serialized = new FormatVersionedData(serializedData);
-            return serialized;
+            return new FormatVersionedData(WriteDataMergeHandler(new FormatVersionedData(myData), new FormatVersionedData(serverData)));
         }
     }
 }
