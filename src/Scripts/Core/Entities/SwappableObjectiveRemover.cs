@@ -282,10 +282,10 @@ namespace PuzzleCore
 			// Look towards target
 			if( flyTo.view != null )
 			{
-				if( flyTo.view.localPosition.x != (float) flyTo.target.entity.position.x )
+				if( flyTo.view.localPosition.x != flyTo.target.entity.position.x )
 				{
 					var scale = flyTo.view.localScale;
-					scale.x *= System.Math.Sign( flyTo.view.localPosition.x - (float) flyTo.target.entity.position.x );
+					scale.x *= System.Math.Sign( flyTo.view.localPosition.x - flyTo.target.entity.position.x );
 					flyTo.view.localScale = scale;
 				}
 			}

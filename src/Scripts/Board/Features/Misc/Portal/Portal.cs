@@ -270,7 +270,7 @@ namespace PuzzleCore
 
 			var lineRenderer = exit.view.GetComponentsInChildren<LineRenderer>(true)[0];
 
-			PortalBrush.ComputeLineRendererPositions(lineRenderer, entrance.gridPosition - (IntVector2)exit.gridPosition);
+			PortalBrush.ComputeLineRendererPositions(lineRenderer, entrance.gridPosition - exit.gridPosition);
 
 			BackgroundLineRenderer(lineRenderer, SortingLayerId, entrance.portal.id);
 
