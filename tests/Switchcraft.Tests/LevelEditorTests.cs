@@ -210,6 +210,31 @@ namespace Switchcraft.Tests
             Assert.DoesNotContain("m:", Program.Show());
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RowsTricklingSidewaysCloseAGapAllAtOnceAsColumnsTricklingDownDo(bool left)
+        {
+            string Row(string row) => left ? string.Join("|", row.Split('|').Reverse()).Replace("s0:r", "s0:l") : row;
+            OpenEditor("level1", () => Edit("level1", l =>
+            {
+                l.fields = Enumerable.Repeat(Row(" s0:r|    |    |    |    |    |    "), 8).ToArray();
+                l.items = new[] { "    | o4 | o5 | o3 | o3 | o5 | o1 ", "    | o5 | o1 | o4 | o1 | o5 | o1 ", "    | o2 | o4 | o3 | o2 | o2 | o4 ",
+                    "    | o2 | o5 | o4 | o4 | o1 | o3 ", "    | o5 | o1 | o5 | o1 | o5 | o5 ", "    | o3 | o3 | o1 | o4 | o3 | o2 ",
+                    "    | o4 | o2 | o4 | o5 | o1 | o3 ", "    | o4 | o1 | o4 | o3 | o4 | o3 " }.Select(Row).ToArray();
+            }));
+            Click("playButton");
+            Run(1f);
+            var items = PuzzleCore.Injector.Get<PuzzleCore.Grid>().items;
+            int Gaps() => Enumerable.Range(left ? 0 : 1, 6).Sum(x => Enumerable.Range(0, 8).Count(y => items[x, y] == null));
+            Program.Swap(left ? 1 : 5, 2, left ? 0 : 6, 2);
+            for (int frame = 0; frame < 60 && Gaps() == 0; frame++) Run(1 / 60f);
+            Assert.Equal(3, Gaps());
+            Run(1 / 60f);
+
+            Assert.Equal(0, Gaps());
+        }
+
         [Fact]
         public void LoadingListsTheFolderLevelsTheListLacksSkipsWhatIsNoLevelAndDropsTheOnesWithoutAFile()
         {

@@ -99,7 +99,7 @@ namespace PuzzleCore
             var hadValue = false;
             for (var y = bound.min.y; y <= bound.max.y; y++)
             {
-                for (var x = bound.min.x; x <= bound.max.x; x++)
+                for (var x = bound.max.x; x >= bound.min.x; x--)
                 {
                     var result = func(x, y, dir);
                     hadValue = hadValue || result;
@@ -113,7 +113,7 @@ namespace PuzzleCore
             var hadValue = false;
             for (var y = bound.max.y; y >= bound.min.y; y--)
             {
-                for (var x = bound.min.x; x <= bound.max.x; x++)
+                for (var x = bound.max.x; x >= bound.min.x; x--)
                 {
                     var result = func(x, y, dir);
                     hadValue = hadValue || result;
@@ -155,7 +155,7 @@ namespace PuzzleCore
             var hadValue = false;
             for (var y = bound.min.y; y <= bound.max.y; y++)
             {
-                for (var x = bound.max.x; x >= bound.min.x; x--)
+                for (var x = bound.min.x; x <= bound.max.x; x++)
                 {
                     var result = func(x, y, dir);
                     hadValue = hadValue || result;
@@ -169,7 +169,7 @@ namespace PuzzleCore
             var hadValue = false;
             for (var y = bound.max.y; y >= bound.min.y; y--)
             {
-                for (var x = bound.max.x; x >= bound.min.x; x--)
+                for (var x = bound.min.x; x <= bound.max.x; x++)
                 {
                     var result = func(x, y, dir);
                     hadValue = hadValue || result;
