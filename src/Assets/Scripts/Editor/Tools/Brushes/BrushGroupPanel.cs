@@ -239,6 +239,11 @@ namespace PuzzleCore
         {
             brushGroup = selected;
 
+            if (!initalised)
+            {
+                Init();
+            }
+
             if (selected != null)
             {
                 previous.interactable = selected.brushes.Count > 1;
@@ -247,11 +252,6 @@ namespace PuzzleCore
                 UpdateBrush();
 
                 events.LevelEditorBrushGroupSelected(selected);
-            }
-
-            if (!initalised)
-            {
-                Init();
             }
 
             HandleFadeOtherSortingLayers(selected != null && fadeOtherSortingLayersToggle.isOn);
