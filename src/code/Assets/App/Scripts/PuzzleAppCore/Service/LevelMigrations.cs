@@ -35,7 +35,7 @@ namespace PuzzleCore {
       }
     };
 
-    static bool RunMigration(LevelCheck levelCheck, string json) {
+    static bool RunMigration(LevelCheck levelCheck, ref string json, out Level level) {
       bool runMigration = false;
       if (levelCheck.formatVersion < 2) {
         var jsonObject = JObject.Parse(json);
@@ -52,7 +52,7 @@ namespace PuzzleCore {
         }
       }
 
-      var level = JsonUtility.FromJson<Level> (json);
+      level = JsonUtility.FromJson<Level> (json);
       while (level.formatVersion < 2) {
         runMigration = true;
         events.MigrateLevelObject(level, level.formatVersion);
