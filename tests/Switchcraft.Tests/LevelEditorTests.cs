@@ -225,8 +225,8 @@ namespace Switchcraft.Tests
             }));
             Click("playButton");
             Run(1f);
-            var items = PuzzleCore.Injector.Get<PuzzleCore.Grid>().items;
-            int Gaps() => Enumerable.Range(left ? 0 : 1, 6).Sum(x => Enumerable.Range(0, 8).Count(y => items[x, y] == null));
+            var grid = PuzzleCore.Injector.Get<PuzzleCore.Grid>();
+            int Gaps() => Enumerable.Range(left ? 0 : 1, 6).Sum(x => Enumerable.Range(0, 8).Count(y => grid.items[x, y] == null));
             Program.Swap(left ? 1 : 5, 2, left ? 0 : 6, 2);
             for (int frame = 0; frame < 60 && Gaps() == 0; frame++) Run(1 / 60f);
             Assert.Equal(3, Gaps());
